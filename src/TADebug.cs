@@ -887,13 +887,13 @@ public class TADebug : MonoBehaviour
             
             if(GUILayout.Button("魔Ｐ追加+5000"))
             {
-                GameInfo.EventInfo  EventInfo   = GameInfo.instance.EventInfoGet( (int)NEvent.eType.Hell );
+                GameInfo.EventInfo  EventInfo   = GameInfo.instance.EventInfoGet( (int)NEvent.eType.hell );
                 EventInfo.PointAdd( 5000 );
             }
             
             if(GUILayout.Button("魔Ｐ追加+5000"))
             {
-                GameInfo.EventInfo  EventInfo   = GameInfo.instance.EventInfoGet( (int)NEvent.eType.Hell );
+                GameInfo.EventInfo  EventInfo   = GameInfo.instance.EventInfoGet( (int)NEvent.eType.hell );
                 EventInfo.PointAdd( 5000 );
             }
             
@@ -908,7 +908,7 @@ public class TADebug : MonoBehaviour
             
             if(GUILayout.Button("魔力０"))
             {
-                GameInfo.EventInfo  EventInfo   = GameInfo.instance.EventInfoGet( (int)NEvent.eType.Hell );
+                GameInfo.EventInfo  EventInfo   = GameInfo.instance.EventInfoGet( (int)NEvent.eType.hell );
                 EventInfo.StaminaUse( 999 , 0 );
             }
 

@@ -1,0 +1,4 @@
+[System.Serializable]
+public class NBase {
+	public long	uid;	//サーバー上のユニークID
+}
