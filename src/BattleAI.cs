@@ -436,39 +436,39 @@ public class BattleAI : AITable
         // Relies on AICOUNT through AIFLAG_3 being consecutive in eAIx, giving five slots that
         // line up with WC and W0 to W3.
         int nCnt = (int)BattleCharWork.eAIx.AIFLAG_3 - (int)BattleCharWork.eAIx.AICOUNT + 1;
-        eAIVer[] eAIVerArray = new eAIVer[nCnt] { p_AI_Data.WC, p_AI_Data.W0, p_AI_Data.W1, p_AI_Data.W2, p_AI_Data.W3 };
+        eAIWork[] eAIVerArray = new eAIWork[nCnt] { p_AI_Data.WC, p_AI_Data.W0, p_AI_Data.W1, p_AI_Data.W2, p_AI_Data.W3 };
         int[] nIdxArray = new int[nCnt] { (int)BattleCharWork.eAIx.AICOUNT, (int)BattleCharWork.eAIx.AIFLAG_0, (int)BattleCharWork.eAIx.AIFLAG_1, (int)BattleCharWork.eAIx.AIFLAG_2, (int)BattleCharWork.eAIx.AIFLAG_3 };
         for (int i = 0; i < nCnt; ++i)
         {
             int nIdx = nIdxArray[i];
             switch (eAIVerArray[i])
             {
-                case eAIVer.NONE:
+                case eAIWork.NONE:
                     break;
-                case eAIVer.CLEAR:
+                case eAIWork.CLEAR:
                     p_Work.workSet(nIdx, 0);
                     break;
-                case eAIVer.PLUS1:
+                case eAIWork.PLUS1:
                     {
                         int nValue = p_Work.workGet(nIdx) + 1;
                         p_Work.workSet(nIdx, nValue);
                     }
                     break;
-                case eAIVer.MINUS1:
+                case eAIWork.MINUS1:
                     {
                         int nValue = p_Work.workGet(nIdx) - 1;
                         p_Work.workSet(nIdx, nValue);
                     }
                     break;
-                case eAIVer.PLUS_ONE:
+                case eAIWork.PLUS_ONE:
                     {
                         p_Work.workSet(nIdx, 1);
                     }
                     break;
-                case eAIVer.MINUS_ZERO:
+                case eAIWork.MINUS_ZERO:
                     p_Work.workSet(nIdx, 0);
                     break;
-                case eAIVer.SUICIDE:
+                case eAIWork.SUICIDE:
                     break;
             }
         }

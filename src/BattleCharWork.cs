@@ -62,6 +62,12 @@ public class BattleCharWork : MonoBehaviour
         Monster,
     };
 
+    // AIシートの WC,W0..W3 列が操作するワーク番号 (workGet/workSet)
+    public enum eAIx { AICOUNT = 22, AIFLAG_0, AIFLAG_1, AIFLAG_2, AIFLAG_3 }
+
+    // BaseBattle.workBuf の添字
+    public class eWorkIndex { public const int SEND_WORK = 0, PARAM_SET_WORK = 1, SKILL_SET_WORK = 2; }
+
     /// <summary>
     /// These names double as the keys of m_PassiveEffectList, so renaming one leaves effects added
     /// under the old key unreachable by PassiveEffect_Destroy.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using def = UnityConsts;
 
 public class CatIconDrawL : MonoBehaviour 
 {

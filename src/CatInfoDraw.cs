@@ -1,5 +1,4 @@
 using UnityEngine;
-using def = UnityConsts;
 using obvitro.consts;
 using System;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using def;
 
 /// <summary>
 /// Shows a character's fragment details; the buttons shown depend on where the dialog was opened

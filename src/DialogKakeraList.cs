@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using def;
 
 /// <summary>
 /// Lists fragments in the soul box. Picking one that can level up applies the level-up, saves, and

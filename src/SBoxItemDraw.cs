@@ -6,6 +6,7 @@ public class SBoxItemDraw : MonoBehaviour {
 
 	[Flags]
 	public enum eOption{
+		NormalDraw = 0,
 		ForSBox = 1 << 0,
 		ForElectionVote = 1 << 1,
 	}

@@ -29,40 +29,40 @@ public class SkillTable
 		{
 			get
 			{
-				return toInt( (int)eSKILLTABLE.ID );
+				return toInt( (int)eSKILL.ID );
 			}
 		}
 		
 		public string Label {
-			get { return toString((int)eSKILLTABLE.LABEL); }
+			get { return toString((int)eSKILL.LABEL); }
 		}
 
 		public string Name {
-			get { return toString((int)eSKILLTABLE.NAME); }
+			get { return toString((int)eSKILL.NAME); }
 		}
 		public string Dispname {
-			get { return toString((int)eSKILLTABLE.DISP_NAME); }
+			get { return toString((int)eSKILL.DISPNAME); }
 		}
 		public string Caption {
-			get { return toString((int)eSKILLTABLE.CAPTION); }
+			get { return toString((int)eSKILL.CAPTION); }
 		}
 		public string Etc {
-			get { return toString((int)eSKILLTABLE.ETC); }
+			get { return toString((int)eSKILL.ETC); }
 		}
 		public string Dummy_0 {
 			get { return toString(6); }
 		}
 
 		public eEFFECT Effect_type {
-			get { return (eEFFECT)enumIndexGet(eEFFECT_table.table, (int)eSKILLTABLE.EFFECT_TYPE); }
+			get { return (eEFFECT)enumIndexGet(eEFFECT_table.table, (int)eSKILL.EFFECT_TYPE); }
 		}
 		
 		public string Effect_value {
-			get { return toString((int)eSKILLTABLE.EFFECT_VALUE); }
+			get { return toString((int)eSKILL.EFFECT_VALUE); }
 		}
 
 		public eUNIT Effect_unit {
-			get { return (eUNIT)enumIndexGet(eUNIT_table.table, (int)eSKILLTABLE.EFFECT_UNIT1); }
+			get { return (eUNIT)enumIndexGet(eUNIT_table.table, (int)eSKILL.EFFECT_UNIT); }
 		}
 
 		public string Dummy_1 {
@@ -70,15 +70,15 @@ public class SkillTable
 		}
 		
 		public eEFFECT Effect_type2 {
-			get { return (eEFFECT)enumIndexGet(eEFFECT_table.table, (int)eSKILLTABLE.EFFECT_TYPE2); }
+			get { return (eEFFECT)enumIndexGet(eEFFECT_table.table, (int)eSKILL.EFFECT_TYPE2); }
 		}
 		
 		public string Effect_value2 {
-			get { return toString((int)eSKILLTABLE.EFFECT_VALUE2); }
+			get { return toString((int)eSKILL.EFFECT_VALUE2); }
 		}
 		
 		public eUNIT Effect_unit2 {
-			get { return (eUNIT)enumIndexGet(eUNIT_table.table, (int)eSKILLTABLE.EFFECT_UNIT2); }
+			get { return (eUNIT)enumIndexGet(eUNIT_table.table, (int)eSKILL.EFFECT_UNIT2); }
 		}
 
 		public string Dummy_2 {
@@ -116,7 +116,7 @@ public class SkillTable
 		}
 
 		public eUSERANGE Target_range {
-			get { return (eUSERANGE)enumIndexGet(eUSERANGE_table.table, (int)eSKILLTABLE.TARGET_RANGE); }
+			get { return (eUSERANGE)enumIndexGet(eUSERANGE_table.table, (int)eSKILL.TARGET_RANGE); }
 		}
 
 		/// <summary>

@@ -28,6 +28,7 @@ public class defSystem : MonoBehaviour
 		DESIGN,
 		IAB_TEST_A,
 		IAB_TEST_I,
+		SYSTEM,
 	}
 	
 	/// <summary>
@@ -59,7 +60,8 @@ public class defSystem : MonoBehaviour
 		"scn_Temporarily",
 		"scn_Design",
 		"IABTestScene",
-		"StoreKitTestScene"
+		"StoreKitTestScene",
+		"scn_System"
 	};
 	
 	//----------------------------------------------
