@@ -30,7 +30,7 @@ public class BaseBattle : MonoBehaviour
         }
         else
         {
-            for (int i = (int)BattleCharWork.eCOND.Poison; i < (int)BattleCharWork.eCOND.Max; i++)
+            for (int i = (int)BattleCharWork.eCOND.Poison; i < (int)BattleCharWork.eCOND.MAX; i++)
             {
                 BattleCharWork.eCOND a_Cond = (BattleCharWork.eCOND)i;
                 if (work.condActiveTurn_Get(a_Cond) == 1 || work.condItemTurn_Get(a_Cond) == 1)

@@ -435,7 +435,7 @@ public class BattleAI : AITable
     {
         // Relies on AICOUNT through AIFLAG_3 being consecutive in eAIx, giving five slots that
         // line up with WC and W0 to W3.
-        int nCnt = (int)BattleCharWork.eAIx.AIFLAG_3 - (int)BattleCharWork.eAIx.AICOUNT + 1;
+        const int nCnt = (int)BattleCharWork.eAIx.AIFLAG_3 - (int)BattleCharWork.eAIx.AICOUNT + 1;
         eAIWork[] eAIVerArray = new eAIWork[nCnt] { p_AI_Data.WC, p_AI_Data.W0, p_AI_Data.W1, p_AI_Data.W2, p_AI_Data.W3 };
         int[] nIdxArray = new int[nCnt] { (int)BattleCharWork.eAIx.AICOUNT, (int)BattleCharWork.eAIx.AIFLAG_0, (int)BattleCharWork.eAIx.AIFLAG_1, (int)BattleCharWork.eAIx.AIFLAG_2, (int)BattleCharWork.eAIx.AIFLAG_3 };
         for (int i = 0; i < nCnt; ++i)

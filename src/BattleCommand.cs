@@ -1360,7 +1360,7 @@ public class BattleCommand : MonoBehaviour
 		GameInfo.instance.myInfo.AchieveCounter_Add( NMyInfo.eAchivement.AbnormalState, 1 );
 	}
 
-	public void Reel_Slow( SkillTable.Data p_Skill, List<CatBattle> p_CatList, bool p_bMessage )
+	public void Reel_Slow( SkillTable.Data p_Skill, List<CatBattle> p_CatList, bool p_bMessage = false )
 	{
 		// Converts a percent slow into a speed factor. Example: Effect_value "30" gives
 		// (100-30)*0.01 = 0.7, so the reel speed is multiplied by 0.7. Repeated calls stack.

@@ -98,7 +98,7 @@ public class CatDraw : MonoBehaviour {
 				{//ID指定
 					isSet = p_NCatData.attachItemId[i] != 0;
 					if(isSet){
-						nitemLists.Add(GameInfo.instance.myInfo.CreateNItem(p_NCatData.attachItemId[i]));
+						nitemLists.Add(GameInfo.instance.myInfo.CreateNItem(p_NCatData.attachItemId[i], 1, false));
 					}
 					else{
 						nitemLists.Add(null);

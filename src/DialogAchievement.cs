@@ -278,7 +278,7 @@ public class DialogAchievement : Dialog {
 		string a_Msg = Localization.Get("dialog_achievement_got_success");
 		DialogHelper.InstantMessage(
 			a_Msg,
-			null,
+			(Dialog.onDialogButtonDidPush)null,
 			null,
 			null);
 		

@@ -135,7 +135,7 @@ public class DialogBattleConfirm : Dialog
 		m_PartyDraw.changeButton.onClickEventSet(this, "onChangeButtonDidPush", "change");
 
 		// Cat taps in the party list open the same detail dialog as the helper draw does.
-		m_PartyDraw.Init(PartyDraw.eType.OnlyPlayerCatWithHelper, onCatButtonDidPush);
+		m_PartyDraw.Init(PartyDraw.eType.OnlyPlayerCatWithHelper, onCatButtonDidPush, false);
 		yield return 0;
 	}
 
@@ -211,7 +211,7 @@ public class DialogBattleConfirm : Dialog
 		}
 
 		if(strFailMsg != null) {
-			DialogHelper.InstantMessage(strFailMsg, null);
+			DialogHelper.InstantMessage(strFailMsg, (Dialog.onDialogButtonDidPush)null);
 			return;
 		}
 
@@ -261,7 +261,7 @@ public class DialogBattleConfirm : Dialog
 					sender.Close();
 				} else {
 					string strMessage = Localization.Get("dialog_battle_confirm_itembox_no_more_attach");
-					DialogHelper.InstantMessage(strMessage, null);
+					DialogHelper.InstantMessage(strMessage, (Dialog.onDialogButtonDidPush)null);
 					sender.Close();
 				}
 				if(onTutoItemDetailSetButtonDidPush != null) {

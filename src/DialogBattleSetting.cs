@@ -246,7 +246,7 @@ public class DialogBattleSetting : Dialog
 		// change on SUCCESS; any other result only shows its message.
 		NMyInfo.eExchangeResult result = GameInfo.instance.myInfo.Cat_Exchange( ncat0, p_NCat1, ncat0.isParty && p_NCat1.isParty, m_PartyDraw.currentCost, m_PartyDraw.playerMaxCost);
 
-		if( result == NMyInfo.eExchangeResult.SUCCESS)
+		if( result == NMyInfo.eExchangeResult.OK)
 		{
 			// 交換
 			m_PartyDraw.Cat_Set( swapIndex, p_NCat1);
@@ -297,7 +297,7 @@ public class DialogBattleSetting : Dialog
 
 								CommonUI.instance.header.Open(true);
 								CommonUI.instance.header.ItemSlot_Open(true, onHeaderItemButtonDidPush);
-								boostDialog.Close(true);
+								boostDialog.Close(true, null);
 						}else{
 						
 							boostDialog.Close(true, (boostDialog_)=>{

@@ -63,7 +63,7 @@ public class DialogCatChoise : Dialog
 			int cat = catData.ID;
 
 			CatIconDrawL a_CatIconDraw = Instantiate(prefCatIconDrawL) as CatIconDrawL;
-			a_CatIconDraw.Set(cat, 0, catData.Sp, false); 
+			a_CatIconDraw.Set(cat, 0, catData.Sp, false, 0); 
 			TANGUIUtil.DepthOffset(a_CatIconDraw.gameObject, 4);
 			GameUtils.AttachChild(iconRoots[nCatNum], a_CatIconDraw.gameObject);
 

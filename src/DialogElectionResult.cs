@@ -182,7 +182,7 @@ public class DialogElectionResult : Dialog
 				             {
 				});
 			});
-		tmpDialog.OpenAndParentScrollOut(this);
+		tmpDialog.OpenAndParentScrollOut(this, true, null);
 	}
 	
 	void Update()

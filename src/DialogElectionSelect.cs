@@ -223,7 +223,7 @@ public class DialogElectionSelect : Dialog
 				CharTable.Data tableData = def.instance.catTable.tableList[tmpD.m_NCat.charID];
 				if (tableData.Special != 0)
 				{
-					Dialog tmpDialog = DialogHelper.InstantMessage(Localization.Get("dialog_election_not"), null, null, null);
+					Dialog tmpDialog = DialogHelper.InstantMessage(Localization.Get("dialog_election_not"), (Dialog.onDialogButtonDidPush)null, null, null);
 				}
 				else
 				{
@@ -290,7 +290,7 @@ public class DialogElectionSelect : Dialog
 			CharTable.Data tableData = def.instance.catTable.tableList[tmpD.m_NCat.charID];
 			if (tableData.Special != 0)
 			{
-				Dialog tmpDialog = DialogHelper.InstantMessage(Localization.Get("dialog_election_not"), null, null, null);
+				Dialog tmpDialog = DialogHelper.InstantMessage(Localization.Get("dialog_election_not"), (Dialog.onDialogButtonDidPush)null, null, null);
 			}
 			else
 			{

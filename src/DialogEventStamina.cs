@@ -117,7 +117,7 @@ public class DialogEventStamina : MonoBehaviour {
 
 		if (staminaWindow != null)
 		{
-			tmpTexture = ResourceManager.TextureLoad(p_Window);
+			tmpTexture = ResourceManager.TextureLoad(p_Window, true);
 			staminaWindow.mainTexture = tmpTexture;
 			staminaWindow = null;
 		}
@@ -125,7 +125,7 @@ public class DialogEventStamina : MonoBehaviour {
 		// アイコンのサンプルON
 		if (staminaIconOn != null && staminaIconOn.Length > 0)
 		{
-			tmpTexture = ResourceManager.TextureLoad(p_StaminaOn);
+			tmpTexture = ResourceManager.TextureLoad(p_StaminaOn, true);
 			foreach (UITexture tmpSprite in staminaIconOn)
 			{
 				tmpSprite.mainTexture = tmpTexture;
@@ -135,7 +135,7 @@ public class DialogEventStamina : MonoBehaviour {
 		// アイコンのサンプルOFF
 		if (staminaIconOff != null && staminaIconOff.Length > 0)
 		{
-			tmpTexture = ResourceManager.TextureLoad(p_StaminaOff);
+			tmpTexture = ResourceManager.TextureLoad(p_StaminaOff, true);
 			foreach (UITexture tmpSprite in staminaIconOff)
 			{
 				tmpSprite.mainTexture = tmpTexture;
@@ -161,7 +161,7 @@ public class DialogEventStamina : MonoBehaviour {
 		{
 			string tmpMsg = string.Format(Localization.Get("event_stamina_notenough_dia"), m_StaminaName, m_nMaxStamina);
 			// ダイヤが足りない.
-			DialogHelper.Create(null, tmpMsg, type: Dialog.eType.YesNo, isCancelButtonDisp:false, del:(Dialog dialog, string btag) => {
+			DialogHelper.Create(null, tmpMsg, Dialog.eType.YesNo, false, null, (Dialog dialog, string btag) => {
 				dialog.Close(true, call_back: (Dialog dialog_) => {
 					if (btag == "yes")
 					{ // ショップを開く.
@@ -177,7 +177,7 @@ public class DialogEventStamina : MonoBehaviour {
 		{
 			string tmpMsg = string.Format (Localization.Get ("event_stamina_heal"), m_StaminaName, m_nMaxStamina);
 			// 回復出来る.
-			DialogHelper.Create(null, tmpMsg, type: Dialog.eType.YesNo, isCancelButtonDisp:false, del:(Dialog dialog, string btag) => {
+			DialogHelper.Create(null, tmpMsg, Dialog.eType.YesNo, false, null, (Dialog dialog, string btag) => {
 				dialog.Close(true, call_back: (Dialog dialog_) => {
 					if (btag == "yes")
 					{ // 回復
@@ -192,7 +192,7 @@ public class DialogEventStamina : MonoBehaviour {
 						
 						tmpMsg = string.Format (Localization.Get ("event_stamina_heal_msg"), m_StaminaName, m_nMaxStamina);
 						// 回復出来たよメッセージ.
-						DialogHelper.Create(null, tmpMsg, type:Dialog.eType.OK, isCancelButtonDisp: false, del: (Dialog dialog__, string tag__) =>
+						DialogHelper.Create(null, tmpMsg, Dialog.eType.OK, false, null, (Dialog dialog__, string tag__) =>
 						                    { dialog__.Close();
 							DispUpdate(GameUtils.UnixTime()); // 表示更新
 						}).Open();

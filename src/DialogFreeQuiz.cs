@@ -66,7 +66,7 @@ public class DialogFreeQuiz : Dialog
 
 		dialog.gameObject.SetActive(false);
 		dialog.Init(del);
-		CommonUI.instance.header.Open();
+		CommonUI.instance.header.Open(true);
 
 		return dialog;
 	}
@@ -304,7 +304,7 @@ public class DialogFreeQuiz : Dialog
 					dialog.Close(true, delegate(Dialog dialog_)
 					             {
 						ScrollIn();
-						CommonUI.instance.header.Open();
+						CommonUI.instance.header.Open(true);
 					});
 				}
 				);
@@ -326,7 +326,7 @@ public class DialogFreeQuiz : Dialog
 					dialog.Close(true, delegate(Dialog dialog_)
 					             {
 						ScrollIn();
-						CommonUI.instance.header.Open();
+						CommonUI.instance.header.Open(true);
 					});
 				}
 				);
@@ -448,7 +448,7 @@ public class DialogFreeQuiz : Dialog
 				p_Item.ButtonUpdate( true, p_nPurchaseType, rbup.purchase.expire_date );
 				
 				string a_Msg = string.Format( Localization.Get( a_MsgKey ), a_BooKData.title );
-				DialogHelper.Create(null, a_Msg, type:Dialog.eType.OK, isCancelButtonDisp: false, del:(Dialog dialog__, string tag__) =>
+				DialogHelper.Create(null, a_Msg, Dialog.eType.OK, false, null, (Dialog dialog__, string tag__) =>
 				                    {dialog__.Close();
 					CommonUI.instance.header.DrawUpdate();
 				}).Open();

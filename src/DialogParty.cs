@@ -787,7 +787,7 @@ public class DialogParty : Dialog
 								m_CurrentDraggingItem	= null;
 								m_CurrentDragItem		= null;
 								m_CurrentDropReceiver	= null;
-								p_DragItem.PositionReset();
+								p_DragItem.PositionReset(false);
 							}
 					
 						}
@@ -802,7 +802,7 @@ public class DialogParty : Dialog
 			m_CurrentDraggingItem	= null;
 			m_CurrentDragItem		= null;
 			m_CurrentDropReceiver	= null;
-			p_DragItem.PositionReset();
+			p_DragItem.PositionReset(false);
 		}
 	}
 

@@ -441,7 +441,7 @@ public class DialogSBox : Dialog
             if ( dragTableData.Special != 0 || dropTableData.Special != 0 )
             {
                 dropInfoDraw.SelectFrameVisible(false);
-                Dialog dialog = DialogHelper.InstantMessage(Localization.Get("dialog_sbox_nomove"),null
+                Dialog dialog = DialogHelper.InstantMessage(Localization.Get("dialog_sbox_nomove"),(Dialog.onDialogButtonDidPush)null
                     );
                 m_CurrentDragItem = null;
                 m_CurrentDropReceiver = null;

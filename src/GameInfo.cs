@@ -543,7 +543,7 @@ public class GameInfo
 		
 		CommonUI.instance.header.HP_Save();
 		
-		CommonUI.instance.header.HP_Apply();
+		CommonUI.instance.header.HP_Apply(false);
 		
 		// 使用アイテムスキル持続情報の初期化
 		itemTurnRemain = new int[ myInfo.party.Count + 1 ][];
@@ -822,7 +822,7 @@ public class GameInfo
 			HotdogUtils.instance.Achievement_Arrival( a_nBonusID,
 				(bool p_bClose) => {
 					a_bWait = false;
-				});
+				}, false);
 			
 			while(a_bWait) yield return 0;
 		}

@@ -1,9 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using defSystem;
-using TownData;
-using defComm;
+using static defSystem;
 
 public class GameSystem : MonoBehaviour {
 	public delegate void OnSceneLoadStart();	//! 新しく画面がロードされる前に呼ばれる

@@ -135,7 +135,7 @@ public class HotdogResourceManager : MonoBehaviour
 		{
 			if( stat == true )
 			{
-				Texture2D	tex = ResourceManager.TextureLoad(a_ImageFileName, "png");
+				Texture2D	tex = ResourceManager.TextureLoad(a_ImageFileName, "png", true);
 				
 				if( p_bTrim == true )
 				{
@@ -219,7 +219,7 @@ public class HotdogResourceManager : MonoBehaviour
 	{
 		string	a_FileName = string.Format( "menu_bg/{0}", p_TexFileName );
 		
-		Texture2D	a_Tex = ResourceManager.TextureLoad(a_FileName, p_Format );
+		Texture2D	a_Tex = ResourceManager.TextureLoad(a_FileName, p_Format, true );
 		
 		return ( a_Tex );
 	}
@@ -237,7 +237,7 @@ public class HotdogResourceManager : MonoBehaviour
 		{
 			if( stat == true )
 			{
-				a_Tex = ResourceManager.TextureLoad(a_FileName, p_Format );
+				a_Tex = ResourceManager.TextureLoad(a_FileName, p_Format, true );
 			}
 			
 			p_Callback( a_Tex );
@@ -250,7 +250,7 @@ public class HotdogResourceManager : MonoBehaviour
 	{
 		string	a_FileName = string.Format( "gacha/{0}", p_ImageName );
 		
-		Texture2D	a_Tex = ResourceManager.TextureLoad(a_FileName, "png" );
+		Texture2D	a_Tex = ResourceManager.TextureLoad(a_FileName, "png", true );
 		
 		return ( a_Tex );
 	}
@@ -261,7 +261,7 @@ public class HotdogResourceManager : MonoBehaviour
 	{
 		string	a_FileName = string.Format( "gacha/{0}", p_EffectName );
 		
-		GameObject	obj = ResourceManager.PrefabLoad(a_FileName);
+		GameObject	obj = ResourceManager.PrefabLoad(a_FileName, true);
 		
 		return obj;
 	}
@@ -278,7 +278,7 @@ public class HotdogResourceManager : MonoBehaviour
 			// On failure the callback is never called.
 			if( stat == true )
 			{
-				Texture2D	a_Tex = ResourceManager.TextureLoad( a_FileName );
+				Texture2D	a_Tex = ResourceManager.TextureLoad( a_FileName, true );
 				
 				p_Callback( a_Tex );
 			}
@@ -306,10 +306,10 @@ public class HotdogResourceManager : MonoBehaviour
 				// unloaded.
 				if( stat == true )
 				{
-					Texture2D	a_Tex = ResourceManager.TextureLoad( p_ImageBundlePath );
+					Texture2D	a_Tex = ResourceManager.TextureLoad( p_ImageBundlePath, true );
 					if( a_Tex == null )
 					{
-						a_Tex = ResourceManager.TextureLoad( p_ImageBundlePath, "jpg" );
+						a_Tex = ResourceManager.TextureLoad( p_ImageBundlePath, "jpg", true );
 					}
 					
 					p_Callback( a_Tex );

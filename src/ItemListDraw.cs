@@ -502,7 +502,7 @@ public class ItemListDraw : MonoBehaviour
 								{
 									//装備中の武具は交換できません
 									string		strMessage			= Localization.Get("item_list_draw_equipped");
-									DialogHelper.InstantMessage( strMessage, null, null );
+									DialogHelper.InstantMessage( strMessage, (Dialog.onDialogButtonDidPush)null, null );
 									return;
 								}
 							}

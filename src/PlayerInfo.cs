@@ -334,7 +334,7 @@ public class NMyInfo : NBase
             {
                 level++;
                 exp -= needExp;
-                needExp = growData.ExpGet(level);
+                needExp = growData.ExpGet(level, 0);
             }
             else
             {
@@ -2060,10 +2060,10 @@ public class NMyInfo : NBase
         level = 1;
         exp = 0;
 
-        needExp = growData.ExpGet(level);
+        needExp = growData.ExpGet(level, 0);
 
         // Cost follows the player growth curve at the current level.
-        costReal = growData.CostGet(level);//元は75固定だったけど成長曲線を引いてみた
+        costReal = growData.CostGet(level, 0);//元は75固定だったけど成長曲線を引いてみた
         costRev = 0;
 
         hpMaxReal = 0;
@@ -2157,8 +2157,8 @@ public class NMyInfo : NBase
 
         GrowData.Data growData = def.instance.growDataManager.Get(GrowDataManager.eType.Player, 0);
         exp = 0;
-        needExp = growData.ExpGet(level);
-        costReal = growData.CostGet(level);
+        needExp = growData.ExpGet(level, 0);
+        costReal = growData.CostGet(level, 0);
     }
 
     //charID配列～

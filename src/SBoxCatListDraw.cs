@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.IO;
-using CommonInfoData;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -302,7 +301,7 @@ public class SBoxCatListDraw : MonoBehaviour {
 				//カケラ表示しないようにする
 				if(l_NCat.isKakera == true) continue;
 				
-				l_NCat.tmpValueMake();
+				l_NCat.tmpValueMake( m_PalaceList.Count, -1 );
 				m_PalaceList.Add(l_P);
 				
 			}
@@ -367,12 +366,12 @@ public class SBoxCatListDraw : MonoBehaviour {
 		NMyInfo.NCatSort.Sort(m_NCatList,c_Sort[m_nSortIndex].m_SortType , c_Sort[m_nSortIndex].m_Order);
 
 		contentGrid.Unlink();
+		int l_nDrawNo = 0;
 		{
 			int l_S = 0;
 			int l_E = m_NCatList.Count;
 			int l_nDrawIndex = 0;
 			
-			int l_nDrawNo = 0;
 			for(int l_nListIndex = l_S; l_nListIndex < l_E; l_nListIndex++)
 			{
 				DrawItem_ListAdd(l_nListIndex);
@@ -436,7 +435,7 @@ public class SBoxCatListDraw : MonoBehaviour {
 	void DrawItem_ListAdd(int p_nListIndex)
 	{
 		
-		List<CommonInfoData.stPalace>	l_NMyInfoPalace = GameInfo.instance.myInfo.palace;//パレス内の猫さん情報　パレスID
+		List<stPalace>	l_NMyInfoPalace = GameInfo.instance.myInfo.palace;//パレス内の猫さん情報　パレスID
 		int								l_nListIndex		= p_nListIndex;
 		int								l_nDrawIndex		= m_DrawList.Count;
 
@@ -618,7 +617,7 @@ public class SBoxCatListDraw : MonoBehaviour {
 							AnalyzeHelper.instance.SendEvent(AnalyzeHelper.eScreen.PALACE, AnalyzeHelper.eAction.EX_PALACE,btag, l_nNeedDiaNum);	//ダイヤ
 							
 							//確実に保存
-							CommonInfoData.GameInfo.Save();
+							GameInfo.Save();
 						}
 					});
 				});
@@ -639,7 +638,7 @@ public class SBoxCatListDraw : MonoBehaviour {
 							AnalyzeHelper.instance.SendEvent(AnalyzeHelper.eScreen.PALACE, AnalyzeHelper.eAction.EX_PALACE,btag, l_nNeedCoinNum);	//コイン
 							
 							//確実に保存
-							CommonInfoData.GameInfo.Save();
+							GameInfo.Save();
 						}
 					});
 				});
@@ -691,7 +690,7 @@ public class SBoxCatListDraw : MonoBehaviour {
 								AnalyzeHelper.instance.SendEvent(AnalyzeHelper.eScreen.PALACE, AnalyzeHelper.eAction.EX_PALACE_BUILD,"dia",l_nNeedDiaNum);	//ダイヤ
 								
 								//確実に保存
-								CommonInfoData.GameInfo.Save();
+								GameInfo.Save();
 								
 								// The dialog closes only after its finish animation ends.
 								l_Dialog.BuildFinish_Start(delegate()
@@ -843,7 +842,7 @@ public class SBoxCatListDraw : MonoBehaviour {
     		
 			//演出エフェクトプレハブ
 			GameObject l_PrefEffectEvolution = null;
-			l_PrefEffectEvolution = ResourceManager.PrefabLoad("Animations/PA_cat_evolution");
+			l_PrefEffectEvolution = ResourceManager.PrefabLoad("Animations/PA_cat_evolution", false);
 			
 			FxDraw l_FxE = FxDraw.Create(l_PrefEffectEvolution, PanelManager.instance.alignmanMid.alignCenter.transform,Vector3.zero,24);
 			l_FxE.gameObject.SetActive(false);
@@ -944,7 +943,7 @@ public class SBoxCatListDraw : MonoBehaviour {
 		string l_strMessage = Localization.Get("sbox_cat_list_draw_build_finished");
 		DialogHelper.Toast(
 			l_strMessage
-			,2.0f,null);
+			,2.0f);
 	
 		
 	}

@@ -1339,7 +1339,7 @@ public partial class TAScriptManager : MonoBehaviour {
         a_LayerInfo.image = ResourceManager.PrefabLoadAndInstantiate(a_Prefab, m_CurrentLayerInfo.pos, a_AnchorP);
 
         if (a_LayerInfo.image != null) {
-          a_LayerInfo.image.GetComponentInChildren<UITexture>().mainTexture = ResourceManager.TextureLoad(a_TextureName); 
+          a_LayerInfo.image.GetComponentInChildren<UITexture>().mainTexture = ResourceManager.TextureLoad(a_TextureName, true); 
           a_LayerInfo.image.SetActive(a_LayerInfo.visible);
         }
         else {
@@ -1350,7 +1350,7 @@ public partial class TAScriptManager : MonoBehaviour {
           UITexture a_UITex = a_Go.AddComponent<UITexture>();
           bool a_bLoading = true;
           HotdogResourceManager.Image_LoadAsync(a_Prefab, (tex) => {
-            a_UITex.mainTexture = ResourceManager.TextureLoad(a_Prefab);
+            a_UITex.mainTexture = ResourceManager.TextureLoad(a_Prefab, true);
             a_UITex.MakePixelPerfect();
             a_LayerInfo.image = a_Root;
             a_LayerInfo.image.SetActive(a_LayerInfo.visible);

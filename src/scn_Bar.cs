@@ -755,7 +755,7 @@ public class scn_Bar : SceneBase
 			{
 				loadTexture.mainTexture = tex;
 				bWait = false;
-			}
+			}, true
 		);
 
 		while(bWait){

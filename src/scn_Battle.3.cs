@@ -8,34 +8,14 @@ public partial class scn_Battle : SceneBase
 {
 	//--------
 
-	enum eState{
-		Init,                                                      //バトル前処理(ステートマシンの最初のコール)
-		Intro,                                                     //←入場演出
-		TurnStart,                                                 //ターン前処理コール
-		ReelRotation,                                              //リール演出中
-		ReelStop_First,                                            //リール演出後半(前半に止まったキャラのsubスキル発動)
-		ReelStop_Second,                                           //リール演出後半(後半に止まったキャラのsubスキル発動)
-
-		DeffensUp,                                                 //防御アップ
-		AppealAttack,                                              //アピールアタック
-
-		CharacterDead_Check,                                       //敵プレイヤー死亡確認
-		Win,                                                       //戦闘後処理
-		Result,                                                    //結果表示
-		Topay,                                                      //結果payを表示
-
-		Lose_Send,                                                 //戦闘後処理
-		Lose_Check,                                                //結果表示
-	}
-
 	public void SkillEnd()
 	{
 		TouchDisable.isDisable = false;
 		m_bSkillActive = false;
-		// Touch and the skill flag are released first, whatever the result. Only an eState.Init
-		// result goes on to re-enable the header, target, cat icons and idle timer.
+		// Touch and the skill flag are released first, whatever the result. Only an eState.None
+		// result (the battle goes on) re-enables the header, target, cat icons and idle timer.
 		eState state = CharacterDead_Check();
-		if ( state != eState.Init ) return;
+		if ( state != eState.None ) return;
 		
 		Enemy_NameLabelSetActive(true);
 		HeaderItemButton_Open();
@@ -864,9 +844,9 @@ public partial class scn_Battle : SceneBase
 			// After 30 seconds without input, a random cat that can act gives the idle hint. The
 			// timer is then reset, so the hint repeats every 30 seconds.
 			int a_nCatNo = UnityEngine.Random.Range(0, actCatList.Count);
-			CatBattle a_Cat = actCatList[a_nCatNo];
+			CatBattle a_TalkCat = actCatList[a_nCatNo];
 			
-			StartCoroutine(CatTalk.instance.CreateAndExec( CatTalk.eTalkType.LeftSpin, a_Cat, (CatTalk p_CatTalk)=>{ m_CatTalk = p_CatTalk; }));
+			StartCoroutine(CatTalk.instance.CreateAndExec( CatTalk.eTalkType.LeftSpin, a_TalkCat, (CatTalk p_CatTalk)=>{ m_CatTalk = p_CatTalk; }));
 			m_fLeftTime = 0;
 		}
 	}

@@ -62,7 +62,7 @@ public partial class scn_Battle : SceneBase
 			
 			//! キャラの死亡判定
 			var eLoopState = CharacterDead_Check();
-			if (eLoopState != eState.Battle)
+			if (eLoopState != eState.None)
 			{
 				Active_Set(false);
 				State_Next(eLoopState);
@@ -108,7 +108,7 @@ public partial class scn_Battle : SceneBase
                 TADebug.Log(scn_Battle.eTAG, "PlayerReel_Start");
             
                 // 5リール終了
-                this.AttackOrder_Add(0);
+                this.AttackOrder_Add(0, false);
 
                 this.ActionList_Clear();
             }
@@ -223,7 +223,7 @@ public partial class scn_Battle : SceneBase
 			
 			//! キャラの死亡判定
 			var eLoopState = CharacterDead_Check();
-			if (eLoopState != eState.Battle)
+			if (eLoopState != eState.None)
 			{
                 // On battle end the collected SP is still applied before leaving the state.
                 yield return this.StartCoroutine(this.SP_Update(m_nSpHeal));
@@ -983,7 +983,7 @@ public partial class scn_Battle : SceneBase
 
         bool a_bMessage = PlayerInfo.instance.IsMessage;
 
-        BattleCharWork.eCOND a_Cond = p_bAttack ? BattleCharWork.eCOND.Attack : BattleCharWork.eCOND.Guard;
+        BattleCharWork.eCOND a_Cond = p_bAttack ? BattleCharWork.eCOND.AttackUp : BattleCharWork.eCOND.GuardUp;
         List<CatBattle> a_CatActionList = new List<CatBattle>();
         
         foreach (CatBattle a_Cat in this.m_CatCharList)
@@ -1032,7 +1032,7 @@ public partial class scn_Battle : SceneBase
 
                 a_ALabel.label.text += a_ColorTag + a_nActionValue.ToString() + "[-]";
 
-                this.StartCoroutine(a_ALabel.CatParamAnim(() => { a_nCount--; }));
+                this.StartCoroutine(a_ALabel.CatParamAnim(() => { a_nCount--; }, 1));
             }
         }
 

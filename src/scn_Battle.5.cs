@@ -65,7 +65,7 @@ public partial class scn_Battle : SceneBase
         
         // p_CallBack runs from inside the lambda when CatParamAnim invokes it, so it must be
         // non-null by then.
-        StartCoroutine(p_Label.CatParamAnim(() => { p_CallBack.Invoke(); }));
+        StartCoroutine(p_Label.CatParamAnim(() => { p_CallBack.Invoke(); }, 1));
     }
     /// <summary>
     /// プレイヤー攻撃アニメーション

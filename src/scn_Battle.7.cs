@@ -460,7 +460,7 @@ public partial class scn_Battle : SceneBase
 																								   {
 																										if( btag_ == "yes" ) {
 																											// スタミナ回復
-																											Info.StaminaAdd( MaxStamina );
+																											Info.StaminaAdd( MaxStamina, true );
 																											// ダイアの消費
 																											CommonUI.instance.header.Dia_Use( nNeedDiaNum );
 																											SoundHelper.instance.SePlay( SoundHelper.eNo.se_item_buysell );

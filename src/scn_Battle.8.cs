@@ -226,7 +226,7 @@ public partial class scn_Battle : SceneBase
 
                 if (panel == null)
                 {
-                    HotdogUtils.instance.Tutorial_ButtonFocus(null);
+                    HotdogUtils.instance.Tutorial_ButtonFocus(null, false);
                 }
                 else
                 {
@@ -280,7 +280,7 @@ public partial class scn_Battle : SceneBase
 
                 if (panel == null)
                 {
-                    HotdogUtils.instance.Tutorial_ButtonFocus(null);
+                    HotdogUtils.instance.Tutorial_ButtonFocus(null, false);
                 }
                 else
                 {
@@ -320,7 +320,7 @@ public partial class scn_Battle : SceneBase
               Transform target = GameUtils.FindChildRecursive((PanelManager.instance.alignmanMid.alignBottom.transform), "A_message(Clone)");
                 if (target == null)
                 {
-                    HotdogUtils.instance.Tutorial_ButtonFocus(null);
+                    HotdogUtils.instance.Tutorial_ButtonFocus(null, false);
                 }
                 else
                 {
@@ -914,7 +914,7 @@ public partial class scn_Battle : SceneBase
 
         GameInfo.stBattleResult battleResult;
         battleResult = new GameInfo.stBattleResult();
-        battleResult.resultType = (p_bWin ? GameInfo.eBattleResultType.Win : GameInfo.eBattleResultType.Lose);
+        battleResult.resultType = (p_bWin ? GameInfo.eBattleResultType.Clear : GameInfo.eBattleResultType.Giveup);
         battleResult.itemIDList = itemIDList;
         battleResult.itemValueList = itemValueList;
         battleResult.exp = nExp;

@@ -609,7 +609,7 @@ public partial class scn_Battle : SceneBase
             }
 
             SkillTable.Data a_Data = a_TblSkillByName[a_ItemData.Skill];
-            SkillItemData a_SkillItem = new SkillItemData(a_Data, i);
+            SkillItemData a_SkillItem = new SkillItemData(a_Data, i, 0);
 
             GUILayout.BeginHorizontal();
             if (GUILayout.Button(a_ItemData.Dispname, GUILayout.ExpandWidth(false)))
@@ -694,7 +694,7 @@ public partial class scn_Battle : SceneBase
                     m_bLeftTimeDisable = true;
 
                     // i is the row index in the item table, not a count of the buttons shown.
-                    ItemSkill_Exec(i, a_CatAction);
+                    ItemSkill_Exec(i, a_CatAction, false);
                 }
             }
         }

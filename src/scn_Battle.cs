@@ -203,7 +203,7 @@ public partial class scn_Battle : SceneBase {
 	/// <summary>
 	/// Order must match c_StateCoroutine so the state name shown for debugging lines up.
 	/// </summary>
-	enum eState { NONE, INIT, INTRO, TURN_START, TURN_END, REEL_ROTATION, PLAYER_DEAD, ENEMY_DEAD, WIN, LOSE, GIVEUP, CONTINUE, };
+	enum eState { None, Init, Intro, TurnStart, TurnEnd, ReelRotation, PlayerDead, EnemyDead, Win, Loose, Giveup, Continue, };
 	private eState m_State;
 	private eState m_StateNext;
 	

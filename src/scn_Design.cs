@@ -917,7 +917,7 @@ public class scn_Design : SceneBase
 
 		if( GUILayout.Button("キャット獲得") )
 		{
-			NCat	_NCat = GameInfo.instance.myInfo.CreateNCat(7);
+			NCat	_NCat = GameInfo.instance.myInfo.CreateNCat(7, 0);
 			var		_CharData = def.instance.catTable.tableList[_NCat.charID];
 			string	_MessageFormat = Localization.Get("hotdogutils_cat_get_message");
 			string	_Message = string.Format(_MessageFormat, _CharData.DispName );
@@ -1189,7 +1189,7 @@ public class scn_Design : SceneBase
 			}
 			for( int n = 0; n < catIDs.Length; n++ )
 			{
-				NCat	_NCatGet = GameInfo.instance.myInfo.CreateNCat( catIDs[n] );
+				NCat	_NCatGet = GameInfo.instance.myInfo.CreateNCat( catIDs[n], 0 );
 				getItems.Add( (DialogBingoBonus.eKind)idx++, _NCatGet);
 			}
 			
@@ -1331,7 +1331,7 @@ public class scn_Design : SceneBase
 
 		if( GUILayout.Button("ログインボーナス・ダイアログ" ) )
 		{
-			NItem	_NItem = GameInfo.instance.myInfo.CreateNItemTemporaly(1);
+			NItem	_NItem = GameInfo.instance.myInfo.CreateNItemTemporaly(1, 1, false);
 			
 			DialogLoginBonus	d = DialogLoginBonus.Create(
 				_NItem,
@@ -1451,7 +1451,7 @@ public class scn_Design : SceneBase
 		}
 		if( GUILayout.Button("登録時キャット選択" ) )
 		{
-			List<NCat>	_NCat = GameInfo.instance.myInfo.CreateNCats( def.c_RegistSelectCat );
+			List<NCat>	_NCat = GameInfo.instance.myInfo.CreateNCats( def.c_RegistSelectCat, 0 );
 			DialogUserRegistCatSelect	box = DialogUserRegistCatSelect.Create( _NCat, null, (Dialog dialog, string btag)=>
 			{
 				TADebug.Log( eTAG, "選択されたキャット=" + btag );
@@ -1473,9 +1473,9 @@ public class scn_Design : SceneBase
 
 		if( GUILayout.Button("Use Skill Item" ) )
 		{
-			NItem	_NItem1 = GameInfo.instance.myInfo.CreateNItem(1);
-			NItem	_NItem2 = GameInfo.instance.myInfo.CreateNItem(2);
-			NItem	_NItem3 = GameInfo.instance.myInfo.CreateNItem(3);
+			NItem	_NItem1 = GameInfo.instance.myInfo.CreateNItem(1, 1, false);
+			NItem	_NItem2 = GameInfo.instance.myInfo.CreateNItem(2, 1, false);
+			NItem	_NItem3 = GameInfo.instance.myInfo.CreateNItem(3, 1, false);
 			int[]	_Scores = new int[]{ 1,1,0 };
 
 			DialogUseSkill	_DialogUseSkill = DialogUseSkill.Create( _NItem1, _NItem2, _NItem3, _Scores, GameInfo.instance.myInfo, null, (Dialog dialog, string tag)=>{
@@ -1524,7 +1524,7 @@ public class scn_Design : SceneBase
 			// Five copies of cat 1, each with its own level-up record, fill a full result screen.
 			for( int n = 0; n < 5; n++ )
 			{
-				NCat _NCat = GameInfo.instance.myInfo.CreateNCat(1);
+				NCat _NCat = GameInfo.instance.myInfo.CreateNCat(1, 0);
 				_Result.catList.Add(_NCat);
 
 				GameInfo.stBattleResult.stLevelUp	_LevelUp = new GameInfo.stBattleResult.stLevelUp();
@@ -1554,7 +1554,7 @@ public class scn_Design : SceneBase
 			_Result.exp = 12345;
 			_Result.coin = 9999;
 			_Result.catList = new List<NCat>();
-			_Result.catList.Add( GameInfo.instance.myInfo.CreateNCat(1) );
+			_Result.catList.Add( GameInfo.instance.myInfo.CreateNCat(1, 0) );
 			DialogBattleResult _DialogBattleResult = DialogBattleResult.Create( GameInfo.eBattleResultType.Continue, _Result, null, (Dialog dialog, string tag)=>{
 				TADebug.Log( eTAG, "Button = " + tag );
 				dialog.Close();

@@ -2,11 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using defSystem=GameStateItem.defSystem;
-using GAMEINFO=obvitro.GAMEINFO;
-using GameDB=obvitro.GameDB;
-using eTransformType = obvitro.consts.eTransformType;
-using eTransformRateType = obvitro.consts.eTransformRateType;
 
 /// <summary>
 /// Item menu scene. Start finishes setup over several frames, and the per-frame hooks do nothing
@@ -349,11 +344,11 @@ public class scn_Item : SceneBase {
 		GUILayout.BeginVertical( "box" );
 
 		if( GUILayout.Button( "Change" ) ) {
-			GameSystem.SceneMove( GameStateItem.defSystem.Scene.TITLE, () => { }, null, 0f );
+			GameSystem.SceneMove( defSystem.Scene.TITLE, () => { }, null, 0f );
 		}
 
 		if( GUILayout.Button( "Reboot" ) ) {
-			GameSystem.SceneMove( GameStateItem.defSystem.Scene.REBOOT, () => { }, null, 0f );
+			GameSystem.SceneMove( defSystem.Scene.REBOOT, () => { }, null, 0f );
 		}
 
 		GUILayout.EndVertical();

@@ -241,9 +241,9 @@ public class scn_Map : SceneBase
 		int nCount = 0;
 
 		// イベント参照
+		NEvent currentEvent = null;
 		{
 			m_EventDict = new Dictionary<NEvent.eType, MapEvent>();
-			NEvent currentEvent = null;
 
 			m_EventStarminaCoroutine = null;
 			NEvent staminaEvent = null;
@@ -427,7 +427,7 @@ public class scn_Map : SceneBase
 				MapTable.AreaData areaData = m_MapData.areaList[nAreaNo];
 
 				// フェードアウトしておく
-				PanelManager.instance.fadeOver.FadeOut(Color.black, 0f);
+				PanelManager.instance.fadeOver.FadeOut(Color.black, 0f, true);
 
 				bool bEventWait = true;
 
@@ -647,7 +647,7 @@ public class scn_Map : SceneBase
 				// battle.
 				if (m_nCoinBack != 0)
 				{
-					CommonUI.instance.header.Coin_Add(m_nCoinBack);
+					CommonUI.instance.header.Coin_Add(m_nCoinBack, 0);
 					m_nCoinBack = 0;
 				}
 				Area_Close();

@@ -330,8 +330,8 @@ public class scn_SBox : SceneBase
 		// 限界突破ボタンを押させる.
 		case "gradeUpButton_wait":
 			{
-				UIButtonTween UIButtonTween	= m_DialogSBox.CatInfoDraw_Get(0).gradeupButton;
-				HotdogUtils.instance.Tutorial_ButtonWait(UIButtonTween, p_Callback);
+				UIButtonTween a_Button	= m_DialogSBox.CatInfoDraw_Get(0).gradeupButton;
+				HotdogUtils.instance.Tutorial_ButtonWait(a_Button, p_Callback);
 				isWaiting	= true;
 			}
 			break;

@@ -207,7 +207,7 @@ namespace obvitro.network
             {
                 return false;
             }
-            s_DialogNetwork = DialogNetwork.Create();
+            s_DialogNetwork = DialogNetwork.Create(null, null);
             s_DialogNetwork.isDontCloseAtSceneChange = true;
             s_DialogNetwork.delay = p_fDelay;
             s_DialogNetwork.Open();
@@ -1351,7 +1351,7 @@ namespace obvitro.network
             return jo;    
         }
         
-        public void GetSecret(JSONObject p_Request, Action<Results> callback, bool p_bEnableVerUp)
+        public void GetSecret(JSONObject p_Request, Action<Results> callback = null, bool p_bEnableVerUp = false)
         {
             string url = BASE_URL + "/" + def.c_NetApiGet;
             if(callback != null)
