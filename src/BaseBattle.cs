@@ -1,4 +1,3 @@
-using obvitro.utility;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,8 +1,6 @@
 using obvitro.network;
-using obvitro.utility;
 using System;
 using UnityEngine;
-using SimpleJSON;
 
 /// <summary>
 /// Static factory helpers for shared dialogs. Every helper creates a new instance from a prefab, so

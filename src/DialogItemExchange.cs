@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using TNetAdaptor;
 
 /// <summary>
 /// Dialog that trades one equipment item for the material listed for its rarity in

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using TNetAdaptor;
 
 /// <summary>
 /// Dialog that shows an ItemListDraw filtered by type, effect, attribute and character level, and

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using TNetAdaptor;
 
 public class DialogItemMix : Dialog
 {

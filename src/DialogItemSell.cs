@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using UDebug;
 
 /// <summary>
 /// Lets the player pick how many of one item to sell, from 0 up to the number owned, and shows the

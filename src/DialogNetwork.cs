@@ -1,4 +1,3 @@
-using obvitro.utility;
 using UnityEngine;
 
 /// <summary>

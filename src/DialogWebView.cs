@@ -1,5 +1,3 @@
-using obvitro.graphic;
-using obvitro.utility;
 using System;
 using System.Collections;
 using UnityEngine;

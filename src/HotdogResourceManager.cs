@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using obvitro.network;
 using System.Security.Cryptography;
-using miscManager;
 
 public class HotdogResourceManager : MonoBehaviour
 {

@@ -5,7 +5,6 @@ using System.IO;
 using System.Runtime.Serialization;
 using obvitro.network;
 using obvitro.consts;
-using Gendata;
 using System.Xml.Linq;
 
 // プレイヤー関連の情報

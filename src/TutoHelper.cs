@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 
-using TANGUI;
 
 /// <summary>
 /// Singleton that owns the saved lesson-completion bits plus the on-screen finger pointer and

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 
-using TA;
 
 
 
@@ -13,7 +12,6 @@ using TA;
 
 
 
-using Win7Slot;
 
 public class scn_Battle : SceneBase
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using MicroSkillScript;
 
 // scn_Battle
 public partial class scn_Battle : SceneBase

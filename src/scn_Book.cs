@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using TA;
 
 public class scn_Book : SceneBase
 {

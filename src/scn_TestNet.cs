@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using obvitro.network;
-using Error = TADefine.Error;
 
 public class scn_TestNet : SceneBase
 {
