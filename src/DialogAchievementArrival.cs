@@ -56,7 +56,7 @@ public class DialogAchievementArrival : Dialog {
 		buttons[0].gameObject.SetActive(false);
 		
 		//タイトルを描画
-		LevelUpBonusTable.Data a_LevelUpBonusData = GameInfo.instance.c_LevelUpBonusTable[m_AchievementUID];
+		GameInfo.LevelUpBonus a_LevelUpBonusData = GameInfo.instance.c_LevelUpBonusTable[m_AchievementUID];
 		
 		string a_Title = a_LevelUpBonusData.title;
 		MessageSet(string.Format(Localization.Get("dialog_achievement_arrival_message"), a_Title));
