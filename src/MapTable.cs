@@ -107,7 +107,7 @@ public class MapTable
 		public int BonusExp {get { return toInt(ePOINT.BONUS_EXP); }}
 		public string BonusItem {get { return toString(ePOINT.BONUS_ITEM); }}
 
-		// 戦闘設定の候補 n (0..3) とその抽選率
+		// 戦闘設定の候補 n (0..3)。抽選率は次の列
 		public string Bset( int p_nIndex )
 		{
 			return toString(ePOINT.BSET_0 + 2 * p_nIndex);
