@@ -3787,4 +3787,29 @@ public class stPalace
     {
         catUid = p_NCat.uid;
     }
+
+    // 建築（グレードアップ）. 完了時刻 0 は建築していない
+    public long         buildFinishTime;
+
+    public bool isBuilding() { return buildFinishTime != 0; }
+
+    // 次のグレードに値段があれば建てられる
+    public bool canBuild()
+    {
+        return !isBuilding() && (def.instance.etcTable.table["PALACE_UPGRADE_PRICE_DIA"].Int(grade + 1) > 0 || def.instance.etcTable.table["PALACE_UPGRADE_PRICE_COIN"].Int(grade + 1) > 0);
+    }
+
+    // 建築時間 0 ならすぐ完成
+    public void buildStart(out int p_nHour)
+    {
+        p_nHour = def.instance.etcTable.table["PALACE_UPGRADE_TIME"].Int(grade + 1);
+        buildFinishTime = GameUtils.UnixTime() + p_nHour * 3600L;
+        if (p_nHour <= 0) buildFinish();
+    }
+
+    public void buildFinish()
+    {
+        grade++;
+        buildFinishTime = 0;
+    }
 }

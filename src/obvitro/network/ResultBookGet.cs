@@ -39,6 +39,11 @@ namespace obvitro.network
 					return is_backnumber ? this.price_backnumber : this.price;
 				}
 
+				// ページファイル名の本ID（ヘルプは uid 0 で content_url だけが違う）
+				public string bid {
+					get { return this.content_url; }
+				}
+
 				public bool isUnlimited {
 					// True when name begins with "f"; a null name throws here.
 					get { return this.name.StartsWith ("f"); }
