@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// </summary>
 public class GachaTable : BasicTable
 {
-    public enum eNAME { NORMAL, RARE, SRARE }
+    public enum eNAME { NORMAL = 1, RARE, SRARE }
     public Dictionary<int, Data> table;
     private static GachaTable s_Instance = null;
 	private static string eTAG = "GachaTable";
