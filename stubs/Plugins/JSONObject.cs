@@ -104,8 +104,6 @@ public class JSONObject
 	public void AddField(string key, string v) { AddField(key, CreateStringObject(v)); }
 	public void AddField(string key, int v) { AddField(key, Create(v)); }
 	public void AddField(string key, long v) { AddField(key, Create(v)); }
-	public void AddField(string key, float v) { AddField(key, Create(v)); }
-	public void AddField(string key, bool v) { AddField(key, new JSONObject(v)); }
 
 	public void RemoveField(string key)
 	{
