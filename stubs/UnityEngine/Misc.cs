@@ -131,15 +131,17 @@ namespace UnityEngine
 		}
 	}
 
-	public class Material : Object { }
+	public class Material : Object { public Color color { get; set; } = Color.white; }
 	public class Renderer : Component
 	{
 		public bool enabled { get; set; } = true;
 		public int sortingOrder { get; set; }
 		public string sortingLayerName { get; set; } = "Default";
+		public Material material { get { return m_Material ?? (m_Material = new Material { name = name }); } set { m_Material = value; } }
+		Material m_Material;
 	}
 	public class MeshRenderer : Renderer { }
-	public class SpriteRenderer : Renderer { }
+	public class SpriteRenderer : Renderer { public Color color { get; set; } = Color.white; }
 
 	public class Collider : Component
 	{
@@ -153,11 +155,13 @@ namespace UnityEngine
 		public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale)); } }
 	}
 	public class Collider2D : Behaviour { }
+	public struct RaycastHit { public Collider collider { get; set; } }
 	public class BoxCollider2D : Collider2D { }
 
 	public struct AnimatorStateInfo { public float length { get; set; } }
 	public class Animator : Behaviour
 	{
+		public float speed { get; set; } = 1f;
 		public void SetTrigger(string name) { }
 		public void ResetTrigger(string name) { }
 		public void SetInteger(string name, int value) { }
@@ -175,8 +179,17 @@ namespace UnityEngine
 	}
 
 	public enum FFTWindow { Rectangular }
+	/// <summary>Clips are blank: a one-shot ends at once, a looping one plays until stopped.</summary>
 	public class AudioSource : Behaviour
 	{
+		bool m_Playing;
+		public AudioClip clip { get; set; }
+		public float volume { get; set; } = 1f;
+		public float pitch { get; set; } = 1f;
+		public bool loop { get; set; }
+		public bool isPlaying { get { return m_Playing && loop && clip != null; } }
+		public void Play() { m_Playing = true; }
+		public void Stop() { m_Playing = false; }
 		public void GetSpectrumData(float[] samples, int channel, FFTWindow window) { Array.Clear(samples, 0, samples.Length); }
 	}
 	public class AudioListener : Behaviour

@@ -120,6 +120,7 @@ namespace UnityEngine
 			foreach (Component c in m_Comps) if (!c.m_Destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
 			return null;
 		}
+		public T[] GetComponents<T>() { return m_Comps.Where(c => c is T && !c.m_Destroyed).Cast<T>().ToArray(); }
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
