@@ -63,6 +63,7 @@ public class SoundHelper : MonoBehaviour
 	private AudioClip ClipGet( eNo p_No )
 	{
 		AudioClip a_Clip;
+		if( p_No == eNo.Dummy ) { return null; }
 		if( !m_Clips.TryGetValue( p_No, out a_Clip ) && m_Table.ContainsKey( p_No.ToString() ) )
 		{
 			a_Clip = ResourceManager.AudioClipLoad( m_Table[ p_No.ToString() ].FileName, false );
