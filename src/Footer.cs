@@ -2,11 +2,10 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// 画面下のメニューバー。各ボタンで対応するシーンへ移動する。
+/// 画面下のメニューバー。各ボタンで対応するシーンへ移動する。閉じている間は非表示。
 /// </summary>
 public class Footer : MonoBehaviour
 {
-	[SerializeField]public Transform animRoot = null;
 	[SerializeField]public UIButtonTween mapButton = null;		// マップ
 	[SerializeField]public UIButtonTween barButton = null;		// バー
 	[SerializeField]public UIButtonTween boxButton = null;		// お預かりボックス
@@ -43,15 +42,15 @@ public class Footer : MonoBehaviour
 
 	public void Open( bool p_bAnim, bool p_bButtonDisable )
 	{
-		animRoot.gameObject.SetActive( true );
+		gameObject.SetActive( true );
 		if( p_bAnim ){
-			iTween.MoveTo( animRoot.gameObject, iTween.Hash( "y", 0, "time", 0.5f, "islocal", true,
+			iTween.MoveTo( gameObject, iTween.Hash( "y", 0, "time", 0.5f, "islocal", true,
 			                                                 "easetype", iTween.EaseType.easeOutBack ) );
 		}
 		else{
-			Vector3 pos = animRoot.localPosition;
+			Vector3 pos = transform.localPosition;
 			pos.y = 0;
-			animRoot.localPosition = pos;
+			transform.localPosition = pos;
 		}
 		ButtonEnable( !p_bButtonDisable );
 	}
@@ -59,20 +58,20 @@ public class Footer : MonoBehaviour
 	public void Close( bool p_bAnim )
 	{
 		if( p_bAnim ){
-			iTween.MoveTo( animRoot.gameObject, iTween.Hash( "y", -def.c_FooterHeight, "time", 0.5f, "islocal", true,
+			iTween.MoveTo( gameObject, iTween.Hash( "y", -def.c_FooterHeight, "time", 0.5f, "islocal", true,
 			                                                 "easetype", iTween.EaseType.linear,
 			                                                 "oncomplete", "onFooterClosed", "oncompletetarget", gameObject ) );
 		}
 		else{
-			Vector3 pos = animRoot.localPosition;
+			Vector3 pos = transform.localPosition;
 			pos.y = -def.c_FooterHeight;
-			animRoot.localPosition = pos;
+			transform.localPosition = pos;
 			onFooterClosed();
 		}
 	}
 	void onFooterClosed()
 	{
-		animRoot.gameObject.SetActive( false );
+		gameObject.SetActive( false );
 	}
 
 	//ボタン操作
