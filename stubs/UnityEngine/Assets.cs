@@ -13,7 +13,7 @@ namespace UnityEngine
 {
 	public class TextAsset : Object
 	{
-		internal byte[] m_Bytes;
+		internal byte[] m_Bytes = new byte[0];
 		public byte[] bytes { get { return m_Bytes; } }
 		public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
 	}
@@ -80,7 +80,7 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
 		static readonly string[] s_TextExt = { ".txt", ".json", ".bytes", ".csv" };
-		internal static void Reset() { s_Cache.Clear(); }
+		internal static void Reset() { s_Cache.Clear(); Placeholder.s_Prefabs.Clear(); }
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
@@ -155,7 +155,7 @@ namespace UnityEngine
 	internal static class Placeholder
 	{
 		const int c_Depth = 3;
-		static readonly Dictionary<string, GameObject> s_Prefabs = new Dictionary<string, GameObject>();
+		internal static readonly Dictionary<string, GameObject> s_Prefabs = new Dictionary<string, GameObject>();
 
 		internal static Type FindType(string name)
 		{
@@ -215,10 +215,12 @@ namespace UnityEngine
 			return go.transform;
 		}
 
+		/// <summary>A field named pref… holds a prefab: a template outside the scene, not a child.</summary>
 		static GameObject Child(GameObject parent, string name, Type comp)
 		{
-			var go = new GameObject(name, parent.m_Asset) { m_Placeholder = parent.m_Placeholder + 1 };
-			go.transform.SetParent(parent.transform, false);
+			bool pref = name.TrimStart('m', '_').StartsWith("pref", StringComparison.OrdinalIgnoreCase);
+			var go = new GameObject(name, parent.m_Asset || pref) { m_Placeholder = parent.m_Placeholder + 1 };
+			if (!pref) go.transform.SetParent(parent.transform, false);
 			if (comp != null) Fill(go.AddComponent(comp), go, go.m_Placeholder);
 			return go;
 		}
@@ -323,11 +325,15 @@ namespace UnityEngine
 			return go;
 		}
 
+		/// <summary>The game's classes copy what Unity serializes; the engine-side (stand-in) classes copy their whole state.</summary>
 		static void CopyFields(object from, object to, Dictionary<Object, Object> map)
 		{
-			for (Type t = from.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+			for (Type t = from.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
+			{
+				bool game = t.Assembly.GetName().Name == "Game";
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (Serialized(f)) f.SetValue(to, Copy(f.GetValue(from), map));
+					if (game ? Serialized(f) : !f.IsInitOnly && !typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(to, Copy(f.GetValue(from), map));
+			}
 		}
 
 		static object Copy(object v, Dictionary<Object, Object> map)

@@ -230,7 +230,6 @@ namespace UnityEngine
 		internal bool m_Done;
 		public bool isDone { get { return m_Done; } }
 		public float progress { get { return m_Done ? 1f : 0f; } }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 	public class ResourceRequest : AsyncOperation { public Object asset { get; internal set; } }
 	public class AssetBundleRequest : AsyncOperation { public Object asset { get; internal set; } }
