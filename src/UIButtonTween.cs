@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 
 /// <summary>
 /// ゲーム共通ボタン。クリックで onClickEventSet で指定した対象のメソッドを名前で呼ぶ（引数は押されたボタン）。
@@ -259,14 +260,14 @@ public class UIButtonTween : UIButton
 			foreach( MethodInfo m in t.GetMethods( BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly ) ){
 				if( m.Name != p_Method ){ continue; }
 				ParameterInfo[] ps = m.GetParameters();
-				if( ps.Length == 0 ){
-					m.Invoke( p_Target, null );
-					return;
+				if( ps.Length > 1 || ( ps.Length == 1 && !ps[0].ParameterType.IsAssignableFrom( GetType() ) ) ){ continue; }
+				try{
+					m.Invoke( p_Target, ps.Length == 0 ? null : new object[]{ this } );
 				}
-				if( ps.Length == 1 && ps[0].ParameterType.IsAssignableFrom( GetType() ) ){
-					m.Invoke( p_Target, new object[]{ this } );
-					return;
+				catch( TargetInvocationException e ){
+					ExceptionDispatchInfo.Capture( e.InnerException ).Throw();
 				}
+				return;
 			}
 		}
 		Debug.LogError( "UIButtonTween: " + p_Target.GetType().Name + "." + p_Method + " not found" );
