@@ -75,7 +75,7 @@ namespace UnityEngine
 		{
 			this.name = name;
 			m_Asset = asset;
-			m_Transform = new Transform();
+			m_Transform = new RectTransform();	// GetComponent<RectTransform>() is only asked of UI objects, which have one
 			m_Transform.m_Go = this;
 			m_Comps.Add(m_Transform);
 			if (!asset) EngineLoop.s_Objects.Add(this);
@@ -99,7 +99,7 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
 		{
-			if (type == typeof(Transform)) return m_Transform;
+			if (typeof(Transform).IsAssignableFrom(type)) return m_Transform;
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.m_Go = this;
 			m_Comps.Add(c);
@@ -226,7 +226,7 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
-			MethodInfo m = Messages.Find(GetType(), methodName);
+			MethodInfo m = Messages.Find(GetType(), methodName, value != null);
 			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
 			var e = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
 			return Coroutine.Start(this, e, methodName);
@@ -248,7 +248,6 @@ namespace UnityEngine
 		public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
 		public int childCount { get { return m_Children.Count; } }
 		public Transform GetChild(int index) { return m_Children[index]; }
-		public IEnumerator GetEnumerator() { return m_Children.ToList().GetEnumerator(); }
 
 		public Vector3 position
 		{
@@ -309,6 +308,7 @@ namespace UnityEngine
 			return t;
 		}
 		public Transform FindChild(string n) { return Find(n); }
+		public IEnumerator GetEnumerator() { return m_Children.ToList().GetEnumerator(); }
 	}
 
 	public class RectTransform : Transform
