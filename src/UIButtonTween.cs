@@ -226,7 +226,6 @@ public class UIButtonTween : UIButton
 		// 同一フレームでの多重押し防止
 		if( !isClickable() || s_bOnClick ){ return; }
 		s_bOnClick = true;
-		base.OnClick();
 		if( delay > 0 ){
 			StartCoroutine( DelayFire() );
 		}
@@ -245,6 +244,7 @@ public class UIButtonTween : UIButton
 	protected virtual void Fire()
 	{
 		EventInvoke( m_Target, m_Method );
+		base.OnClick();
 		if( m_SubEvent != null ){
 			Action a_Event = m_SubEvent;
 			m_SubEvent = null;
