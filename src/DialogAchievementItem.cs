@@ -69,7 +69,7 @@ public class DialogAchievementItem  : MonoBehaviour  {
 			m_NItem = HotdogUtils.CreateNItem(
 									m_Achievement.item_type,
 									m_Achievement.item_name, 
-									m_Achievement.item_num);
+									m_Achievement.item_num, false);
 			
 			//アイテムアイコン描画
 			m_ItemIconDraw = Instantiate( prefItemIconDraw ) as ItemIconDraw;
@@ -84,7 +84,7 @@ public class DialogAchievementItem  : MonoBehaviour  {
 			numLabel.text = string.Format("x{0}", m_Achievement.item_num);
 		}else{
 			int num = m_Achievement.item_num;
-			m_NCat = HotdogUtils.CreateNCat(m_Achievement.item_name, num);
+			m_NCat = HotdogUtils.CreateNCat(m_Achievement.item_name, num, false);
 			// If CreateNCat returns null, no icon is drawn and the name and count labels keep
 			// their prefab text.
 			if(m_NCat != null){

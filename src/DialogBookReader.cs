@@ -478,7 +478,7 @@ public class DialogBookReader : Dialog
 			
 			// 残りページキャッシュ情報を削除
 			foreach( int key in keys ) {
-				m_TexCache[key].Destroy();
+				Destroy( m_TexCache[key] );
 				m_TexCache.Remove( key );
 			}
 			

@@ -162,7 +162,7 @@ public class DialogEventStamina : MonoBehaviour {
 			string tmpMsg = string.Format(Localization.Get("event_stamina_notenough_dia"), m_StaminaName, m_nMaxStamina);
 			// ダイヤが足りない.
 			DialogHelper.Create(null, tmpMsg, Dialog.eType.YesNo, false, null, (Dialog dialog, string btag) => {
-				dialog.Close(true, call_back: (Dialog dialog_) => {
+				dialog.Close(true, (Dialog dialog_) => {
 					if (btag == "yes")
 					{ // ショップを開く.
 						DialogShop dialogShop = DialogShop.Create(DialogShop.eKind.Dia, true, null, (Dialog shop, string shopTag) => {
@@ -178,7 +178,7 @@ public class DialogEventStamina : MonoBehaviour {
 			string tmpMsg = string.Format (Localization.Get ("event_stamina_heal"), m_StaminaName, m_nMaxStamina);
 			// 回復出来る.
 			DialogHelper.Create(null, tmpMsg, Dialog.eType.YesNo, false, null, (Dialog dialog, string btag) => {
-				dialog.Close(true, call_back: (Dialog dialog_) => {
+				dialog.Close(true, (Dialog dialog_) => {
 					if (btag == "yes")
 					{ // 回復
 						m_EventInfo.StaminaAdd(m_nMaxStamina, true);	// スタミナ回復処理.

@@ -551,7 +551,7 @@ public partial class scn_Battle : SceneBase
 
         foreach (eAIAct action in m_ActionList)
         {
-            var a_nFlag = this.PlayerTarget_Check(action, m_IndexList[action]);
+            var a_nFlag = this.PlayerTarget_Check(action, m_IndexList[action], 0);
 
             this.m_BattleCommandPlayer.PlayerReelCommand_Create(action, this.m_AIActParamList[action], this.m_IndexList[action], a_nFlag);
         }

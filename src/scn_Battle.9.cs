@@ -632,7 +632,7 @@ public partial class scn_Battle : SceneBase
                 m_bSkillActive = true;
                 m_bLeftTimeDisable = true;
 
-                ConsumeItemSkill_Exec(a_SkillItem, a_ItemData);
+                ConsumeItemSkill_Exec(a_SkillItem, a_ItemData, true);
             }
             string a_StrLabel = string.Empty;
             string a_StrCaption = a_ItemData.Caption;
@@ -694,7 +694,7 @@ public partial class scn_Battle : SceneBase
                     m_bLeftTimeDisable = true;
 
                     // i is the row index in the item table, not a count of the buttons shown.
-                    ItemSkill_Exec(i, a_CatAction, false);
+                    ItemSkill_Exec(i, a_CatAction, true);
                 }
             }
         }
