@@ -114,7 +114,7 @@ public class UIButtonColor : UIWidgetContainer
 public class UIButton : UIButtonColor
 {
 	public List<EventDelegate> onClick = new List<EventDelegate>();
-	[SerializeField] bool m_Disabled;
+	bool m_Disabled;
 	string m_NormalSprite;
 
 	// 無効にするとコライダーも切る
@@ -158,7 +158,7 @@ public class UIInput : MonoBehaviour
 {
 	public UILabel label;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
-	[SerializeField] string m_Value = "";
+	string m_Value = "";
 
 	// 変わったら表示ラベルを書き換えて onChange を呼ぶ
 	public string value
@@ -181,8 +181,8 @@ public class UIProgressBar : UIWidgetContainer
 	public delegate void OnDragFinished();
 
 	public OnDragFinished onDragFinished;
-	[field: SerializeField] public FillDirection fillDirection { get; set; }
-	[SerializeField] float m_Value = 1f;
+	public FillDirection fillDirection { get; set; }
+	float m_Value = 1f;
 	public float value { get { return m_Value; } set { m_Value = Mathf.Clamp01(value); } }
 }
 

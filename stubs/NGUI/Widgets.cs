@@ -35,12 +35,12 @@ public class UIWidget : UIRect
 {
 	public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
 
-	[field: SerializeField] public Color color { get; set; } = Color.white;
+	public Color color { get; set; } = Color.white;
 	public override float alpha { get { return color.a; } set { Color c = color; c.a = value; color = c; } }
-	[field: SerializeField] public Pivot pivot { get; set; } = Pivot.Center;
-	[field: SerializeField] public int depth { get; set; }
-	[field: SerializeField] public int width { get; set; } = 100;
-	[field: SerializeField] public int height { get; set; } = 100;
+	public Pivot pivot { get; set; } = Pivot.Center;
+	public int depth { get; set; }
+	public int width { get; set; } = 100;
+	public int height { get; set; } = 100;
 	public bool autoResizeBoxCollider;
 
 	// 0..1 offsets of the pivot inside the rectangle (x from the left, y from the bottom)
@@ -91,19 +91,18 @@ public class UIWidget : UIRect
 public abstract class UIBasicSprite : UIWidget
 {
 	public enum Flip { Nothing, Horizontally, Vertically, Both }
-	[field: SerializeField] public Flip flip { get; set; }
+	public Flip flip { get; set; }
 }
 
 public class UISprite : UIBasicSprite
 {
-	[field: SerializeField] public string spriteName { get; set; } = "";
+	public string spriteName { get; set; } = "";
 }
 
 public class UITexture : UIBasicSprite
 {
-	[SerializeField] Texture mTexture;
-	public override Texture mainTexture { get { return mTexture; } set { mTexture = value; } }
-	[field: SerializeField] public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
+	public override Texture mainTexture { get; set; }
+	public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
 	public override void MakePixelPerfect()
 	{
@@ -123,21 +122,21 @@ public class UILabel : UIWidget
 	public enum Effect { None, Shadow, Outline, Outline8 }
 	public enum Overflow { ShrinkContent, ClampContent, ResizeFreely, ResizeHeight }
 
-	[SerializeField] string m_Text = "";
+	string m_Text = "";
 	public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
-	[field: SerializeField] public int fontSize { get; set; } = 16;
+	public int fontSize { get; set; } = 16;
 	public int defaultFontSize { get { return trueTypeFont != null ? fontSize : bitmapFont != null ? bitmapFont.defaultSize : 16; } }
 	public UIFont bitmapFont { get; set; }
 	public Font trueTypeFont { get; set; }
-	[field: SerializeField] public int maxLineCount { get; set; }
-	[field: SerializeField] public int spacingX { get; set; }
-	[field: SerializeField] public int spacingY { get; set; }
-	[field: SerializeField] public NGUIText.Alignment alignment { get; set; }
-	[field: SerializeField] public Overflow overflowMethod { get; set; }
-	[field: SerializeField] public Effect effectStyle { get; set; }
-	[field: SerializeField] public Color effectColor { get; set; } = Color.black;
-	[field: SerializeField] public Vector2 effectDistance { get; set; } = Vector2.one;
-	[field: SerializeField] public NGUIText.SymbolStyle symbolStyle { get; set; }
+	public int maxLineCount { get; set; }
+	public int spacingX { get; set; }
+	public int spacingY { get; set; }
+	public NGUIText.Alignment alignment { get; set; }
+	public Overflow overflowMethod { get; set; }
+	public Effect effectStyle { get; set; }
+	public Color effectColor { get; set; } = Color.black;
+	public Vector2 effectDistance { get; set; } = Vector2.one;
+	public NGUIText.SymbolStyle symbolStyle { get; set; }
 
 	static readonly Regex s_Markup = new Regex(@"\[([0-9a-fA-F]{6}|[0-9a-fA-F]{8}|-|/?[biusc]|/?sub|/?sup)\]");
 
@@ -162,12 +161,12 @@ public class UILabel : UIWidget
 
 public class UIPanel : UIRect
 {
-	[SerializeField] float m_Alpha = 1f;
-	[SerializeField] Vector2 m_ClipSize;
+	float m_Alpha = 1f;
+	Vector2 m_ClipSize;
 
 	public override float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
-	[field: SerializeField] public int depth { get; set; }
-	[field: SerializeField] public int sortingOrder { get; set; }
+	public int depth { get; set; }
+	public int sortingOrder { get; set; }
 	public float width { get { return GetViewSize().x; } }
 
 	// クリップ範囲があればその大きさ、なければ画面の大きさ (UIRoot の単位)

@@ -130,7 +130,7 @@ public class iTween : MonoBehaviour
 	void Update()
 	{
 		if (m_Stopped) return;
-		if (m_Args == null) { Kill(); return; }	// 複製された途中の tween は続けない
+		if (!s_Running.Contains(this)) s_Running.Add(this);	// 複製された途中の tween も続ける
 		float dt = m_Unscaled ? Time.unscaledDeltaTime : Time.deltaTime;
 		if (m_Delay > 0f) { m_Delay -= dt; return; }
 
