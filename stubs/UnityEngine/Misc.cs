@@ -33,7 +33,7 @@ namespace UnityEngine
 		internal static string Dir(string sub)
 		{
 			string root = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
-			if (string.IsNullOrEmpty(root)) root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".game-data");
+			if (string.IsNullOrEmpty(root)) root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".catslot");
 			string d = Path.Combine(root, sub);
 			Directory.CreateDirectory(d);
 			return d;
