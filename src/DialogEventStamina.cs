@@ -166,7 +166,7 @@ public class DialogEventStamina : MonoBehaviour {
 					if (btag == "yes")
 					{ // ショップを開く.
 						DialogShop dialogShop = DialogShop.Create(DialogShop.eKind.Dia, true, null, (Dialog shop, string shopTag) => {
-							shop.Close(true, call_back: (Dialog shop_) => {});
+							shop.Close(true, (Dialog shop_) => {});
 						});
 						dialogShop.Open();
 					}
