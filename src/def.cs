@@ -97,7 +97,7 @@ public class def : MonoBehaviour
 	public const int c_ItemMaxStackNumDisp = 99;
 	public const int c_ItemMixLevelMax = 5;
 	public const int c_ItemEvoNeedLevel = 5;
-	public const float c_ItemMixSuccessRateBase = 50f;	// ％
+	public const int c_ItemMixSuccessRateBase = 50;	// ％
 	public static readonly string[] c_EquipItemExchange = { "", "強化素材１", "強化素材２", "強化素材３", "強化素材４", "強化素材５" };	// レア度ごとの交換先
 	public static readonly int[] c_NotItemIDs = { };	// 図鑑に載せないアイテム
 
@@ -262,18 +262,20 @@ public class def : MonoBehaviour
 		}
 		if (!m_bInitialized) {
 			m_bInitialized = true;
+			Dialog.ColdInit();				// 起動時に一覧を作る
+			AssetBundleManager.ColdInit();
 			TADebug.Create();
 			Localization.language = "UIString_jp";
 			TableLoad();
 			PlayerInfo.Create();
 			GameInfo.Create();
 			HotdogUtils.Create();
-			MenuBg.Create();
 			CommonUI.Create();
 			TouchPad.Create();
 			TouchDisable.Create(PanelManager.instance.panelTouch.transform);
 			Keyword_Apply();
 		}
+		MenuBg.Create();		// 背景はシーンのロード (PanelManager.Clean) で消えるので毎回
 		p_Callback();
 	}
 
@@ -290,6 +292,7 @@ public class def : MonoBehaviour
 		GameSystem.ColdInit();
 		PanelManager.ColdInit();
 		HotdogUtils.Cold_Init();
+		Dialog.ColdInit();
 		GameInfo.ColdInit();
 		PlayerInfo.ColdInit();
 		TANetworkManager.ColdInit();
@@ -297,7 +300,11 @@ public class def : MonoBehaviour
 		AnalyzeHelper.ColdInit();
 		MenuBg.ColdInit();
 		TADebug.ColdInit();
+		FxDraw.ColdInit();
+		ResourceManager.ColdInit();
+		GrowDataManager.ColdInit();
 		GachaTable.ColdInit();
+		BonusTable.ColdInit();
 		WorldMapTable.ColdInit();
 		AssetBundleManager.ColdInit();
 		HotdogAssetBundleLoader.Cold_Init();
