@@ -64,6 +64,7 @@ public class DialogBookSelect : Dialog
 		{
 			a_Book.is_backnumber = a_nIndex > 0;
 			DialogBookSelectItem a_Item = GameObject.Instantiate<DialogBookSelectItem>(prefBookItem);
+			a_Item.name = "Book" + a_nIndex;
 			a_Item.Init(a_nIndex++, a_Book, m_RU.purchases.Find((p) => p.book_uid == a_Book.uid));
 			a_Item.onClickEventSet(this, "onItemDidPush", a_Item);
 			Container_Add(a_Item.gameObject);

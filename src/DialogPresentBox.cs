@@ -48,6 +48,7 @@ public class DialogPresentBox : Dialog
 			foreach (NPresent a_Present in a_Result.presents)
 			{
 				UIButtonTween a_Item = GameObject.Instantiate<UIButtonTween>(prefPresentItem);
+				a_Item.name = "Present" + a_Present.uid;
 				a_Item.buttonLabelTextSet(string.Format("{0}\n{1} x{2}", a_Present.title, a_Present.item_name, a_Present.item_num));
 				a_Item.objValue = a_Present;
 				a_Item.onClickEventSet(this, "onItemDidPush", "present");

@@ -43,9 +43,11 @@ public class DialogQuiz : Dialog
 		GameUtils.RandomSort(a_List);
 
 		Container_Clear();
-		foreach (int a_nIndex in a_List)
+		for (int i = 0; i < a_List.Count; i++)
 		{
+			int a_nIndex = a_List[i];
 			DialogQuizItem a_Item = GameObject.Instantiate<DialogQuizItem>(prefQuizItem);
+			a_Item.name = "Answer" + i;
 			a_Item.Init(def.Keyword_Conv(a_Data.AGet(a_nIndex)));
 			a_Item.button.onClickEventSet(this, "onItemDidSelect", "A", a_nIndex);
 			Container_Add(a_Item.gameObject);

@@ -104,13 +104,13 @@ public class DialogShop : Dialog
 			case eKind.Dia:
 				foreach (ShopTable.Data data in m_ShopTable.diaTable.Values)
 				{
-					Item_Create().InitForDia(a_nIndex++, data);
+					Item_Create(a_nIndex).InitForDia(a_nIndex++, data);
 				}
 				break;
 			case eKind.Coin:
 				foreach (ShopTable.Data data in m_ShopTable.coinTable.Values)
 				{
-					Item_Create().InitForCoin(a_nIndex++, data);
+					Item_Create(a_nIndex).InitForCoin(a_nIndex++, data);
 				}
 				break;
 			case eKind.Item:
@@ -121,7 +121,7 @@ public class DialogShop : Dialog
 					{
 						if (def.instance.itemTable.tableByName.ContainsKey(data.productName))
 						{
-							Item_Create().InitForSpecial(a_nIndex++, data, def.instance.itemTable.tableByName[data.productName].ID);
+							Item_Create(a_nIndex).InitForSpecial(a_nIndex++, data, def.instance.itemTable.tableByName[data.productName].ID);
 						}
 					}
 				}
@@ -130,7 +130,7 @@ public class DialogShop : Dialog
 				{
 					if (data.Price > 0)
 					{
-						Item_Create().InitForItem(a_nIndex++, data);
+						Item_Create(a_nIndex).InitForItem(a_nIndex++, data);
 					}
 				}
 				break;
@@ -138,9 +138,10 @@ public class DialogShop : Dialog
 		Container_Reposition();
 	}
 
-	DialogShopItem Item_Create()
+	DialogShopItem Item_Create(int p_nIndex)
 	{
 		DialogShopItem a_Item = GameObject.Instantiate<DialogShopItem>(prefShopItem);
+		a_Item.name = "ShopItem" + p_nIndex;
 		a_Item.button.objValue = a_Item;
 		a_Item.button.onClickEventSet(this, "onItemDidPush", "item");
 		Container_Add(a_Item.gameObject);

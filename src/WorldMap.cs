@@ -37,6 +37,7 @@ public class WorldMap : MonoBehaviour
 			}
 
 			AreaButton a_Button = GameObject.Instantiate<AreaButton>(prefAreaButton);
+			a_Button.name = "Area" + i;
 			GameUtils.AttachChild(mapRoot, a_Button.gameObject, new Vector3(a_Area.BX, a_Area.BY, 0f));
 			a_Button.button.onClickEventSet(this, "onAreaButtonDidPush", "area", i);
 			m_AreaButtons.Add(a_Button);
