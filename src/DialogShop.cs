@@ -102,12 +102,14 @@ public class DialogShop : Dialog
 		switch (m_Kind)
 		{
 			case eKind.Dia:
+				if (m_ShopTable.diaTable == null) break;
 				foreach (ShopTable.Data data in m_ShopTable.diaTable.Values)
 				{
 					Item_Create(a_nIndex).InitForDia(a_nIndex++, data);
 				}
 				break;
 			case eKind.Coin:
+				if (m_ShopTable.coinTable == null) break;
 				foreach (ShopTable.Data data in m_ShopTable.coinTable.Values)
 				{
 					Item_Create(a_nIndex).InitForCoin(a_nIndex++, data);
