@@ -157,16 +157,20 @@ namespace UnityEngine
 		const int c_Depth = 3;
 		internal static readonly Dictionary<string, GameObject> s_Prefabs = new Dictionary<string, GameObject>();
 
+		static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
+		/// <summary>The MonoBehaviour class of that name in the loaded assemblies, or null.</summary>
 		internal static Type FindType(string name)
 		{
+			if (s_Types.TryGetValue(name, out Type found)) return found;
 			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
 			{
 				Type[] types;
 				try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
-				Type t = types.FirstOrDefault(x => x.Name == name && typeof(MonoBehaviour).IsAssignableFrom(x) && !x.IsAbstract);
-				if (t != null) return t;
+				found = types.FirstOrDefault(x => (x.Name == name || x.FullName == name) && typeof(MonoBehaviour).IsAssignableFrom(x) && !x.IsAbstract);
+				if (found != null) break;
 			}
-			return null;
+			if (found != null) s_Types[name] = found;
+			return found;
 		}
 
 		internal static GameObject Build(string name, Type comp, bool asset)

@@ -118,7 +118,8 @@ namespace UnityEngine
 		public Component GetComponent(string type)
 		{
 			foreach (Component c in m_Comps) if (!c.m_Destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
-			return null;
+			Type t = m_Placeholder > 0 ? Placeholder.FindType(type) : null;
+			return t != null ? GetComponent(t) : null;
 		}
 		public T[] GetComponents<T>() { return m_Comps.Where(c => c is T && !c.m_Destroyed).Cast<T>().ToArray(); }
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
