@@ -14,7 +14,7 @@ public static class GameUtils
 	// 階層
 
 	// 子として付ける（ローカル座標を指定）
-	public static void AttachChild(GameObject p_Parent, GameObject p_Child, Vector3 p_LocalPos = default(Vector3))
+	public static void AttachChild(this GameObject p_Parent, GameObject p_Child, Vector3 p_LocalPos = default(Vector3))
 	{
 		Transform t = p_Child.transform;
 		t.parent = p_Parent.transform;
@@ -48,6 +48,12 @@ public static class GameUtils
 				UnityEngine.Object.Destroy(a_Child);
 			}
 		}
+	}
+
+	// 子孫のNGUIの描画順をずらす
+	public static void DepthOffset(this GameObject p_Go, int p_nOffset)
+	{
+		TANGUIUtil.DepthOffset(p_Go, p_nOffset);
 	}
 
 	public static void UnlinkChildAll(GameObject p_Parent)
@@ -162,7 +168,7 @@ public static class GameUtils
 	}
 
 	// パーティクルが終わるまでの時間
-	public static float ParticleResumeTime_Get(GameObject p_Go)
+	public static float ParticleResumeTime_Get(this GameObject p_Go)
 	{
 		float a_fTime = 0;
 		foreach (ParticleSystem p in p_Go.GetComponentsInChildren<ParticleSystem>()) {

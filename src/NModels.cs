@@ -13,7 +13,11 @@ public class NNews : NBase {
 
 // プレゼント
 [System.Serializable]
-public class NPresent {
+public class NPresent : NBase {
+	public string	title;
+	public string	item_type;		//種類
+	public string	item_name;		//名前
+	public int		item_num;		//数
 }
 
 // 実績
