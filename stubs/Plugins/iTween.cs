@@ -135,7 +135,7 @@ public class iTween : MonoBehaviour
 		if (m_Delay > 0f) { m_Delay -= dt; return; }
 
 		m_Elapsed += dt;
-		float t = m_Time > 0f ? Mathf.Clamp01(m_Elapsed / m_Time) : 1f;
+		float t = m_Time > 0f && m_Elapsed < m_Time * 0.9999f ? m_Elapsed / m_Time : 1f;
 		bool done = t >= 1f && m_Loop == LoopType.none;
 		if (t >= 1f && m_Loop != LoopType.none)
 		{
