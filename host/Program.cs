@@ -1,0 +1,114 @@
+// The start: does Unity's part for the boot scene (builds the objects it holds: scn_Boot, the
+// PanelManager UI tree, the main camera), then runs the frame loop and reads commands on standard
+// input, one a line: tap NAME-OR-PATH, frames N, wait SECONDS, show, quit. Everything else is
+// created by the game's own code (def.CommonInit and the classes it starts).
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+
+public static class Host
+{
+	static readonly string[] c_Panels = { "PanelLow", "PanelMid", "PanelHigh", "PanelMask", "PanelScript", "PanelTouch" };
+
+	/// <summary>A fresh engine, then the boot scene's objects; the game starts on the next frame.</summary>
+	public static void Boot(defSystem.Scene p_InitScene = defSystem.Scene.NOTICE)
+	{
+		EngineLoop.Reset();
+		var mainCamera = new GameObject("MainCamera");
+		mainCamera.tag = "MainCamera";
+		mainCamera.AddComponent<Camera>();
+
+		var root = new GameObject("PanelManager");
+		root.AddComponent<UIRoot>();
+		for (int i = 0; i < c_Panels.Length; i++)
+		{
+			GameObject panel = Child(root, c_Panels[i]);
+			panel.AddComponent<UIPanel>().depth = i * 10;
+			AlignManager align = panel.AddComponent<AlignManager>();
+			align.alignTop = Child(panel, "AlignTop").AddComponent<UIWidget>();
+			align.alignCenter = Child(panel, "AlignCenter").AddComponent<UIWidget>();
+			align.alignBottom = Child(panel, "AlignBottom").AddComponent<UIWidget>();
+		}
+		foreach (string fade in new[] { "FadeUnder", "FadeOver" })
+		{
+			GameObject go = Child(root, fade);
+			go.AddComponent<UISprite>();
+			go.AddComponent<Fade>();
+		}
+		GameObject camera = Child(root, "Camera");
+		camera.AddComponent<Camera>();
+		camera.AddComponent<UICamera>();
+		root.AddComponent<PanelManager>().dontDestroy = true;
+
+		new GameObject("scn_Boot").AddComponent<scn_Boot>().initScene = p_InitScene;
+	}
+
+	static GameObject Child(GameObject p_Parent, string p_Name)
+	{
+		var go = new GameObject(p_Name);
+		go.transform.SetParent(p_Parent.transform, false);
+		return go;
+	}
+
+	public static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+
+	/// <summary>The first active object whose name, or the end of whose path, is the given text.</summary>
+	public static GameObject Find(string p_NameOrPath) => UnityEngine.Object.FindObjectsOfType<Transform>()
+		.FirstOrDefault(t => t.name == p_NameOrPath || (p_NameOrPath.Contains('/') && ("/" + PathOf(t)).EndsWith("/" + p_NameOrPath)))?.gameObject;
+
+	/// <summary>NGUI's click on that object, else the IMGUI button of that label in the next OnGUI pass.</summary>
+	public static bool Tap(string p_NameOrPath)
+	{
+		GameObject go = Find(p_NameOrPath);
+		if (go != null) UICamera.Click(go);
+		else if (GUI.LastButtons.Contains(p_NameOrPath)) GUI.PressNext(p_NameOrPath);
+		else return false;
+		return true;
+	}
+
+	static bool Clickable(GameObject go) => go.GetComponents<MonoBehaviour>().Any(c => c.GetType().GetMethod("OnClick",
+		System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null);
+
+	/// <summary>The active UI: each label's text with its path, each clickable object, the IMGUI buttons of the last frame.</summary>
+	public static string Show()
+	{
+		var sb = new StringBuilder();
+		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
+			if (label.enabled && label.text.Length > 0) sb.AppendLine("label " + PathOf(label.transform) + ": " + label.text.Replace("\n", "\\n"));
+		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+			if (Clickable(t.gameObject)) sb.AppendLine("button " + PathOf(t));
+		foreach (string b in GUI.LastButtons) sb.AppendLine("gui " + b);
+		return sb.ToString();
+	}
+
+	/// <summary>Runs the commands until quit or the end of the input.</summary>
+	public static void Run(TextReader p_In, TextWriter p_Out)
+	{
+		string line;
+		while ((line = p_In.ReadLine()) != null)
+		{
+			string[] w = line.Trim().Split(' ', 2);
+			string arg = w.Length > 1 ? w[1].Trim() : "";
+			switch (w[0])
+			{
+			case "": break;
+			case "quit": return;
+			case "frames": EngineLoop.Frames(int.Parse(arg)); break;
+			case "wait": EngineLoop.Frames((int)Math.Ceiling(float.Parse(arg) * 60f)); break;
+			case "show": p_Out.Write(Show()); break;
+			case "tap": if (!Tap(arg)) p_Out.WriteLine("no such object: " + arg); break;
+			default: p_Out.WriteLine("unknown command: " + w[0]); break;
+			}
+			p_Out.Flush();
+		}
+	}
+
+	public static void Main()
+	{
+		Boot();
+		EngineLoop.Frame();
+		Run(Console.In, Console.Out);
+	}
+}

@@ -1,0 +1,55 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// One run of the game as the README starts it: the server stand-in in-process on a free loopback
+/// port, a fresh GAME_DATA_DIR, and the host's own boot.
+/// </summary>
+public sealed class GameRun : IDisposable
+{
+	public readonly GameServer server;
+	public readonly string dataDir;
+
+	public GameRun(defSystem.Scene p_InitScene = defSystem.Scene.NOTICE, string p_DataDir = null)
+	{
+		server = new GameServer().Start();
+		dataDir = p_DataDir ?? Directory.CreateTempSubdirectory("catslot").FullName;
+		Environment.SetEnvironmentVariable("GAME_SERVER", server.Origin);
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+		Host.Boot(p_InitScene);
+	}
+
+	/// <summary>Runs frames until the condition holds; fails after p_nMaxFrames.</summary>
+	public void Until(Func<bool> p_Cond, string p_What, int p_nMaxFrames = 6000)
+	{
+		for (int i = 0; i < p_nMaxFrames; i++)
+		{
+			if (p_Cond()) return;
+			EngineLoop.Frame();
+		}
+		Assert.Fail("not reached: " + p_What + "\n" + Host.Show() + string.Join("\n", EngineLoop.Exceptions.Select(e => e.ToString())));
+	}
+
+	public void Frames(int n) => EngineLoop.Frames(n);
+
+	/// <summary>Waits for an active object of that name or path, then taps it as a player would.</summary>
+	public void Tap(string p_NameOrPath)
+	{
+		Until(() => Host.Find(p_NameOrPath) != null || GUI.LastButtons.Contains(p_NameOrPath), "tap " + p_NameOrPath);
+		Assert.True(Host.Tap(p_NameOrPath));
+		EngineLoop.Frame();
+	}
+
+	public bool Shows(string p_Text) => Host.Show().Contains(p_Text);
+
+	public void Dispose()
+	{
+		server.Dispose();
+		EngineLoop.Reset();
+	}
+}
