@@ -66,22 +66,18 @@ namespace UnityEngine
 			Debug.LogError(e.ToString());
 		}
 
+		/// <summary>Start for what was enabled before this frame; what Start itself creates starts next frame.</summary>
 		static void RunStarts()
 		{
-			var pending = new List<Behaviour>();
-			while (s_StartQueue.Count > 0)
+			var batch = s_StartQueue;
+			s_StartQueue = new List<Behaviour>();
+			foreach (Behaviour b in batch)
 			{
-				var batch = s_StartQueue;
-				s_StartQueue = new List<Behaviour>();
-				foreach (Behaviour b in batch)
-				{
-					if (b.m_Destroyed || b.m_Started) continue;
-					if (!b.isActiveAndEnabled) { pending.Add(b); continue; }
-					b.m_Started = true;
-					Messages.Invoke(b, "Start", null);
-				}
+				if (b.m_Destroyed || b.m_Started) continue;
+				if (!b.isActiveAndEnabled) { s_StartQueue.Add(b); continue; }
+				b.m_Started = true;
+				Messages.Invoke(b, "Start", null);
 			}
-			s_StartQueue.AddRange(pending);
 		}
 
 		static void RunCoroutines(Type phase)
