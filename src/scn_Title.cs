@@ -24,7 +24,6 @@ public class scn_Title : SceneBase
 		while(a_bWait){ yield return 0; }
 		while(!SoundHelper.instance.isReady){ yield return 0; }
 
-		MenuBg.instance.Set(MenuBg.eType.Title);
 		CommonUI.instance.header.Close(false);
 		CommonUI.instance.footer.Close(false);
 		SoundHelper.instance.BgmPlay(SoundHelper.eNo.bgm_title);
