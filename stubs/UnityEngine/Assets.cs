@@ -129,8 +129,9 @@ namespace UnityEngine
 
 		public Object LoadAsset(string name, Type type)
 		{
-			string key = m_Assets.Keys.FirstOrDefault(k => k == name)
-				?? m_Assets.Keys.FirstOrDefault(k => string.Equals(Path.GetFileNameWithoutExtension(k), name, StringComparison.OrdinalIgnoreCase));
+			// as Unity: the asset's path, its file name, or its file name without the extension
+			string key = m_Assets.Keys.FirstOrDefault(k => new[] { k, Path.GetFileName(k), Path.GetFileNameWithoutExtension(k) }
+				.Any(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase)));
 			byte[] bytes = key == null ? null : m_Assets[key].StartsWith("base64:") ? Convert.FromBase64String(m_Assets[key].Substring(7)) : Encoding.UTF8.GetBytes(m_Assets[key]);
 			if (type == typeof(TextAsset)) return bytes == null ? null : new TextAsset { name = name, m_Bytes = bytes };
 			if (type == typeof(GameObject)) return Placeholder.Prefab(name);
