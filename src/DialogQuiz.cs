@@ -59,6 +59,10 @@ public class DialogQuiz : Dialog
 	void onItemDidSelect(UIButtonTween p_Sender)
 	{
 		TADebug.Log(eTAG, "onItemDidSelect " + p_Sender.intValue);
+		if (m_bInputDisable)
+		{
+			return;
+		}
 		if (p_Sender.intValue == 0)
 		{
 			SoundHelper.instance.SePlay(SoundHelper.eNo.se_ui_ok);
