@@ -3,8 +3,9 @@
 # The host reads commands on standard input (tap NAME-OR-PATH, frames N, wait SECONDS, show, quit).
 set -euo pipefail
 cd "$(dirname "$0")"
-dotnet build host/host.csproj -nologo -v q -clp:NoSummary >&2
-dotnet build stubs/GameServer/GameServer.csproj -nologo -v q -clp:NoSummary >&2
+for project in host/host.csproj stubs/GameServer/GameServer.csproj; do
+	log=$(dotnet build "$project" -nologo -v q) || { echo "$log" >&2; exit 1; }
+done
 exec 3< <(exec dotnet stubs/GameServer/bin/Debug/net10.0/GameServer.dll 0)
 server=$!
 trap 'kill $server 2>/dev/null' EXIT

@@ -21,8 +21,8 @@ public class UIButtonTween : UIButton
 	public float delay = 0;							// クリックからハンドラ呼び出しまでの秒数
 	public object objValue;
 
-	private MonoBehaviour m_Target;
-	private string m_Method;
+	[SerializeField] private MonoBehaviour m_Target;
+	[SerializeField] private string m_Method;
 	private Action m_SubEvent;
 	private MonoBehaviour m_LongPressTarget;
 	private string m_LongPressMethod;

@@ -188,7 +188,7 @@ namespace UnityEngine
 		{
 			if (s_Prefabs.TryGetValue(path, out GameObject go) && go != null) return go;
 			string name = path.Substring(path.LastIndexOf('/') + 1);
-			return s_Prefabs[path] = Build(name, FindType(name), true);
+			return s_Prefabs[path] = PrefabView.Apply(Build(name, FindType(name), true), path);
 		}
 
 		internal static Object Asset(Type type, string name)
