@@ -7,19 +7,38 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 public static class Host
 {
 	static readonly string[] c_Panels = { "PanelLow", "PanelMid", "PanelHigh", "PanelMask", "PanelScript", "PanelTouch" };
 
-	/// <summary>A fresh engine, then the boot scene's objects; the game starts on the next frame.</summary>
+	/// <summary>A fresh engine and game state, then the boot scene's objects; the game starts on the next frame.</summary>
 	public static void Boot(defSystem.Scene p_InitScene = defSystem.Scene.NOTICE)
 	{
 		EngineLoop.Reset();
-		var mainCamera = new GameObject("MainCamera");
-		mainCamera.tag = "MainCamera";
-		mainCamera.AddComponent<Camera>();
+		def.ColdInit();
+		SceneManager.sceneLoaded -= OnSceneLoaded;
+		SceneManager.sceneLoaded += OnSceneLoaded;
+		BuildUI();
+		new GameObject("scn_Boot").AddComponent<scn_Boot>().initScene = p_InitScene;
+	}
 
+	/// <summary>Every scene file carried the UI tree (PanelManager keeps the first): a scene loaded after it was torn down gets it again.</summary>
+	static void OnSceneLoaded(Scene p_Scene, LoadSceneMode p_Mode)
+	{
+		if (PanelManager.instance == null) BuildUI();
+	}
+
+	/// <summary>The main camera (if gone) and the PanelManager UI tree: panels with align managers, fades, the UI camera.</summary>
+	static void BuildUI()
+	{
+		if (GameObject.Find("MainCamera") == null)
+		{
+			var mainCamera = new GameObject("MainCamera");
+			mainCamera.tag = "MainCamera";
+			mainCamera.AddComponent<Camera>();
+		}
 		var root = new GameObject("PanelManager");
 		root.AddComponent<UIRoot>();
 		for (int i = 0; i < c_Panels.Length; i++)
@@ -41,8 +60,6 @@ public static class Host
 		camera.AddComponent<Camera>();
 		camera.AddComponent<UICamera>();
 		root.AddComponent<PanelManager>().dontDestroy = true;
-
-		new GameObject("scn_Boot").AddComponent<scn_Boot>().initScene = p_InitScene;
 	}
 
 	static GameObject Child(GameObject p_Parent, string p_Name)

@@ -53,7 +53,7 @@ namespace UnityEngine
 		/// <summary>Drops every object, coroutine and timer, and re-reads GAME_DATA_DIR: a fresh engine for the next boot.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in s_Objects.ToArray()) go.m_Destroyed = true;
+			foreach (GameObject go in s_Objects.ToArray()) { go.m_Destroyed = true; go.m_Comps.ForEach(c => c.m_Destroyed = true); }
 			s_Objects.Clear(); s_Coroutines.Clear(); s_StartQueue.Clear(); s_Destroys.Clear(); s_EndOfFrame.Clear();
 			s_Building = 0; Exceptions.Clear();
 			Time.Reset(); PlayerPrefs.Reset(); Resources.Reset(); GUI.Reset();
@@ -167,6 +167,7 @@ namespace UnityEngine
 					foreach (GameObject go in s_Objects.ToArray())
 						if (go.transform.parent == null && !go.m_Keep) DestroyNow(go);
 				Placeholder.Build(name, Placeholder.FindType(name), false);
+				SceneManagement.SceneManager.Loaded(name, single);
 				op.m_Done = true;
 			});
 		}

@@ -7,6 +7,7 @@ namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
+	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
 	public class UnityEvent
 	{
@@ -80,10 +81,14 @@ namespace UnityEngine.EventSystems
 namespace UnityEngine.SceneManagement
 {
 	public enum LoadSceneMode { Single, Additive }
+	public struct Scene { public string name { get; internal set; } }
 
 	/// <summary>No scene files: a load builds the scene's root object carrying the MonoBehaviour named as the scene.</summary>
 	public class SceneManager
 	{
+		/// <summary>Raised once a loaded scene's objects have woken, before their Start.</summary>
+		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
+		internal static void Loaded(string name, bool single) { sceneLoaded?.Invoke(new Scene { name = name }, single ? LoadSceneMode.Single : LoadSceneMode.Additive); }
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode); }
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
