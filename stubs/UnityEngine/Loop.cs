@@ -16,6 +16,7 @@ namespace UnityEngine
 		internal static List<KeyValuePair<Object, float>> s_Destroys = new List<KeyValuePair<Object, float>>();
 		internal static List<Action> s_EndOfFrame = new List<Action>();
 		internal static int s_Building;
+		internal static GameObject s_Scene;
 		/// <summary>Exceptions thrown by the game's messages and coroutines (Unity logs them and goes on).</summary>
 		public static readonly List<Exception> Exceptions = new List<Exception>();
 
@@ -55,7 +56,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in s_Objects.ToArray()) { go.m_Destroyed = true; go.m_Comps.ForEach(c => c.m_Destroyed = true); }
 			s_Objects.Clear(); s_Coroutines.Clear(); s_StartQueue.Clear(); s_Destroys.Clear(); s_EndOfFrame.Clear();
-			s_Building = 0; Exceptions.Clear();
+			s_Building = 0; s_Scene = null; Exceptions.Clear();
 			Time.Reset(); PlayerPrefs.Reset(); Resources.Reset(); GUI.Reset();
 		}
 
@@ -101,11 +102,20 @@ namespace UnityEngine
 			b.m_OnEnabled = false;
 			Messages.Invoke(b, "OnDisable", null);
 		}
+		/// <summary>Awake parents first; Start children first, so a scene's root finds its parts started.</summary>
 		internal static void ActivateTree(GameObject go)
+		{
+			int from = s_StartQueue.Count;
+			Awaken(go);
+			List<Behaviour> added = s_StartQueue.GetRange(from, s_StartQueue.Count - from);
+			s_StartQueue.RemoveRange(from, added.Count);
+			s_StartQueue.AddRange(added.GroupBy(b => b.gameObject).Reverse().SelectMany(g => g));
+		}
+		static void Awaken(GameObject go)
 		{
 			if (!go.activeInHierarchy) return;
 			foreach (Component c in go.m_Comps.ToArray()) Activate(c);
-			foreach (Transform t in go.transform.m_Children.ToArray()) ActivateTree(t.gameObject);
+			foreach (Transform t in go.transform.m_Children.ToArray()) Awaken(t.gameObject);
 		}
 		static void DeactivateTree(GameObject go, bool root)
 		{
@@ -166,7 +176,8 @@ namespace UnityEngine
 				if (single)
 					foreach (GameObject go in s_Objects.ToArray())
 						if (go.transform.parent == null && !go.m_Keep) DestroyNow(go);
-				Placeholder.Build(name, Placeholder.FindType(name), false);
+				GameObject root = Placeholder.Build(name, Placeholder.FindType(name), false);
+				if (single || s_Scene == null) s_Scene = root;
 				SceneManagement.SceneManager.Loaded(name, single);
 				op.m_Done = true;
 			});

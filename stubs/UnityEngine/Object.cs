@@ -162,9 +162,16 @@ namespace UnityEngine
 			}
 			return EngineLoop.s_Objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 		}
+		/// <summary>Tags come from scene data: in a placeholder scene a missing tag answers with a new part of the scene root.</summary>
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
-			return EngineLoop.s_Objects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
+			GameObject go = EngineLoop.s_Objects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
+			if (go == null && EngineLoop.s_Scene != null && EngineLoop.s_Scene.activeInHierarchy)
+			{
+				go = Placeholder.Part(EngineLoop.s_Scene, tag).gameObject;
+				go.tag = tag;
+			}
+			return go;
 		}
 	}
 
