@@ -140,7 +140,6 @@ namespace UnityEngine
 			if (asset is Texture2D t && bytes != null) t.LoadImage(bytes);
 			return asset;
 		}
-		public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
 		public AssetBundleRequest LoadAssetAsync<T>(string name) { return new AssetBundleRequest { asset = LoadAsset(name, typeof(T)), m_Done = true }; }
 		public void Unload(bool unloadAllLoadedObjects) { m_Destroyed = true; }
 	}

@@ -72,8 +72,6 @@ namespace UnityEngine
 	public class GUIContent
 	{
 		public string text = "";
-		public GUIContent() { }
-		public GUIContent(string text) { this.text = text; }
 	}
 
 	public class GUIUtility

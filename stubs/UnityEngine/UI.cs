@@ -13,7 +13,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction> m_Calls = new List<UnityAction>();
 		public void AddListener(UnityAction call) { m_Calls.Add(call); }
-		public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
 		public void Invoke() { foreach (UnityAction a in m_Calls.ToArray()) a(); }
 	}
 	public class UnityEvent<T0>
