@@ -305,12 +305,13 @@ namespace UnityEngine
 		public static float deltaTime { get { return c_Frame * timeScale; } }
 		public static float unscaledDeltaTime { get { return c_Frame; } }
 		public static float fixedDeltaTime { get { return c_Frame; } }
-		public static float time { get; private set; }
-		public static float unscaledTime { get; private set; }
+		static double s_Time;
+		public static float time { get { return (float)s_Time; } }
+		public static float unscaledTime { get { return frameCount / 60f; } }
 		public static float realtimeSinceStartup { get { return unscaledTime; } }
 		public static int frameCount { get; private set; }
 
-		internal static void Advance() { frameCount++; time += deltaTime; unscaledTime += c_Frame; }
-		internal static void Reset() { timeScale = 1f; time = unscaledTime = 0f; frameCount = 0; }
+		internal static void Advance() { frameCount++; s_Time += (double)timeScale / 60; }
+		internal static void Reset() { timeScale = 1f; s_Time = 0; frameCount = 0; }
 	}
 }
