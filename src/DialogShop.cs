@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
 using obvitro.network;
 
 /// <summary>
@@ -15,6 +16,13 @@ public class DialogShop : Dialog
 	}
 
 	private static string eTAG = "DialogShop";
+
+	// タブ（ボタンのタグ → 一覧の種類）
+	private static Dictionary<string, eKind> c_Tabs = new Dictionary<string, eKind>(){
+		{ "dia",	eKind.Dia },
+		{ "coin",	eKind.Coin },
+		{ "item",	eKind.Item },
+	};
 
 	public DialogShopItem prefShopItem;
 
@@ -67,8 +75,8 @@ public class DialogShop : Dialog
 		List_Update();
 		m_bWaitOpen = false;
 
-		// ストアの価格表示に更新
-		if (m_Kind == eKind.Dia && m_ShopResult != null)
+		// ストアの価格表示に更新（ダイヤのタブでも買えるよう種類によらず初期化）
+		if (m_ShopResult != null)
 		{
 			m_PurchaseManager.storeInit((bool stat) => {
 				if (!stat)
@@ -91,6 +99,18 @@ public class DialogShop : Dialog
 	{
 		PurchaseManager.Dispose(m_PurchaseManager);
 		base.onClosed();
+	}
+
+	// タブの切り替え。タブ以外のボタンは呼び出し元へ
+	public override bool onButtonWillPush(string p_nButtonTag)
+	{
+		if (!c_Tabs.ContainsKey(p_nButtonTag))
+		{
+			return true;
+		}
+		m_Kind = c_Tabs[p_nButtonTag];
+		List_Update();
+		return false;
 	}
 
 	// 一覧の作成

@@ -50,6 +50,8 @@ public class GameServer : IDisposable
 	public int Port { get; private set; }
 	public string Origin => "http://127.0.0.1:" + Port;
 	public Func<long> Now = () => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+	/// <summary>Purchases started (purchase_start), each with whether purchase_end finished it.</summary>
+	public (string productId, bool done)[] Purchases() { lock (m_Lock) return m_Payloads.Values.Select(p => (p.productId, p.done)).ToArray(); }
 
 	public GameServer(string p_Dir = null)
 	{
