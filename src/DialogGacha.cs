@@ -522,6 +522,7 @@ public partial class DialogGacha : Dialog
 				if (value.Enabled)
 				{
 					DialogGachaItem newItem = UnityEngine.Object.Instantiate(prefDialogGachaItem);
+					newItem.name = "Gacha" + value.ID;
 					newItem.Init(value, m_nCurrentEventNo);
 					// Every pay button on a row routes to onItemDidPush with the draw ID. The data
 					// each button carries tells the pay types apart.

@@ -452,7 +452,9 @@ public class GameServer : IDisposable
 				row["got_date"] = now;
 				return new JsonObject { ["uid"] = Long(row["uid"]), ["got_date"] = now };
 			}
-		case "gacha_get": return new JsonObject { ["gachas"] = Arr(MasterRows("gachas").Select(Dated)) };
+		case "gacha_get":	// 期間内かつ今日の曜日 (wd0 = 日曜) に開くものだけ
+			return new JsonObject { ["gachas"] = Arr(MasterRows("gachas").Select(Dated).Where(g => (Long(g["date_s"]) <= now) && (Long(g["date_e"]) == 0 || now < Long(g["date_e"]))
+				&& Long(g["wd" + (int)DateTimeOffset.FromUnixTimeSeconds(now).ToLocalTime().DayOfWeek]) != 0)) };
 		case "shop_get": return new JsonObject { ["shops"] = Arr(MasterRows("shops")) };
 		case "purchase_start":
 			{
