@@ -3380,8 +3380,7 @@ public class NMyInfo : NBase
                 List<int> count = new List<int>();
                 if (stat == MapTable.eMAPSTAT.OPENED)
                 {
-                    // Builds the map table from nStart, which moves along with i.
-                    MapTable table = MapTable.Create(nStart);
+                    MapTable table = MapTable.Create(i);
                     foreach (MapTable.AreaData data in table.areaList)
                     {
                         // ロック中はLOCKEDを入れるが,IDが0のエリアは例外的にOPENEDを入れる

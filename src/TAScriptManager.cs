@@ -1796,7 +1796,6 @@ public partial class TAScriptManager : MonoBehaviour {
         }
 
         bool a_Cond = ConditionCheck(a_Cmd);
-        a_nNextPtr = FindNextIf(m_nRPtr);
 
         if (!a_Cond) {
           a_nNextPtr = FindNextIf(m_nRPtr);
