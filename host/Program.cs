@@ -122,10 +122,14 @@ public static class Host
 		}
 	}
 
+	/// <summary>Unity's quit: OnApplicationQuit to every behaviour (the game saves its data).</summary>
+	public static void Quit() => EngineLoop.Broadcast("OnApplicationQuit");
+
 	public static void Main()
 	{
 		Boot();
 		EngineLoop.Frame();
 		Run(Console.In, Console.Out);
+		Quit();
 	}
 }

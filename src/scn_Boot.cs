@@ -27,7 +27,8 @@ public class scn_Boot : SceneBase
 		defSystem.Scene a_InitScene = initScene;
 		a_bWait = true;
 		// NULL means no battle to resume, so the scene chosen in the inspector is kept.
-		HotdogUtils.instance.BattleRecoverConfirm_Start((defSystem.Scene nextScene)=>{ if(nextScene!=defSystem.Scene.NULL) a_InitScene = nextScene; a_bWait = false; });
+		// A resumed battle (or map) needs the bundles, so it is reached through DOWNLOAD.
+		HotdogUtils.instance.BattleRecoverConfirm_Start((defSystem.Scene nextScene)=>{ if(nextScene!=defSystem.Scene.NULL){ scn_Download.nextScene = nextScene; a_InitScene = defSystem.Scene.DOWNLOAD; } a_bWait = false; });
 		while(a_bWait)
 			yield return 0;
 		GameSystem.SceneLoad(a_InitScene);

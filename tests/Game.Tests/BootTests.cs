@@ -1,3 +1,4 @@
+using obvitro.network;
 using UnityEngine;
 using Xunit;
 
@@ -6,6 +7,49 @@ public class BootTests
 {
 	static scn_Title Title() => Object.FindObjectOfType<scn_Title>();
 	static bool AtTitle() => Title() != null && Title().isInitialized;
+
+	/// <summary>A registered player enters an area (GameInfo's own battle save); the app is closed and started again.</summary>
+	static void QuitInBattle(GameRun run)
+	{
+		run.Until(AtTitle, "title");
+		bool done = false;		// registration itself is job 3's: here only what it stores
+		TANetworkManager.instance.Get(TANetworkManager.instance.user_regist("tama", ""), r => {
+			var u = r.Get<ResultUserRegist>();
+			PlayerInfo.instance.UserRegist(u.nickname, u.user_id, u.uuid, u.token, u.regist_date);
+			PlayerInfo.instance.RegisteredSet(true);
+			done = true;
+		});
+		run.Until(() => done, "registered");
+		GameInfo.instance.MapChange(1, MapTable.Create(1));
+		GameInfo.instance.AreaInit(1);
+		GameInfo.instance.AreaStart_Main();
+		Host.Quit();
+		Host.Boot();
+		run.Until(() => run.Shows("messageLabel: scn_boot_continue_battle"), "the continue question");
+		run.Frames(60);
+	}
+
+	[Fact]
+	public void Boot_InBattle_Yes_ResumesOnTheMap()
+	{
+		using var run = new GameRun();
+		QuitInBattle(run);
+		run.Tap("Dialog(Clone)/button0");
+		run.Until(() => run.Shows("AreaMap(Clone)/nameLabel: area01"), "the area map");
+		Assert.Equal(defSystem.Scene.MAP, GameSystem.currentSceneNo);
+		Assert.True(GameInfo.instance.isInBattle());
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void Boot_InBattle_No_DropsIt_ThenTitle()
+	{
+		using var run = new GameRun();
+		QuitInBattle(run);
+		run.Tap("Dialog(Clone)/button1");
+		run.Until(AtTitle, "title");
+		Assert.False(GameInfo.instance.isInBattle());
+	}
 
 	[Fact]
 	public void Notice_StoresTermsDate_ThenTitle()
