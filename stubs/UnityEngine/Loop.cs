@@ -38,7 +38,8 @@ namespace UnityEngine
 				if (d.Value <= Time.time) { s_Destroys.Remove(d); DestroyNow(d.Key); }
 			var end = s_EndOfFrame.ToArray();
 			s_EndOfFrame.Clear();
-			foreach (Action a in end) a();
+			foreach (Action a in end)
+				try { a(); } catch (Exception e) { LogException(e); }
 		}
 		public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
 
