@@ -8,18 +8,25 @@ public class BootTests
 	static scn_Title Title() => Object.FindObjectOfType<scn_Title>();
 	static bool AtTitle() => Title() != null && Title().isInitialized;
 
-	/// <summary>A registered player enters an area (GameInfo's own battle save); the app is closed and started again.</summary>
-	static void QuitInBattle(GameRun run)
+	/// <summary>At the title, the player registered (registration itself is job 3's: here only what it stores).</summary>
+	static void RegisteredAtTitle(GameRun run)
 	{
 		run.Until(AtTitle, "title");
-		bool done = false;		// registration itself is job 3's: here only what it stores
+		bool done = false;
 		TANetworkManager.instance.Get(TANetworkManager.instance.user_regist("tama", ""), r => {
 			var u = r.Get<ResultUserRegist>();
 			PlayerInfo.instance.UserRegist(u.nickname, u.user_id, u.uuid, u.token, u.regist_date);
 			PlayerInfo.instance.RegisteredSet(true);
+			PlayerInfo.Save(true);
 			done = true;
 		});
 		run.Until(() => done, "registered");
+	}
+
+	/// <summary>A registered player enters an area (GameInfo's own battle save); the app is closed and started again.</summary>
+	static void QuitInBattle(GameRun run)
+	{
+		RegisteredAtTitle(run);
 		GameInfo.instance.MapChange(1, MapTable.Create(1));
 		GameInfo.instance.AreaInit(1);
 		GameInfo.instance.AreaStart_Main();
@@ -76,14 +83,17 @@ public class BootTests
 	}
 
 	[Fact]
-	public void CacheClear_ForcesDownload_ThenTitle()
+	public void CacheClear_ThenTitle_ForcesTheNextDownload()
 	{
 		using var run = new GameRun();
-		run.Until(AtTitle, "title");
+		RegisteredAtTitle(run);
 		Object oldTitle = Title();
 		GameSystem.SceneMove(defSystem.Scene.CACHECLEAR, () => { });
 		run.Until(() => oldTitle == null && AtTitle(), "title after cache clear");
 		Assert.Equal(1, PlayerPrefs.GetInt("AssetBundleForceDownload"));
+		run.Tap("startButton");
+		run.Until(() => !PlayerPrefs.HasKey("AssetBundleForceDownload"), "the forced download");
+		Assert.NotEmpty(PlayerPrefs.GetString("BundleVersionTime"));
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 }
