@@ -1,6 +1,6 @@
 // The start: does Unity's part for the boot scene (builds the objects it holds: scn_Boot, the
 // PanelManager UI tree, the main camera), then runs the frame loop and reads commands on standard
-// input, one a line: tap NAME-OR-PATH, frames N, wait SECONDS, show, quit. Everything else is
+// input, one a line: tap NAME-OR-PATH (tap screen: a touch anywhere), frames N, wait SECONDS, show, quit. Everything else is
 // created by the game's own code (def.CommonInit and the classes it starts).
 using System;
 using System.IO;
@@ -75,11 +75,12 @@ public static class Host
 	public static GameObject Find(string p_NameOrPath) => UnityEngine.Object.FindObjectsOfType<Transform>()
 		.FirstOrDefault(t => t.name == p_NameOrPath || (p_NameOrPath.Contains('/') && ("/" + PathOf(t)).EndsWith("/" + p_NameOrPath)))?.gameObject;
 
-	/// <summary>NGUI's click on that object, else the IMGUI button of that label in the next OnGUI pass.</summary>
+	/// <summary>NGUI's click on that object, else the IMGUI button of that label in the next OnGUI pass; "screen" touches the screen (Input's mouse button for one frame).</summary>
 	public static bool Tap(string p_NameOrPath)
 	{
 		GameObject go = Find(p_NameOrPath);
-		if (go != null) UICamera.Click(go);
+		if (p_NameOrPath == "screen") Input.Touch();
+		else if (go != null) UICamera.Click(go);
 		else if (GUI.LastButtons.Contains(p_NameOrPath)) GUI.PressNext(p_NameOrPath);
 		else return false;
 		return true;

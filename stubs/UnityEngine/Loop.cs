@@ -58,7 +58,7 @@ namespace UnityEngine
 			foreach (GameObject go in s_Objects.ToArray()) { go.m_Destroyed = true; go.m_Comps.ForEach(c => c.m_Destroyed = true); }
 			s_Objects.Clear(); s_Coroutines.Clear(); s_StartQueue.Clear(); s_Destroys.Clear(); s_EndOfFrame.Clear();
 			s_Building = 0; s_Scene = null; Exceptions.Clear();
-			Time.Reset(); PlayerPrefs.Reset(); Resources.Reset(); GUI.Reset();
+			Time.Reset(); PlayerPrefs.Reset(); Resources.Reset(); GUI.Reset(); Input.Reset();
 		}
 
 		internal static void LogException(Exception e)

@@ -104,9 +104,13 @@ namespace UnityEngine
 		public static Touch[] touches { get { return new Touch[0]; } }
 		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
-		public static bool GetMouseButton(int button) { return false; }
-		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
+		// A screen touch (the host's "tap screen"): pressed during the next frame, released in the one after
+		static int s_PressFrame = -2;
+		public static void Touch() { s_PressFrame = Time.frameCount + 1; }
+		internal static void Reset() { s_PressFrame = -2; }
+		public static bool GetMouseButton(int button) { return button == 0 && Time.frameCount == s_PressFrame; }
+		public static bool GetMouseButtonDown(int button) { return button == 0 && Time.frameCount == s_PressFrame; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && Time.frameCount == s_PressFrame + 1; }
 	}
 
 	public class Camera : Behaviour

@@ -40,7 +40,7 @@ public sealed class GameRun : IDisposable
 	/// <summary>Waits for an active object of that name or path, then taps it as a player would.</summary>
 	public void Tap(string p_NameOrPath)
 	{
-		Until(() => Host.Find(p_NameOrPath) != null || GUI.LastButtons.Contains(p_NameOrPath), "tap " + p_NameOrPath);
+		Until(() => p_NameOrPath == "screen" || Host.Find(p_NameOrPath) != null || GUI.LastButtons.Contains(p_NameOrPath), "tap " + p_NameOrPath);
 		Assert.True(Host.Tap(p_NameOrPath));
 		EngineLoop.Frame();
 	}
