@@ -57,6 +57,7 @@ public static class Host
 			go.AddComponent<Fade>();
 		}
 		GameObject camera = Child(root, "Camera");
+		camera.tag = "UICamera";
 		camera.AddComponent<Camera>();
 		camera.AddComponent<UICamera>();
 		root.AddComponent<PanelManager>().dontDestroy = true;
