@@ -18,6 +18,7 @@ public static class Host
 	{
 		EngineLoop.Reset();
 		def.ColdInit();
+		GameInfo.SavePause(false);		// as in a new process: no save pause left by an earlier run's tutorial
 		SceneManager.sceneLoaded -= OnSceneLoaded;
 		SceneManager.sceneLoaded += OnSceneLoaded;
 		BuildUI();
