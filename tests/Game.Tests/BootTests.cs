@@ -67,6 +67,10 @@ public class BootTests
 		run.Until(AtTitle, "title");
 		long date = PlayerInfo.instance.getLong(PlayerInfo.eKey.RiyoukiyakuConfirmDate);
 		Assert.InRange(GameUtils.UnixTime(System.DateTime.Now) - date, 0, 60);
+		Host.Quit();
+		Host.Boot();
+		run.Until(AtTitle, "title after a restart");
+		Assert.Equal(date, PlayerInfo.instance.getLong(PlayerInfo.eKey.RiyoukiyakuConfirmDate));
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
