@@ -13,6 +13,7 @@ public class scn_Title : SceneBase
 	public UIButtonTween startButton;		//!< タップしてスタート
 
 	private bool m_bStart = false;
+	private bool m_bBundleReady = false;
 
 	// 最初のフレーム更新の前に呼ばれるイベントです。
 	IEnumerator Start()
@@ -53,33 +54,44 @@ public class scn_Title : SceneBase
 				continue;
 			}
 
-			// 引き継ぎはゲーム情報ごと入れ替わる。新規登録なら最初の猫を選ぶ
+			// 引き継ぎはゲーム情報ごと入れ替わる。新規登録なら最初の猫を選ぶ (猫の絵はバンドルにあるので先に取る。取れなければ登録時の猫のまま)
 			if(GameInfo.instance == a_Info){
-				a_bWait = true;
-				HotdogUtils.instance.CatSelect((bool stat)=>{
-					a_bWait = false;
-				});
-				while(a_bWait){ yield return 0; }
+				yield return StartCoroutine(BundleLoad());
+				if(m_bBundleReady){
+					a_bWait = true;
+					HotdogUtils.instance.CatSelect((bool stat)=>{
+						a_bWait = false;
+					});
+					while(a_bWait){ yield return 0; }
+				}
 			}
 			break;
 		}
 
 		// キャッシュクリア後は全アセットを取り直す
 		if(PlayerPrefs.HasKey(c_ForceDownloadKey)){
-			a_bWait = true;
-			HotdogAssetBundleLoader.Create(true, (bool stat)=>{
-				if(stat){
-					PlayerPrefs.DeleteKey(c_ForceDownloadKey);
-					PlayerPrefs.Save();
-				}
-				a_bWait = false;
-			});
-			while(a_bWait){ yield return 0; }
+			yield return StartCoroutine(BundleLoad());
 		}
 
 		TADebug.Log(eTAG, "to DOWNLOAD");
 		scn_Download.nextScene = defSystem.Scene.ROOM;
 		GameSystem.SceneMove(defSystem.Scene.DOWNLOAD, ()=>{});
+	}
+
+	// バンドルの取得。キャッシュクリア後なら全て取り直す
+	IEnumerator BundleLoad()
+	{
+		bool a_bForce = PlayerPrefs.HasKey(c_ForceDownloadKey);
+		bool a_bWait = true;
+		HotdogAssetBundleLoader.Create(a_bForce, (bool stat)=>{
+			if(stat && a_bForce){
+				PlayerPrefs.DeleteKey(c_ForceDownloadKey);
+				PlayerPrefs.Save();
+			}
+			m_bBundleReady = stat;
+			a_bWait = false;
+		});
+		while(a_bWait){ yield return 0; }
 	}
 
 	void onStartButtonDidPush(UIButtonTween p_Sender)

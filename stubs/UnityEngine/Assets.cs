@@ -220,10 +220,12 @@ namespace UnityEngine
 		}
 
 		/// <summary>A field named pref… holds a prefab: a template outside the scene, not a child.</summary>
+		static readonly HashSet<Type> s_PrefTypes = new HashSet<Type>();
+		static bool Pref(string name) => name.TrimStart('m', '_').StartsWith("pref", StringComparison.OrdinalIgnoreCase);
 		static GameObject Child(GameObject parent, string name, Type comp)
 		{
-			bool pref = name.TrimStart('m', '_').StartsWith("pref", StringComparison.OrdinalIgnoreCase);
-			var go = new GameObject(name, parent.m_Asset || pref) { m_Placeholder = parent.m_Placeholder + 1 };
+			bool pref = Pref(name);
+			var go = new GameObject(name, parent.m_Asset || pref) { m_Placeholder = pref ? 1 : parent.m_Placeholder + 1 };
 			if (!pref) go.transform.SetParent(parent.transform, false);
 			if (comp != null) Fill(go.AddComponent(comp), go, go.m_Placeholder);
 			return go;
@@ -250,9 +252,15 @@ namespace UnityEngine
 			if (ft == typeof(GameObject)) return level < c_Depth ? Child(go, name, null) : null;
 			if (typeof(Component).IsAssignableFrom(ft))
 			{
-				if (level >= c_Depth || ft.IsAbstract) return null;
-				GameObject child = Child(go, name, typeof(Transform).IsAssignableFrom(ft) ? null : ft);
-				return typeof(Transform).IsAssignableFrom(ft) ? (object)child.transform : child.GetComponent(ft);
+				// a pref… field's prefab is filled from its own root, but not again inside itself
+				bool pref = Pref(name) && s_PrefTypes.Add(ft);
+				try
+				{
+					if ((level >= c_Depth && !pref) || ft.IsAbstract) return null;
+					GameObject child = Child(go, name, typeof(Transform).IsAssignableFrom(ft) ? null : ft);
+					return typeof(Transform).IsAssignableFrom(ft) ? (object)child.transform : child.GetComponent(ft);
+				}
+				finally { if (pref) s_PrefTypes.Remove(ft); }
 			}
 			if (typeof(Object).IsAssignableFrom(ft)) return ft == typeof(AssetBundle) ? null : Asset(ft, name);
 			if (ft.IsClass && !ft.IsAbstract && !ft.IsGenericType && ft.IsDefined(typeof(SerializableAttribute), false)
