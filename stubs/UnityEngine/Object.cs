@@ -284,7 +284,8 @@ namespace UnityEngine
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
-			if (p == this) return;
+			for (Transform t = p; t != null; t = t.m_Parent)
+				if (t == this) { if (p != this) Debug.LogError("Cannot make " + name + " a child of its own child " + p.name); return; }
 			Vector3 pos = position, scale = lossyScale; Quaternion rot = rotation;
 			bool was = gameObject.activeInHierarchy;
 			m_Parent?.m_Children.Remove(this);
