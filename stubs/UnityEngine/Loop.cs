@@ -55,6 +55,8 @@ namespace UnityEngine
 		/// <summary>Drops every object, coroutine and timer, and re-reads GAME_DATA_DIR: a fresh engine for the next boot.</summary>
 		public static void Reset()
 		{
+			// as at application quit: live behaviours get OnDisable (a static event subscription doesn't outlive the run)
+			foreach (GameObject go in s_Objects.ToArray()) foreach (Component c in go.m_Comps.ToArray()) if (c is Behaviour b && !b.m_Destroyed) Deactivate(b);
 			foreach (GameObject go in s_Objects.ToArray()) { go.m_Destroyed = true; go.m_Comps.ForEach(c => c.m_Destroyed = true); }
 			s_Objects.Clear(); s_Coroutines.Clear(); s_StartQueue.Clear(); s_Destroys.Clear(); s_EndOfFrame.Clear();
 			s_Building = 0; s_Scene = null; Exceptions.Clear();

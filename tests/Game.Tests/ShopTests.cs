@@ -1,0 +1,73 @@
+using System.Linq;
+using obvitro.network;
+using Prime31;
+using UnityEngine;
+using Xunit;
+
+public class ShopTests
+{
+	// 登録済みのプレイヤーがショップ画面を開いたところまで
+	static GameRun ShopRun()
+	{
+		var run = new GameRun();
+		run.Until(() => Object.FindObjectOfType<scn_Title>() is scn_Title t && t.isInitialized, "title");
+		bool done = false;
+		TANetworkManager.instance.Get(TANetworkManager.instance.user_regist("a", ""), r => { var x = r.Get<ResultUserRegist>(); PlayerInfo.instance.UserRegist(x.nickname, x.user_id, x.uuid, x.token, x.regist_date); done = true; }, false);
+		run.Until(() => done, "registered");
+		scn_Download.nextScene = defSystem.Scene.SHOP;
+		GameSystem.SceneMove(defSystem.Scene.DOWNLOAD, () => { });
+		run.Until(() => Host.Find("ShopItem0") != null, "shop list");
+		run.Frames(60);
+		return run;
+	}
+
+	// 一覧の先頭の品を選び、確認が開いたら「はい」
+	static void BuyFirst(GameRun run)
+	{
+		run.Tap("ShopItem0/button");
+		run.Frames(60);
+		run.Tap("yesButton");
+	}
+
+	static int Dia => GameInfo.instance.myInfo.nDiaFree + GameInfo.instance.myInfo.nDiaPayed;
+
+	[Fact]
+	public void DiaPackUnpaidGrantsNothing()
+	{
+		using var run = ShopRun();
+		int dia = Dia;
+		run.Tap("diaTab");
+		BuyFirst(run);
+		run.Until(() => run.Shows("dialog_shop_purchase_failed"), "player told the purchase failed");
+		Assert.Equal(dia, Dia);
+		Assert.Equal(new[] { ("dia_10", false) }, run.server.Purchases());
+		Assert.False(PlayerInfo.instance.isPurchasing_Get());
+	}
+
+	[Fact]
+	public void DiaPackPaidOnlyByTestCall()
+	{
+		using var run = ShopRun();
+		int dia = Dia;
+		GoogleIAB.TestNextPurchase("GPA.test-1");
+		run.Tap("diaTab");
+		BuyFirst(run);
+		run.Until(() => Dia == dia + 10, "dia granted");
+		Assert.Equal(new[] { ("dia_10", true) }, run.server.Purchases());
+	}
+
+	[Fact]
+	public void ItemAndCoinPackBoughtWithDia()
+	{
+		using var run = ShopRun();
+		int dia = Dia, coin = CommonUI.instance.header.Coin_Get();
+		BuyFirst(run);	// 復活カード: 5 dia
+		run.Until(() => GameInfo.instance.myInfo.Item_HasCount(11) == 1, "item bought");
+		Assert.Equal(dia - 5, Dia);
+		run.Tap("coinTab");
+		BuyFirst(run);	// 1000 coins: 3 dia
+		run.Until(() => CommonUI.instance.header.Coin_Get() == coin + 1000, "coins bought");
+		Assert.Equal(dia - 8, Dia);
+		Assert.Contains("diaNumLabel: " + (dia - 8), Host.Show());
+	}
+}
