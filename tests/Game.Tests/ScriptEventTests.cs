@@ -1,0 +1,60 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using obvitro.network;
+
+public class ScriptEventTests
+{
+	// 登録はゲームの登録ダイアログと同じ呼び出しで済ませ (名前入力は #14)、タイトルのスタートからルームへ
+	static void ToRoom(GameRun run)
+	{
+		run.Until(() => Object.FindObjectOfType<scn_Title>()?.isInitialized == true, "title");
+		bool done = false;
+		TANetworkManager.instance.Get(TANetworkManager.instance.user_regist("tama", ""), r => {
+			var x = r.Get<ResultUserRegist>();
+			PlayerInfo.instance.UserRegist(x.nickname, x.user_id, x.uuid, x.token, x.regist_date);
+			PlayerInfo.instance.RegisteredSet(true);
+			HotdogUtils.instance.Login_Done();
+			PlayerInfo.Save(true);
+			GameInfo.instance.playMyInfo = x.myInfo;
+			GameInfo.instance.playMyInfo.InitAfterRegist();
+			GameInfo.instance.Party_Apply();
+			GameInfo.Save(true);
+			done = true;
+		}, false);
+		run.Until(() => done, "user_regist");
+		run.Tap("startButton");
+	}
+
+	// 吹き出しの文章 (1文字1ラベル)
+	static string Talk() => string.Concat(Object.FindObjectsOfType<UILabel>()
+		.Where(l => l.text.Length == 1 && l.transform.parent?.parent?.name == "A_fuki(Clone)").Select(l => l.text));
+
+	[Fact]
+	public void RoomTutorialsWaitForTouchUnlockFeaturesAndRunOnce()
+	{
+		using var run = new GameRun();
+		ToRoom(run);
+		run.Until(() => Talk() == "tuto_t001", "t001 text");
+		run.Frames(120);
+		Assert.Equal("tuto_t001", Talk());
+		Assert.False(GameInfo.instance.myInfo.Feauture_isEnable(NMyInfo.eFeauture.Bar));
+		run.Tap("screen");
+		run.Until(() => Talk() == "tuto_t012", "t012 text");
+		Assert.True(TutoHelper.instance.isCompleted(TutoHelper.eTuto.t001));
+		Assert.True(GameInfo.instance.myInfo.Feauture_isEnable(NMyInfo.eFeauture.Bar));
+		Assert.False(TutoHelper.instance.isCompleted(TutoHelper.eTuto.t099));
+		run.Tap("screen");
+		run.Until(() => Host.Find("NewsButton(Clone)") != null && Talk() == "", "room buttons");
+		Assert.True(TutoHelper.instance.isCompleted(TutoHelper.eTuto.t099));
+		Assert.True(GameInfo.instance.myInfo.Feauture_isEnable(NMyInfo.eFeauture.Gacha));
+		// 2度目のルームではもう流れない
+		run.Tap("DialogNews(Clone)/closeButton");
+		run.Tap("BarButton(Clone)");
+		run.Tap("RoomButton(Clone)");
+		run.Until(() => Object.FindObjectOfType<scn_Room>()?.isInitialized == true, "room again");
+		run.Frames(300);
+		Assert.Equal("", Talk());
+		Assert.NotNull(Host.Find("NewsButton(Clone)"));
+	}
+}
