@@ -1,6 +1,6 @@
 // The start: does Unity's part for the boot scene (builds the objects it holds: scn_Boot, the
 // PanelManager UI tree, the main camera), then runs the frame loop and reads commands on standard
-// input, one a line: tap NAME-OR-PATH (tap screen: a touch anywhere), frames N, wait SECONDS, show, quit. Everything else is
+// input, one a line: tap NAME-OR-PATH (tap screen: a touch anywhere), type NAME-OR-PATH TEXT, frames N, wait SECONDS, show, quit. Everything else is
 // created by the game's own code (def.CommonInit and the classes it starts).
 using System;
 using System.IO;
@@ -88,6 +88,14 @@ public static class Host
 		return true;
 	}
 
+	/// <summary>The keyboard: the text typed into the input field of that name or path.</summary>
+	public static bool Type(string p_NameOrPath, string p_Text)
+	{
+		UIInput input = Find(p_NameOrPath)?.GetComponents<UIInput>().FirstOrDefault();
+		if (input != null) input.value = p_Text;
+		return input != null;
+	}
+
 	static bool Clickable(GameObject go) => go.GetComponents<MonoBehaviour>().Any(c => c.GetType().GetMethod("OnClick",
 		System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null);
 
@@ -119,6 +127,7 @@ public static class Host
 			case "wait": EngineLoop.Frames((int)Math.Ceiling(float.Parse(arg) * 60f)); break;
 			case "show": p_Out.Write(Show()); break;
 			case "tap": if (!Tap(arg)) p_Out.WriteLine("no such object: " + arg); break;
+			case "type": if (!Type(arg.Split(' ')[0], arg.Contains(' ') ? arg.Split(' ', 2)[1] : "")) p_Out.WriteLine("no such input: " + arg); break;
 			default: p_Out.WriteLine("unknown command: " + w[0]); break;
 			}
 			p_Out.Flush();
