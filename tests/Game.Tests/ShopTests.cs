@@ -69,5 +69,16 @@ public class ShopTests
 		run.Until(() => CommonUI.instance.header.Coin_Get() == coin + 1000, "coins bought");
 		Assert.Equal(dia - 8, Dia);
 		Assert.Contains("diaNumLabel: " + (dia - 8), Host.Show());
+		// 足りなければダイヤのショップへ案内され、買わずに閉じれば何も起きない
+		run.Tap("itemTab");
+		BuyFirst(run);
+		run.Frames(60);
+		run.Tap("button0");
+		run.Until(() => run.Shows("nameLabel: dia 10"), "the dia shop offered");
+		run.Frames(60);
+		run.Tap("closeButton");
+		run.Frames(60);
+		Assert.Equal(1, GameInfo.instance.myInfo.Item_HasCount(11));
+		Assert.Equal(dia - 8, Dia);
 	}
 }
