@@ -421,6 +421,7 @@ public class ItemListDraw : MonoBehaviour
 			}
 			
 			DialogItemListItem	q_ItemListItem	= (DialogItemListItem)Object.Instantiate( prefItemListItem );
+			q_ItemListItem.name					= "Item" + nCount;
 			// The row index is the count of rows actually added, so skipped items leave no gaps.
 			q_ItemListItem.Init( DialogItemListItem.eKind.List, nCount, q_NItem, false, true );
 			
