@@ -35,6 +35,7 @@ public class DialogUserRegistCatSelect : Dialog
             // handler.
             a_Item.button.onClickEventSet(this, "onCatDidSelect", "cat", a_nIndex);
             a_Item.Init(it.charID, it.charRank, it.level);
+            a_Item.name = "Cat" + a_nIndex;     // 行を番号で選べるように
             GameUtils.AttachChild(contentGrid.gameObject, a_Item.gameObject);
             ++a_nIndex;
         }

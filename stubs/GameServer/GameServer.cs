@@ -50,6 +50,8 @@ public class GameServer : IDisposable
 	public int Port { get; private set; }
 	public string Origin => "http://127.0.0.1:" + Port;
 	public Func<long> Now = () => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+	/// <summary>Registered users: id, uuid, nickname, the day of the last login bonus, the news read.</summary>
+	public (long id, string uuid, string nickname, string bonusDay, long[] newsRead)[] Users() { lock (m_Lock) return m_Users.Values.Select(u => (u.id, u.uuid, u.nickname, u.bonusDay, u.newsRead.ToArray())).ToArray(); }
 	/// <summary>Purchases started (purchase_start), each with whether purchase_end finished it.</summary>
 	public (string productId, bool done)[] Purchases() { lock (m_Lock) return m_Payloads.Values.Select(p => (p.productId, p.done)).ToArray(); }
 
@@ -292,7 +294,9 @@ public class GameServer : IDisposable
 				if (nickname.Length == 0) throw new ApiError(402, "nickname");
 				user = new User { id = ++m_NextId, uuid = uuid.Length > 0 && !m_Users.ContainsKey(uuid) ? uuid : Guid.NewGuid().ToString(), token = Guid.NewGuid().ToString("N"), nickname = nickname, registDate = now };
 				m_Users[user.uuid] = m_Current = user;
-				return Identity(user);
+				var reg = Identity(user);
+				reg["myInfo"] = new JsonObject { ["user_uid"] = user.id };	// 猫・アイテムの uid の上位 32 ビット
+				return reg;
 			}
 		case "user_transferin":
 			{

@@ -1,0 +1,145 @@
+using System;
+using System.Linq;
+using obvitro.network;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Jobs 3, 4, 5, 21, 24: title and registration (new player, transfer-in), download, the room with news and the daily login bonus.</summary>
+public class FirstRunTests
+{
+	static void Title(GameRun run) => run.Until(() => UnityEngine.Object.FindObjectOfType<scn_Title>()?.isInitialized == true, "title");
+
+	static bool InScene(defSystem.Scene p_Scene) => GameSystem.currentSceneNo == p_Scene && UnityEngine.Object.FindObjectOfType<SceneBase>()?.isInitialized == true;
+
+	/// <summary>A dialog takes taps once it has slid in.</summary>
+	static void TapIn(GameRun run, string p_Path)
+	{
+		run.Until(() => Host.Find(p_Path) != null, p_Path);
+		run.Frames(30);
+		run.Tap(p_Path);
+	}
+
+	static void TypeIn(GameRun run, string p_Path, string p_Text)
+	{
+		run.Until(() => Host.Find(p_Path) != null, p_Path);
+		run.Frames(30);
+		Assert.True(Host.Type(p_Path, p_Text));
+	}
+
+	/// <summary>Script texts are read on with a touch until the condition holds.</summary>
+	static void ReadUntil(GameRun run, Func<bool> p_Cond, string p_What)
+	{
+		for (int i = 0; i < 100 && !p_Cond(); i++)
+		{
+			if (Host.Find("A_fuki(Clone)") != null) Host.Tap("screen");
+			run.Frames(30);
+		}
+		run.Until(p_Cond, p_What, 1);
+	}
+
+	static void NewPlayer(GameRun run, string p_Name, int p_nCat)
+	{
+		Title(run);
+		run.Tap("startButton");
+		TapIn(run, "newGameButton");
+		TypeIn(run, "nicknameInput", p_Name);
+		TapIn(run, "registButton");
+		TapIn(run, "DialogUserRegistConfirm(Clone)/okButton");
+		TapIn(run, "Cat" + p_nCat + "/button");
+		TapIn(run, "DialogCatDetail(Clone)/okButton");
+	}
+
+	[Fact]
+	public void NewPlayerRegistersPicksStarterCatAndDownloads()
+	{
+		using var run = new GameRun();
+		Title(run);
+		run.Tap("startButton");
+		TapIn(run, "newGameButton");
+		TypeIn(run, "nicknameInput", new string('a', def.c_UserNameLengthMax + 1));
+		Assert.Equal(Color.gray, Host.Find("registButton").GetComponent<UIButtonTween>().tweenTarget.GetComponent<UIWidget>().color);
+		TapIn(run, "registButton");
+		run.Frames(60);
+		Assert.Empty(run.server.Users());
+
+		Host.Type("nicknameInput", "tama");
+		TapIn(run, "registButton");
+		TapIn(run, "DialogUserRegistConfirm(Clone)/okButton");
+		var user = Assert.Single(run.server.Users());
+		Assert.Equal("tama", user.nickname);
+		Assert.Equal(user.id, PlayerInfo.instance.getLong(PlayerInfo.eKey.UserID));
+		Assert.Equal(user.uuid, PlayerInfo.instance.getStr(PlayerInfo.eKey.Uuid));
+		Assert.NotEmpty(PlayerInfo.instance.getStr(PlayerInfo.eKey.Token));
+
+		TapIn(run, "Cat2/button");
+		TapIn(run, "DialogCatDetail(Clone)/okButton");
+		run.Until(() => InScene(defSystem.Scene.ROOM), "room");
+		Assert.Equal(def.c_RegistSelectCat[2], GameInfo.instance.myInfo.Party_Get(0).charID);
+		Assert.Equal("20260101000000", PlayerPrefs.GetString("BundleVersionTime"));
+		Assert.Equal("20260101000000", PlayerPrefs.GetString("BundleVersion_catf0003"));
+		Assert.Equal("1", PlayerInfo.instance.getStr(PlayerInfo.eKey.VersionData));
+	}
+
+	[Fact]
+	public void RoomShowsNewsAndGivesTheLoginBonusOnceADay()
+	{
+		using var run = new GameRun();
+		NewPlayer(run, "tama", 0);
+		ReadUntil(run, () => Host.Find("DialogNews(Clone)/closeButton") != null, "news");
+		TapIn(run, "prefDialogNewsItem(Clone)/button");
+		TapIn(run, "DialogLA(Clone)/button0");
+		run.Until(() => run.server.Users()[0].newsRead.Contains(1), "news_user_read");
+
+		var info = GameInfo.instance.myInfo;
+		var counts = new (string name, Func<int> get)[] { ("コイン", () => info.nCoinFree), ("ダイヤ", () => info.nDiaFree), ("投票券", () => info.nVoteN) };
+		int[] before = counts.Select(c => c.get()).ToArray();
+		TapIn(run, "DialogNews(Clone)/closeButton");
+		run.Until(() => Host.Find("DialogLoginBonus(Clone)/okButton") != null, "login bonus");
+		string name = Host.Find("DialogLoginBonus(Clone)/itemListItemRoot/prefItemListItem(Clone)/nameLabel").GetComponent<UILabel>().text;
+		int num = int.Parse(Host.Find("DialogLoginBonus(Clone)/itemListItemRoot/prefItemListItem(Clone)/numLabel").GetComponent<UILabel>().text.TrimStart('x'));
+		int k = Array.FindIndex(counts, c => c.name == name);
+		Assert.Equal(before[k] + num, counts[k].get());
+		Assert.NotNull(run.server.Users()[0].bonusDay);
+		TapIn(run, "DialogLoginBonus(Clone)/okButton");
+		run.Until(() => Host.Find("DialogLoginBonus(Clone)") == null, "bonus closed");
+
+		// the same day again: the app closed and started anew, no bonus and nothing new
+		Host.Quit();
+		Host.Boot();
+		Title(run);
+		run.Tap("startButton");
+		run.Until(() => InScene(defSystem.Scene.ROOM) && GameInfo.instance.currentEventList != null, "room's request answered");
+		run.Frames(120);
+		Assert.Null(Host.Find("DialogLoginBonus(Clone)"));
+		Assert.Null(Host.Find("DialogNews(Clone)"));
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(before[k] + num, counts[k].get());
+	}
+
+	[Fact]
+	public void TransferInTakesTheOtherPlayersData()
+	{
+		using var run = new GameRun();
+		NewPlayer(run, "mike", 1);
+		run.Until(() => InScene(defSystem.Scene.DOWNLOAD), "download");
+		string code = null;
+		TANetworkManager.instance.Get(TANetworkManager.instance.user_transferout(GameInfo.instance.Serialize()),
+			r => code = r.Get<ResultUserTransferOut>().transfer_code, false);
+		run.Until(() => code != null, "transfer code");
+
+		// another device
+		Host.Quit();
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", System.IO.Directory.CreateTempSubdirectory("catslot").FullName);
+		Host.Boot();
+		Title(run);
+		run.Tap("startButton");
+		TapIn(run, "transferInButton");
+		TypeIn(run, "codeInput", code);
+		TapIn(run, "transferButton");
+		TapIn(run, "DialogUserRegistConfirm(Clone)/okButton");
+		run.Until(() => InScene(defSystem.Scene.ROOM), "room");
+		Assert.Equal(run.server.Users()[0].id, PlayerInfo.instance.getLong(PlayerInfo.eKey.UserID));
+		Assert.Equal("mike", PlayerInfo.instance.getStr(PlayerInfo.eKey.NickName));
+		Assert.Equal(def.c_RegistSelectCat[1], GameInfo.instance.myInfo.Party_Get(0).charID);
+	}
+}
