@@ -20,6 +20,9 @@ public class ItemTests
 			PlayerInfo.instance.UserRegist(x.nickname, x.user_id, x.uuid, x.token, x.regist_date);
 			PlayerInfo.instance.RegisteredSet(true);
 			HotdogUtils.instance.Login_Done();
+			GameInfo.instance.playMyInfo = x.myInfo;
+			GameInfo.instance.playMyInfo.InitAfterRegist();
+			GameInfo.instance.Party_Apply();
 			done = true;
 		}, false);
 		run.Until(() => done, "registered");
@@ -67,6 +70,21 @@ public class ItemTests
 		run.Tap("okButton");
 		Assert.True(run.Shows("Item0/numLabel: 1"));
 		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void Use_SpDrink_HealsTheChosenCat()
+	{
+		using var run = AtItems(0, ("drink01", 2, 0));
+		NCat cat = GameInfo.instance.myInfo.cats.Values.Single();
+		cat.SP_Add(-60);	// spent in battle
+		run.Tap("Item0/button");
+		TapOpened(run, "useOkButton");
+		TapOpened(run, "prefCatInfoDraw(Clone)/button");
+		run.Frames(60);
+		Assert.Equal(40 + 50, cat.sp);	// the drink's skill value 50 at the cat's attribute rate 100%
+		Assert.Equal(1, Count("drink01"));
+		Assert.True(run.Shows("hotdogutils_sp_healed"));
 	}
 
 	[Fact]
