@@ -145,13 +145,13 @@ public class def : MonoBehaviour
 	public const int c_EventStaminaHealMin = 10;
 	public const int c_EventHellAchivementNo = 101;
 	public const int c_EventIANAchivementNo = 102;
-	public static readonly int[] c_EventHellCats = { 101 };
+	public static readonly int[] c_EventHellCats = { 4 };
 	public static readonly int[] c_EventHellEquips = { 910, 911 };
 	public static readonly int[] c_EventHellLastEquips = { 912 };
 	public static readonly int[] c_EventHellSozai = { 913 };
-	public static readonly int[] c_EventIANTargetCats = { 102 };
-	public static readonly int[] c_EventRaidCats = { 103 };
-	public static readonly int[] c_EventAchivementCats = { 101, 102, 103 };
+	public static readonly int[] c_EventIANTargetCats = { 5 };
+	public static readonly int[] c_EventRaidCats = { 6 };
+	public static readonly int[] c_EventAchivementCats = { 4, 5, 6 };
 
 	//----------------------------------------------
 	// スプライト・画像名
