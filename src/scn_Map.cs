@@ -927,7 +927,11 @@ public class scn_Map : SceneBase
 			p_AreaData.DispName
 		);
 
-		p_AreaData.PointLoad();
+		// イベントエリアは作成済みのポイントのまま
+		if (p_AreaData.pointList == null)
+		{
+			p_AreaData.PointLoad();
+		}
 
 		int nNeedCoin = p_AreaData.Price;
 		m_nCoinBack = 0;
