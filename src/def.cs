@@ -276,6 +276,7 @@ public class def : MonoBehaviour
 			Keyword_Apply();
 		}
 		MenuBg.Create();		// 背景はシーンのロード (PanelManager.Clean) で消えるので毎回
+		ResourceManager.Create();	// シーンのロードで消えるので毎回 (非同期ロードのコルーチン用)
 		p_Callback();
 	}
 

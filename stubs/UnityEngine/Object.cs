@@ -123,7 +123,11 @@ namespace UnityEngine
 		}
 		public T[] GetComponents<T>() { return m_Comps.Where(c => c is T && !c.m_Destroyed).Cast<T>().ToArray(); }
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+		public T GetComponentInChildren<T>(bool includeInactive)
+		{
+			T found = GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+			return found == null && m_Placeholder > 0 ? (T)(object)GetComponent(typeof(T)) : found;	// a placeholder answers as GetComponent does
+		}
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{

@@ -57,4 +57,48 @@ public class ScriptEventTests
 		Assert.Equal("", Talk());
 		Assert.NotNull(Host.Find("NewsButton(Clone)"));
 	}
+
+	[Fact]
+	public void HellEventFromServer_BannersStaminaBoughtAndUsed_EventAreaBattle()
+	{
+		using var run = new GameRun();
+		ToRoom(run);
+		run.Until(() => Talk() == "tuto_t001", "t001 text");
+		run.Tap("screen");
+		run.Until(() => Talk() == "tuto_t012", "t012 text");
+		run.Tap("screen");
+		run.Tap("DialogNews(Clone)/closeButton");
+		run.Tap("BarButton(Clone)");
+		run.Until(() => run.Shows("ToEventBanner(Clone): あと7日"), "the bar's event banner");
+		run.Tap("mapButton");
+		run.Until(() => Talk() == "tuto_t015", "t015 text");
+		run.Tap("screen");
+		// スタミナは最大 (reward_item_num_3) まで回復済み。ダイヤ1つで最大分を足す
+		GameInfo.EventInfo info = GameInfo.instance.EventInfoGet(6);
+		Assert.Equal(5, info.nStamina);
+		run.Tap("plusButton");
+		run.Until(() => run.Shows("messageLabel: event_stamina_heal"), "the stamina offer");
+		run.Frames(30);
+		run.Tap("Dialog(Clone)/button0");
+		run.Until(() => info.nStamina == 10, "stamina bought");
+		Assert.Equal(9, GameInfo.instance.myInfo.Dia_Get());
+		run.Until(() => run.Shows("messageLabel: event_stamina_heal_msg"), "stamina bought, said");
+		run.Frames(30);
+		run.Tap("Dialog(Clone)/button0");
+		run.Frames(30);
+		run.Tap("ToEventBanner(Clone)");
+		run.Frames(30);
+		run.Tap("veryeasyButton");
+		run.Until(() => run.Shows("AreaMap(Clone)/nameLabel: イベント"), "the event area");
+		run.Tap("Point0");
+		run.Until(() => Talk() == "tuto_t003", "t003 text");
+		run.Tap("screen");
+		run.Frames(30);
+		run.Tap("battleButton");
+		run.Until(() => Talk() == "scn_event_06", "the event scenario");
+		Assert.Equal(9, info.nStamina);
+		run.Tap("screen");
+		run.Until(() => GameSystem.currentSceneNo == defSystem.Scene.BATTLE, "the event battle");
+		Assert.Equal("ebset01", GameInfo.instance.currentBattleSetName);
+	}
 }
