@@ -102,6 +102,7 @@ public class FirstRunTests
 		Assert.NotNull(run.server.Users()[0].bonusDay);
 		TapIn(run, "DialogLoginBonus(Clone)/okButton");
 		run.Until(() => Host.Find("DialogLoginBonus(Clone)") == null, "bonus closed");
+		Assert.All(new[] { "Bar", "Config", "News", "Hotdog" }, b => Assert.NotNull(Host.Find(b + "Button(Clone)")));
 
 		// the same day again: the app closed and started anew, no bonus and nothing new
 		Host.Quit();
