@@ -1,21 +1,45 @@
-using System.Linq;
-using obvitro.network;
 using Prime31;
 using UnityEngine;
 using Xunit;
 
 public class ShopTests
 {
-	// 登録済みのプレイヤーがショップ画面を開いたところまで
+	static void TapIn(GameRun run, string p_Path)
+	{
+		run.Until(() => Host.Find(p_Path) != null, p_Path);
+		run.Frames(30);	// ダイアログが開ききるまで
+		run.Tap(p_Path);
+	}
+
+	// 吹き出しを読み進めながら待つ
+	static void ReadUntil(GameRun run, string p_Path)
+	{
+		for (int i = 0; i < 100 && Host.Find(p_Path) == null; i++)
+		{
+			if (Host.Find("A_fuki(Clone)") != null) Host.Tap("screen");
+			run.Frames(30);
+		}
+	}
+
+	// 新しいプレイヤーが登録し、部屋からバーへ出てフッターのショップボタンでショップを開く
 	static GameRun ShopRun()
 	{
 		var run = new GameRun();
-		run.Until(() => Object.FindObjectOfType<scn_Title>() is scn_Title t && t.isInitialized, "title");
-		bool done = false;
-		TANetworkManager.instance.Get(TANetworkManager.instance.user_regist("a", ""), r => { var x = r.Get<ResultUserRegist>(); PlayerInfo.instance.UserRegist(x.nickname, x.user_id, x.uuid, x.token, x.regist_date); done = true; }, false);
-		run.Until(() => done, "registered");
-		scn_Download.nextScene = defSystem.Scene.SHOP;
-		GameSystem.SceneMove(defSystem.Scene.DOWNLOAD, () => { });
+		run.Until(() => Object.FindObjectOfType<scn_Title>()?.isInitialized == true, "title");
+		run.Tap("startButton");
+		TapIn(run, "newGameButton");
+		run.Until(() => Host.Find("nicknameInput") != null, "nickname");
+		Assert.True(Host.Type("nicknameInput", "tama"));
+		TapIn(run, "registButton");
+		TapIn(run, "DialogUserRegistConfirm(Clone)/okButton");
+		TapIn(run, "Cat0/button");
+		TapIn(run, "DialogCatDetail(Clone)/okButton");
+		ReadUntil(run, "DialogNews(Clone)/closeButton");
+		TapIn(run, "DialogNews(Clone)/closeButton");
+		TapIn(run, "DialogLoginBonus(Clone)/okButton");
+		TapIn(run, "BarButton(Clone)");
+		ReadUntil(run, "Footer(Clone)/shopButton");
+		TapIn(run, "Footer(Clone)/shopButton");
 		run.Until(() => Host.Find("ShopItem0") != null, "shop list");
 		run.Frames(60);
 		return run;
