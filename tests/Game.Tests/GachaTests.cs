@@ -6,7 +6,9 @@ using obvitro.network;
 /// <summary>Jobs 12 and 13: gacha draws and the gacha quiz.</summary>
 public class GachaTests
 {
-	// boot, register as the title does, then to GACHA as the footer button does (through DOWNLOAD for the bundles)
+	static bool AtRows() => Host.Find("Gacha1") != null && Host.Find("A_fuki(Clone)") == null;
+
+	// boot, register as the title does, then to GACHA as the footer button does (through DOWNLOAD for the bundles); the tutorial read
 	static GameRun AtGacha()
 	{
 		var run = new GameRun();
@@ -21,23 +23,17 @@ public class GachaTests
 		run.Until(() => done, "registered");
 		scn_Download.nextScene = defSystem.Scene.GACHA;
 		GameSystem.SceneMove(defSystem.Scene.DOWNLOAD, () => { });
-		run.Until(() => Host.Find("Gacha1") != null, "gacha rows");
+		run.ReadUntil(AtRows, "gacha rows");
 		return run;
-	}
-
-	static void TapDialog(GameRun run, string p_Button)
-	{
-		run.Frames(60);	// open animation
-		run.Tap(p_Button);
 	}
 
 	// a confirmed draw: the cat-get message for a cat, then the result list; returns the drawn cat or item id
 	static (bool cat, int id) Draw(GameRun run, string p_Button)
 	{
 		run.Tap(p_Button);
-		TapDialog(run, "yesButton");
+		run.TapIn("yesButton");
 		run.Until(() => Host.Find("confirmButton") != null || Host.Find("okButton") != null, "draw result");
-		if (Host.Find("okButton") != null) TapDialog(run, "okButton");
+		if (Host.Find("okButton") != null) run.TapIn("okButton");
 		run.Until(() => Host.Find("confirmButton") != null, "result list");
 		Transform grid = Object.FindObjectOfType<DialogGacha>().contentGrid.transform;
 		var cat = Object.FindObjectsOfType<CatIconDraw>().FirstOrDefault(c => c.transform.parent == grid);
@@ -53,7 +49,14 @@ public class GachaTests
 	[Fact]
 	public void Draws_TakeThePrice_AndAddWhatWasDrawn_FreeOncePerTurn()
 	{
-		using var run = AtGacha();
+		using var run = new GameRun();
+		run.NewPlayer("tama", 1);
+		run.ReadUntil(() => Host.Find("DialogNews(Clone)/closeButton") != null, "room's news");
+		run.TapIn("DialogNews(Clone)/closeButton");
+		run.TapIn("DialogLoginBonus(Clone)/okButton");
+		run.TapIn("BarButton(Clone)");
+		run.TapIn("gachaButton");
+		run.ReadUntil(AtRows, "gacha rows");
 		Assert.Null(Host.Find("Gacha5"));	// its window has ended
 		Header header = CommonUI.instance.header;
 		NMyInfo my = GameInfo.instance.myInfo;
@@ -94,7 +97,7 @@ public class GachaTests
 		string right = QuizTable.Create().tableList[GameInfo.instance.GachaQuiz_QNo()].A;
 		run.Until(() => Object.FindObjectsOfType<DialogQuizItem>().Length > 0, "answers");
 		var item = Object.FindObjectsOfType<DialogQuizItem>().First(q => (q.label.text == right) == p_bRight);
-		TapDialog(run, item.name + "/button");
+		run.TapIn(item.name + "/button");
 	}
 
 	[Fact]
@@ -102,7 +105,7 @@ public class GachaTests
 	{
 		using var run = AtGacha();
 		run.Tap("Gacha3/button");
-		TapDialog(run, "yesButton");
+		run.TapIn("yesButton");
 		for (int i = 0; i < def.c_QuizNum; i++) Answer(run, true);
 		run.Frames(60);
 		Assert.True(run.Shows("dialog_quiz_complete"));
@@ -119,7 +122,7 @@ public class GachaTests
 	{
 		using var run = AtGacha();
 		run.Tap("Gacha3/button");
-		TapDialog(run, "yesButton");
+		run.TapIn("yesButton");
 		Answer(run, true);
 		Answer(run, false);
 		run.Frames(60);

@@ -47,6 +47,40 @@ public sealed class GameRun : IDisposable
 
 	public bool Shows(string p_Text) => Host.Show().Contains(p_Text);
 
+	/// <summary>Waits for the object, lets a dialog slide in, then taps it.</summary>
+	public void TapIn(string p_Path)
+	{
+		Until(() => Host.Find(p_Path) != null, p_Path);
+		Frames(30);
+		Tap(p_Path);
+	}
+
+	/// <summary>Script texts are read on with a touch until the condition holds.</summary>
+	public void ReadUntil(Func<bool> p_Cond, string p_What)
+	{
+		for (int i = 0; i < 100 && !p_Cond(); i++)
+		{
+			if (Host.Find("A_fuki(Clone)") != null) Host.Tap("screen");
+			Frames(30);
+		}
+		Until(p_Cond, p_What, 1);
+	}
+
+	/// <summary>A new player at the title: nickname, starter cat Cat{p_nCat}; the game goes on to the download and the room.</summary>
+	public void NewPlayer(string p_Name, int p_nCat)
+	{
+		Until(() => UnityEngine.Object.FindObjectOfType<scn_Title>()?.isInitialized == true, "title");
+		Tap("startButton");
+		TapIn("newGameButton");
+		Until(() => Host.Find("nicknameInput") != null, "nicknameInput");
+		Frames(30);
+		Assert.True(Host.Type("nicknameInput", p_Name));
+		TapIn("registButton");
+		TapIn("DialogUserRegistConfirm(Clone)/okButton");
+		TapIn("Cat" + p_nCat + "/button");
+		TapIn("DialogCatDetail(Clone)/okButton");
+	}
+
 	public void Dispose()
 	{
 		server.Dispose();
