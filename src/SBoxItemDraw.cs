@@ -116,6 +116,7 @@ public class SBoxItemDraw : MonoBehaviour {
 
 	// cat
 	public void CatSet(long p_CatUID){
+		CatRemove();
 		// A cat UID of 0 marks an empty slot, and a placeholder cat is created for it instead of a
 		// lookup in the cats table.
 		if( p_CatUID == 0 ){

@@ -1,0 +1,120 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using obvitro.network;
+
+/// <summary>Jobs 16 and 17: the cat box (souls, level up, sell, palace grade-up) and the player's status.</summary>
+public class CatBoxTests
+{
+	// boot, register as the title's registration does (its starter cat), own what p_Own gives, then to SBOX by the footer's box button
+	static GameRun AtBox(System.Action<NMyInfo> p_Own = null)
+	{
+		var run = new GameRun();
+		run.Until(() => Object.FindObjectOfType<scn_Title>()?.isInitialized == true, "title");
+		bool done = false;
+		TANetworkManager.instance.Get(TANetworkManager.instance.user_regist("tama", ""), r =>
+		{
+			var x = r.Get<ResultUserRegist>();
+			PlayerInfo.instance.UserRegist(x.nickname, x.user_id, x.uuid, x.token, x.regist_date);
+			PlayerInfo.instance.RegisteredSet(true);
+			HotdogUtils.instance.Login_Done();
+			GameInfo.instance.playMyInfo = x.myInfo;
+			x.myInfo.InitAfterRegist();
+			GameInfo.instance.Party_Apply();
+			done = true;
+		}, false);
+		run.Until(() => done, "registered");
+		p_Own?.Invoke(GameInfo.instance.myInfo);
+		scn_Download.nextScene = defSystem.Scene.SHOP;
+		GameSystem.SceneMove(defSystem.Scene.DOWNLOAD, () => { });
+		run.Tap("Footer(Clone)/boxButton");
+		run.Until(() => GameSystem.currentSceneNo == defSystem.Scene.SBOX && Object.FindObjectOfType<scn_SBox>()?.isInitialized == true, "box");
+		return run;
+	}
+
+	// the soul list from the box's button, its first row picked
+	static void PickSoul(GameRun run)
+	{
+		run.Tap("kakeraListButton");
+		run.Frames(60);
+		run.Tap("prefDialogKakeraListItemL(Clone)/button");
+	}
+
+	static int BoxRows(string p_Label) => Host.Show().Split('\n').Count(l => l.Contains("SBoxCatListDraw(Clone)/contentGrid/") && l.EndsWith("/levelLabel: " + p_Label));
+
+	[Fact]
+	public void Soul_Enough_BecomesCat()
+	{
+		using var run = AtBox(my => my.Cat_Add(HotdogUtils.CreateNCatKakera("cat02", def.c_NeedSoulNumForCat, false)));
+		PickSoul(run);
+		run.Until(() => Host.Find("DialogCatGet(Clone)/okButton") != null, "cat got", 1200);
+		Assert.True(run.Shows("DialogCatGet(Clone)/titleLabel: cat02"));
+		run.Frames(30);
+		run.Tap("DialogCatGet(Clone)/okButton");
+		run.Frames(120);
+		NCat cat = GameInfo.instance.myInfo.Cat_Find("cat02");
+		Assert.False(cat.isKakera);
+		Assert.Equal(1, cat.level);
+		Assert.Equal(2, BoxRows("1"));	// the starter and the new cat
+	}
+
+	[Fact]
+	public void Soul_OfOwnedCat_LevelsItUp()
+	{
+		using var run = AtBox(my => my.Cat_Add(HotdogUtils.CreateNCatKakera("cat01", def.c_NeedSoulNumForCat, false)));
+		PickSoul(run);
+		run.Until(() => Host.Find("DialogCatLevelUp(Clone)/okButton") != null, "level up", 600);
+		run.Frames(120);
+		run.Tap("DialogCatLevelUp(Clone)/okButton");
+		run.Frames(60);
+		NCat cat = GameInfo.instance.myInfo.Cat_Find("cat01");
+		Assert.Equal(2, cat.level);
+		Assert.Equal(0, cat.exp);
+		Assert.Equal(1, BoxRows("2"));
+	}
+
+	// taps the box card that shows this cat (the cards are alike by name; the player tells them by what they show)
+	static void TapCard(GameRun run, string p_Cat)
+	{
+		NCat cat = GameInfo.instance.myInfo.Cat_Find(p_Cat);
+		CatInfoDraw card = Object.FindObjectsOfType<CatInfoDraw>().First(d => d.m_NCat == cat && d.GetComponentInParent<SBoxCatListDraw>() != null);
+		UICamera.Click(card.button.gameObject);
+		run.Frames(60);
+	}
+
+	[Fact]
+	public void Sell_Cat_PaysCoinsFromServer()
+	{
+		using var run = AtBox(my => my.Cat_Add(HotdogUtils.CreateNCat("cat02", 0, false)));
+		// the server knows the coins from the room's login batch (user_modify_at_login) on the way here
+		bool sent = false;
+		TANetworkManager.instance.Get(TANetworkManager.instance.user_modify_at_login(GameInfo.instance.myInfo), r => sent = true, false);
+		run.Until(() => sent, "login snapshot");
+		int coins = CommonUI.instance.header.Coin_Get();
+		int price = def.instance.catTable.tableByName["cat02"].SellPrice;
+		TapCard(run, "cat02");
+		run.Tap("DialogCatDetail(Clone)/sellButton");
+		run.Frames(60);
+		run.Tap("DialogCatSell(Clone)/yesButton");
+		run.Frames(60);
+		Assert.True(run.Shows("messageLabel: dialog_cat_sell_done"));
+		run.Tap("Dialog(Clone)/button0");
+		run.Frames(60);
+		Assert.Null(GameInfo.instance.myInfo.Cat_Find("cat02"));
+		Assert.Equal(coins + price, CommonUI.instance.header.Coin_Get());
+		Assert.False(run.Shows("DialogCatDetail(Clone)"));
+		Assert.Equal(1, BoxRows("1"));	// the sold cat's card is an empty slot
+	}
+
+	[Fact]
+	public void Sell_OnlyPartyCat_Refused()
+	{
+		using var run = AtBox();
+		TapCard(run, "cat01");
+		run.Tap("DialogCatDetail(Clone)/sellButton");
+		run.Frames(60);
+		Assert.True(run.Shows("messageLabel: dialog_battle_setting_no_member"));
+		Assert.False(run.Shows("DialogCatSell(Clone)"));
+		Assert.NotNull(GameInfo.instance.myInfo.Cat_Find("cat01"));
+	}
+}
