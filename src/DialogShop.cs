@@ -50,7 +50,6 @@ public class DialogShop : Dialog
 
 		// 同梱のショップデータ。サーバーの一覧が取れたら差し替える
 		m_ShopTable = ShopTable.Create();
-		m_PurchaseManager = PurchaseManager.Create();
 		// 一覧ができるまで開かない
 		m_bWaitOpen = true;
 	}
@@ -74,8 +73,25 @@ public class DialogShop : Dialog
 		}
 		List_Update();
 		m_bWaitOpen = false;
+		Store_Update();
+	}
 
-		// ストアの価格表示に更新（ダイヤのタブでも買えるよう種類によらず初期化）
+	// ストア課金はダイヤの一覧を出している間だけ。購入の知らせはすべての PurchaseManager に届くので、
+	// 「足りない」から重ねて開いたダイヤのショップの下にもう一つ残さない
+	void Store_Update()
+	{
+		if (m_Kind != eKind.Dia)
+		{
+			PurchaseManager.Dispose(m_PurchaseManager);
+			m_PurchaseManager = null;
+			return;
+		}
+		if (m_PurchaseManager != null)
+		{
+			return;
+		}
+		m_PurchaseManager = PurchaseManager.Create();
+		// ストアの価格表示に更新
 		if (m_ShopResult != null)
 		{
 			m_PurchaseManager.storeInit((bool stat) => {
@@ -110,6 +126,7 @@ public class DialogShop : Dialog
 		}
 		m_Kind = c_Tabs[p_nButtonTag];
 		List_Update();
+		Store_Update();
 		return false;
 	}
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using Prime31;
 using UnityEngine;
 using Xunit;
@@ -69,15 +70,28 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void DiaPackPaidOnlyByTestCall()
+	public void PaidOnlyByTestCall_TopUpFromNotEnoughCompletesTheItem()
 	{
 		using var run = ShopRun();
-		int dia = Dia;
-		GoogleIAB.TestNextPurchase("GPA.test-1");
-		run.Tap("diaTab");
 		BuyFirst(run);
-		run.Until(() => Dia == dia + 10, "dia granted");
+		BuyFirst(run);	// 復活カード 2 枚で 10 dia を使い切る
+		run.Until(() => Dia == 0, "dia spent");
+		BuyFirst(run);
+		run.Frames(60);
+		run.Tap("button0");	// 足りません。購入しますか？
+		run.Until(() => run.Shows("nameLabel: dia 10"), "the dia shop offered");
+		run.Frames(60);
+		GoogleIAB.TestNextPurchase("GPA.test-1");
+		// 重なったダイヤのショップの行（同じパスのアイテムの行が先に見つかる）
+		UICamera.Click(Object.FindObjectsOfType<DialogShop>().Last().transform.Find("contentGrid/ShopItem0/button").gameObject);
+		run.Frames(60);
+		run.Tap("yesButton");
+		run.Until(() => Dia == 10, "dia granted");
 		Assert.Equal(new[] { ("dia_10", true) }, run.server.Purchases());
+		run.Frames(60);
+		run.Tap("closeButton");
+		run.Until(() => GameInfo.instance.myInfo.Item_HasCount(11) == 3, "the item bought after the top-up");
+		Assert.Equal(5, Dia);
 	}
 
 	[Fact]
