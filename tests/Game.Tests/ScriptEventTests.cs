@@ -59,6 +59,24 @@ public class ScriptEventTests
 	}
 
 	[Fact]
+	public void SkipAllFromTheFirstTutorial_CompletesTheTutorials()
+	{
+		using var run = new GameRun();
+		ToRoom(run);
+		run.Until(() => Talk() == "tuto_t001", "t001 text");
+		run.Tap("skipButton");
+		run.Frames(30);
+		run.Tap("skipAllCheckBox");
+		run.Tap("yesButton");
+		// 全スキップはシナリオ6まで進める (t099 まで完了)。t012 はその一覧に無いので続けて流れる
+		run.Until(() => Talk() == "tuto_t012", "t012 text");
+		Assert.True(TutoHelper.instance.isCompleted(TutoHelper.eTuto.t001));
+		Assert.True(TutoHelper.instance.isCompleted(TutoHelper.eTuto.t099));
+		Assert.True(GameInfo.instance.tutoAllSkipFlag);
+		Assert.True(GameInfo.instance.myInfo.Feauture_isEnable(NMyInfo.eFeauture.Gacha));
+	}
+
+	[Fact]
 	public void HellEventFromServer_BannersStaminaBoughtAndUsed_EventAreaBattle()
 	{
 		using var run = new GameRun();
