@@ -117,4 +117,29 @@ public class CatBoxTests
 		Assert.False(run.Shows("DialogCatSell(Clone)"));
 		Assert.NotNull(GameInfo.instance.myInfo.Cat_Find("cat01"));
 	}
+
+	[Fact]
+	public void Palace_GradeUp_ByCoin_FinishedByDia()
+	{
+		using var run = AtBox();
+		stPalace palace = GameInfo.instance.myInfo.palace[0];
+		int coins = CommonUI.instance.header.Coin_Get(), dia = CommonUI.instance.header.Dia_Get();
+		int coinPrice = def.instance.etcTable.table["PALACE_UPGRADE_PRICE_COIN"].Int(1), diaInstant = def.instance.etcTable.table["PALACE_UPGRADE_INSTANT"].Int(1);
+		run.Tap("gradeupButton");
+		run.Frames(60);
+		run.Tap("DialogShopPalaceConfirm(Clone)/coinButton");
+		run.Frames(60);
+		Assert.True(palace.isBuilding());
+		Assert.True(run.Shows("constTime/uiLabel: " + (def.instance.etcTable.table["PALACE_UPGRADE_TIME"].Int(1) - 1) + ":59"));	// hours:minutes left
+		Assert.Equal(coins - coinPrice, CommonUI.instance.header.Coin_Get());
+		Assert.True(run.Shows("messageLabel: sbox_cat_list_draw_build_started"));
+		run.Tap("Dialog(Clone)/button0");
+		run.Frames(60);
+		run.Tap("DialogShopBuildFinishConfirm(Clone)/diaButton");
+		run.Frames(240);
+		Assert.Equal(1, palace.grade);
+		Assert.False(palace.isBuilding());
+		Assert.Equal(dia - diaInstant, CommonUI.instance.header.Dia_Get());
+		Assert.False(run.Shows("DialogShopBuildFinishConfirm(Clone)"));
+	}
 }
