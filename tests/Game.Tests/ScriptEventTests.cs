@@ -1,29 +1,29 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using obvitro.network;
 
 public class ScriptEventTests
 {
-	// 登録はゲームの登録ダイアログと同じ呼び出しで済ませ (名前入力は #14)、タイトルのスタートからルームへ
+	// ダイアログはスライドインしてからタップを受ける
+	static void TapIn(GameRun run, string p_Path)
+	{
+		run.Until(() => Host.Find(p_Path) != null, p_Path);
+		run.Frames(30);
+		run.Tap(p_Path);
+	}
+
+	// タイトルから新規登録 (名前、最初の猫) してルームへ
 	static void ToRoom(GameRun run)
 	{
 		run.Until(() => Object.FindObjectOfType<scn_Title>()?.isInitialized == true, "title");
-		bool done = false;
-		TANetworkManager.instance.Get(TANetworkManager.instance.user_regist("tama", ""), r => {
-			var x = r.Get<ResultUserRegist>();
-			PlayerInfo.instance.UserRegist(x.nickname, x.user_id, x.uuid, x.token, x.regist_date);
-			PlayerInfo.instance.RegisteredSet(true);
-			HotdogUtils.instance.Login_Done();
-			PlayerInfo.Save(true);
-			GameInfo.instance.playMyInfo = x.myInfo;
-			GameInfo.instance.playMyInfo.InitAfterRegist();
-			GameInfo.instance.Party_Apply();
-			GameInfo.Save(true);
-			done = true;
-		}, false);
-		run.Until(() => done, "user_regist");
 		run.Tap("startButton");
+		TapIn(run, "newGameButton");
+		run.Until(() => Host.Find("nicknameInput") != null, "nickname");
+		Assert.True(Host.Type("nicknameInput", "tama"));
+		TapIn(run, "registButton");
+		TapIn(run, "DialogUserRegistConfirm(Clone)/okButton");
+		TapIn(run, "Cat0/button");
+		TapIn(run, "DialogCatDetail(Clone)/okButton");
 	}
 
 	// 吹き出しの文章 (1文字1ラベル)
@@ -65,8 +65,7 @@ public class ScriptEventTests
 		ToRoom(run);
 		run.Until(() => Talk() == "tuto_t001", "t001 text");
 		run.Tap("skipButton");
-		run.Frames(30);
-		run.Tap("skipAllCheckBox");
+		TapIn(run, "skipAllCheckBox");
 		run.Tap("yesButton");
 		// 全スキップはシナリオ6まで進める (t099 まで完了)。t012 はその一覧に無いので続けて流れる
 		run.Until(() => Talk() == "tuto_t012", "t012 text");
@@ -95,24 +94,19 @@ public class ScriptEventTests
 		GameInfo.EventInfo info = GameInfo.instance.EventInfoGet(6);
 		Assert.Equal(5, info.nStamina);
 		run.Tap("plusButton");
-		run.Until(() => run.Shows("messageLabel: event_stamina_heal"), "the stamina offer");
-		run.Frames(30);
-		run.Tap("Dialog(Clone)/button0");
+		TapIn(run, "Dialog(Clone)/button0");
 		run.Until(() => info.nStamina == 10, "stamina bought");
 		Assert.Equal(9, GameInfo.instance.myInfo.Dia_Get());
 		run.Until(() => run.Shows("messageLabel: event_stamina_heal_msg"), "stamina bought, said");
-		run.Frames(30);
-		run.Tap("Dialog(Clone)/button0");
+		TapIn(run, "Dialog(Clone)/button0");
 		run.Frames(30);
 		run.Tap("ToEventBanner(Clone)");
-		run.Frames(30);
-		run.Tap("veryeasyButton");
+		TapIn(run, "veryeasyButton");
 		run.Until(() => run.Shows("AreaMap(Clone)/nameLabel: イベント"), "the event area");
 		run.Tap("Point0");
 		run.Until(() => Talk() == "tuto_t003", "t003 text");
 		run.Tap("screen");
-		run.Frames(30);
-		run.Tap("battleButton");
+		TapIn(run, "battleButton");
 		run.Until(() => Talk() == "scn_event_06", "the event scenario");
 		Assert.Equal(9, info.nStamina);
 		run.Tap("screen");
