@@ -15,21 +15,24 @@ public class BarTests
 		return res;
 	}
 
-	// boot, register as the title does, the features the scripts unlock, then to BAR as the footer does (through DOWNLOAD)
-	static GameRun AtBar(Action<GameRun> p_Before = null, params NMyInfo.eFeauture[] p_Features)
+	// a new player registers at the title and reads the room's tutorial up to the news it shows
+	static GameRun InRoom()
 	{
 		var run = new GameRun();
-		run.Until(() => UnityEngine.Object.FindObjectOfType<scn_Title>()?.isInitialized == true, "title");
-		var x = Call(run, TANetworkManager.instance.user_regist("tama", "")).Get<ResultUserRegist>();
-		PlayerInfo.instance.UserRegist(x.nickname, x.user_id, x.uuid, x.token, x.regist_date);
-		PlayerInfo.instance.RegisteredSet(true);
-		HotdogUtils.instance.Login_Done();
-		if (p_Features.Length == 0) p_Features = new[] { NMyInfo.eFeauture.Achievement, NMyInfo.eFeauture.Bingo, NMyInfo.eFeauture.Present, NMyInfo.eFeauture.WelcomeBonus };
-		foreach (var f in p_Features) GameInfo.instance.myInfo.Feauture_Enable(f);
-		p_Before?.Invoke(run);
-		scn_Download.nextScene = defSystem.Scene.BAR;
-		GameSystem.SceneMove(defSystem.Scene.DOWNLOAD, () => { });
-		run.Until(() => UnityEngine.Object.FindObjectOfType<scn_Bar>()?.isInitialized == true, "bar");
+		run.NewPlayer("tama", 0);
+		run.ReadUntil(() => Host.Find("DialogNews(Clone)/closeButton") != null, "room news");
+		return run;
+	}
+
+	// then the login bonus, and the room's bar button
+	static GameRun AtBar(Action<GameRun> p_InRoom = null)
+	{
+		var run = InRoom();
+		p_InRoom?.Invoke(run);
+		run.TapIn("DialogNews(Clone)/closeButton");
+		run.TapIn("DialogLoginBonus(Clone)/okButton");
+		run.TapIn("BarButton(Clone)");
+		run.ReadUntil(() => UnityEngine.Object.FindObjectOfType<scn_Bar>()?.isInitialized == true, "bar");
 		run.Frames(30);	// bar_someupdate_check
 		return run;
 	}
@@ -54,12 +57,9 @@ public class BarTests
 	[Fact]
 	public void Bar_ShowsTheUnlockedFeatures_WithUpdateBadges()
 	{
-		using var run = AtBar(r => Present(r, "gift", "COIN", 500), NMyInfo.eFeauture.Present, NMyInfo.eFeauture.Achievement);
-		Assert.NotNull(Host.Find("RoomButton(Clone)"));
-		Assert.NotNull(Host.Find("AchieveButton(Clone)"));
-		Assert.Null(Host.Find("BingoButton(Clone)"));
-		Assert.Null(Host.Find("VoteButton(Clone)"));
-		Assert.Null(Host.Find("WelcomeButton(Clone)"));
+		using var run = AtBar(r => Present(r, "gift", "COIN", 500));
+		foreach (string b in new[] { "Room", "Achieve", "Bingo", "Present", "Welcome" }) Assert.NotNull(Host.Find(b + "Button(Clone)"));
+		Assert.Null(Host.Find("VoteButton(Clone)"));	// the election isn't unlocked yet
 		Assert.True(run.Shows("PresentButton(Clone)/badge/numberLabel: !"));	// an unreceived present
 		Assert.False(run.Shows("AchieveButton(Clone)/badge"));	// nothing cleared
 		run.Tap("PresentButton(Clone)");
@@ -124,40 +124,47 @@ public class BarTests
 	[Fact]
 	public void News_TheRoomListsIt_AnItemRead_TellsTheServer()
 	{
-		using var run = AtBar(r => { TutoHelper.instance.Completed(TutoHelper.eTuto.t001); TutoHelper.instance.Completed(TutoHelper.eTuto.t012); },
-			NMyInfo.eFeauture.News);
-		run.Tap("RoomButton(Clone)");
-		Shown(run, "news_title_1");	// something new: shown by itself
-		run.Frames(30);
+		using var run = InRoom();	// something new: shown by itself
+		Shown(run, "news_title_1");
 		run.Tap("DialogNews(Clone)/contentGrid/prefDialogNewsItem(Clone)/button");
 		Shown(run, "news_message_1");
 		run.Tap("DialogLA(Clone)/button0");
 		run.Until(() => run.server.Users().Single().newsRead.SequenceEqual(new long[] { 1 }), "news_user_read");
 	}
 
-	// a new day (the debug menu's bingo day reset) and the player's tile; the bonus rows shown
-	static string[] BingoDay(GameRun run)
+	// the player's tile of the day on the card that button opens; the bonus rows shown
+	static string[] Tile(GameRun run, string p_Button, string p_Card)
 	{
-		GameInfo.instance.Bingo_ResetDay();
-		Open(run, "BingoButton(Clone)", "DialogBingo(Clone)/bingoButton");
+		Open(run, p_Button, p_Card + "/bingoButton");
 		run.Tap("bingoButton");
 		Shown(run, "DialogBingoBonus(Clone)/okButton");
 		string[] rows = Host.Show().Split('\n').Where(l => l.Contains("/bonusLabel: ")).Select(l => l.Substring(l.IndexOf(": ") + 2)).ToArray();
 		run.Tap("DialogBingoBonus(Clone)/okButton");
-		run.Until(() => Host.Find("DialogBingo(Clone)") == null, "card closed");
+		run.Until(() => Host.Find(p_Card) == null, "card closed");
 		return rows;
 	}
 
+	static string[] BingoDay(GameRun run)
+	{
+		GameInfo.instance.Bingo_ResetDay();	// a new day, as the debug menu's bingo day reset
+		return Tile(run, "BingoButton(Clone)", "DialogBingo(Clone)");
+	}
+
+	static void SameDayAgain(GameRun run, string p_Button, string p_Message)
+	{
+		Open(run, p_Button, p_Message);
+		Assert.Equal(24, UnityEngine.Object.FindObjectsOfType<DialogBingoItem>().Length);
+		run.Tap("Dialog(Clone)/button0");
+		run.Until(() => Host.Find("DialogBingo(Clone)") == null && Host.Find("DialogBingoEvent(Clone)") == null, "card closed");
+	}
+
 	[Fact]
-	public void Bingo_OneTileADay_EachLinePaidOnce_AndTheFullCard()
+	public void Bingo_OneTileADay_EachLinePaidOnce_TheFullCard_AndTheEventCard()
 	{
 		using var run = AtBar();
 		Assert.True(run.Shows("BingoButton(Clone)/badge/numberLabel: !"));
-		Assert.Equal(new[] { "dialog_bingo_bonus_label_dairy" }, BingoDay(run).Take(1));
-		Open(run, "BingoButton(Clone)", "dialog_bingo_error_day");	// the same day again
-		Assert.Equal(24, UnityEngine.Object.FindObjectsOfType<DialogBingoItem>().Length);
-		run.Tap("Dialog(Clone)/button0");
-		run.Until(() => Host.Find("DialogBingo(Clone)") == null, "card closed");
+		Assert.Equal(new[] { "dialog_bingo_bonus_label_dairy" }, BingoDay(run));
+		SameDayAgain(run, "BingoButton(Clone)", "dialog_bingo_error_day");
 
 		int lines = 0, tickets = GameInfo.instance.myInfo.GachaS_Get();
 		string[] rows = null;
@@ -169,5 +176,9 @@ public class BarTests
 		Assert.Equal(12, lines);	// 5 rows, 5 columns, 2 diagonals
 		Assert.Contains("dialog_bingo_bonus_label_complete", rows);
 		Assert.Equal(tickets + 1, GameInfo.instance.myInfo.GachaS_Get());
+
+		// the server's hell event has its own card, from the bar's event banner
+		Assert.Equal(new[] { "dialog_bingo_bonus_label_dairy" }, Tile(run, "ToEventBanner(Clone)", "DialogBingoEvent(Clone)"));
+		SameDayAgain(run, "ToEventBanner(Clone)", "dialog_free_gacha_next_item_message");
 	}
 }
