@@ -8,8 +8,8 @@ public class ItemTests
 {
 	const string c_MixList = "itemListDrawRoot/ItemListDraw(Clone)/scrollContainer/";
 
-	// boot, register as the title does, own the items, then to ITEM by the footer's item button (from the shop); p_nFilter taps of the type filter (0 consumables, 1 menu items, 2 weapons)
-	static GameRun AtItems(int p_nFilter, params (string name, int num, int mixLevel)[] p_Items)
+	// boot, register as the title does, own the items, then to the footer button's scene (from the shop)
+	static GameRun At(string p_Footer, (string name, int num, int mixLevel)[] p_Items)
 	{
 		var run = new GameRun();
 		run.Until(() => Object.FindObjectOfType<scn_Title>()?.isInitialized == true, "title");
@@ -38,7 +38,14 @@ public class ItemTests
 		}
 		scn_Download.nextScene = defSystem.Scene.SHOP;
 		GameSystem.SceneMove(defSystem.Scene.DOWNLOAD, () => { });
-		run.Tap("Footer(Clone)/itemButton");
+		run.Tap("Footer(Clone)/" + p_Footer);
+		return run;
+	}
+
+	// ITEM; p_nFilter taps of the type filter (0 consumables, 1 menu items, 2 weapons)
+	static GameRun AtItems(int p_nFilter, params (string name, int num, int mixLevel)[] p_Items)
+	{
+		GameRun run = At("itemButton", p_Items);
 		run.Until(() => GameSystem.currentSceneNo == defSystem.Scene.ITEM && Object.FindObjectOfType<ItemListDraw>()?.drawHash != null, "item list");
 		for (int i = 0; i < p_nFilter; i++) run.Tap("filterButton");
 		return run;
@@ -161,6 +168,26 @@ public class ItemTests
 		Assert.Equal(0, Count("練習用の剣"));
 		Assert.Equal(1, Count(def.c_EquipItemExchange[1]));
 		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void Equip_AndUnequip_FromTheCatsDetail()
+	{
+		using var run = At("boxButton", new[] { ("練習用の剣", 1, 0) });
+		NCat cat = GameInfo.instance.myInfo.cats.Values.Single();
+		long sword = Owned("練習用の剣").uid;
+		run.Tap("prefCatInfoDraw(Clone)/button");
+		TapOpened(run, "weaponSlot");
+		TapOpened(run, "Item0/button");
+		TapOpened(run, "useOkButton");
+		run.Frames(60);
+		Assert.Equal(sword, cat.attachItemUid[0]);
+		Assert.Equal(cat.uid, GameInfo.instance.myInfo.Item_isAttached(sword));
+		TapOpened(run, "weaponSlot");
+		TapOpened(run, "unsetButton");
+		run.Frames(60);
+		Assert.Equal(0, GameInfo.instance.myInfo.Item_isAttached(sword));
+		Assert.Equal(1, Count("練習用の剣"));
 	}
 
 	[Fact]
