@@ -295,7 +295,7 @@ public class GameServer : IDisposable
 				user = new User { id = ++m_NextId, uuid = uuid.Length > 0 && !m_Users.ContainsKey(uuid) ? uuid : Guid.NewGuid().ToString(), token = Guid.NewGuid().ToString("N"), nickname = nickname, registDate = now };
 				m_Users[user.uuid] = m_Current = user;
 				var reg = Identity(user);
-				reg["myInfo"] = new JsonObject { ["user_uid"] = user.id };	// 猫・アイテムの uid の上位 32 ビット
+				reg["myInfo"] = new JsonObject { ["user_uid"] = user.id, ["nickname"] = nickname };	// uid の上位 32 ビット、ヘッダーやステータスの名前
 				return reg;
 			}
 		case "user_transferin":

@@ -142,4 +142,17 @@ public class CatBoxTests
 		Assert.Equal(dia - diaInstant, CommonUI.instance.header.Dia_Get());
 		Assert.False(run.Shows("DialogShopBuildFinishConfirm(Clone)"));
 	}
+
+	[Fact]
+	public void Status_FromHeader()
+	{
+		using var run = AtBox();
+		run.Tap("Header(Clone)/statusButton");
+		run.Frames(60);
+		Assert.True(run.Shows("DialogPlayerStatus(Clone)/playerStatusDrawRoot/prefPlayerStatusDraw(Clone)/nicknameLabel: tama"));
+		run.Tap("DialogPlayerStatus(Clone)/closeButton");
+		run.Frames(60);
+		Assert.False(run.Shows("DialogPlayerStatus(Clone)"));
+		Assert.False(DialogPlayerStatus.isEnable);
+	}
 }
