@@ -107,6 +107,7 @@ public class DialogElection : Dialog
 			}
 			DialogElectionItem item = GameObject.Instantiate( prefDialogElectionItem );
 			item.Init( nElection, nElectionCnt, onItemButtonDidPush ); 
+			item.name = "Election" + nElection.uid;	// 行を選挙で選べるように
 
 			if( nElection.uid == def.c_ElectionTrainingUID )
 			{

@@ -203,9 +203,15 @@ namespace UnityEngine
 		{
 			EngineLoop.s_Building++;
 			Component c;
+			int n = go.transform.m_Children.Count;
 			try { c = go.AddComponent(type); Fill(c, go, go.m_Placeholder); }
 			finally { EngineLoop.s_Building--; }
-			if (EngineLoop.s_Building == 0 && go.activeInHierarchy) { EngineLoop.Activate(c); EngineLoop.ActivateTree(go); }
+			// only the new part wakes (a behaviour asking from its Awake is not enabled before its Awake ends)
+			if (EngineLoop.s_Building == 0 && go.activeInHierarchy)
+			{
+				EngineLoop.Activate(c);
+				foreach (Transform t in go.transform.m_Children.Skip(n).ToArray()) EngineLoop.ActivateTree(t.gameObject);
+			}
 			return c;
 		}
 		/// <summary>A placeholder's answer to Transform.Find: a new child of that name.</summary>
