@@ -265,13 +265,14 @@ public class GameServer : IDisposable
 		["last_login_date"] = Date(user?.lastLogin ?? 0), ["login_bonus"] = 0,
 	};
 
-	// マスターの日時: *_in は現在からの秒数
+	// マスターの日時: *_in はサーバー起動時からの秒数 (Now を進めると期間が過ぎる)
+	readonly long m_Epoch = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 	JsonObject Dated(JsonNode p_Row)
 	{
 		var row = p_Row.DeepClone().AsObject();
 		foreach (var key in row.Select(kv => kv.Key).Where(k => k.EndsWith("_in")).ToList())
 		{
-			row[key.Substring(0, key.Length - 3)] = Now() + Long(row[key]);
+			row[key.Substring(0, key.Length - 3)] = m_Epoch + Long(row[key]);
 			row.Remove(key);
 		}
 		return row;
@@ -427,15 +428,18 @@ public class GameServer : IDisposable
 		case "election_cat_history_get":
 			{
 				var rows = new JsonArray();
-				foreach (var election in MasterRows("elections").Where(e => Long(e["has_result"]) != 0))
+				foreach (var election in MasterRows("elections").Select(Dated).Where(e => Long(e["has_result"]) != 0 && Long(e["end_date"]) <= now))
 				{
 					var cat = ElectionResult(election)["cat_results"].AsArray().FirstOrDefault(c => Long(c["cat_id"]) == Long(d["cat_id"]));
 					if (cat != null && rows.Count < Math.Max(1, Long(d["limit"]))) rows.Add(new JsonObject { ["title"] = Str(election["title"]), ["ranking"] = Long(cat["ranking"]) });
 				}
 				return new JsonObject { ["histories"] = rows };
 			}
-		case "election_result_vote_get":
-			return new JsonObject { ["my_vote_ranking"] = Arr(m_Votes.Where(v => Long(v["user"]) == user.id && !user.acceptedVotes.Contains(Long(v["uid"]))).Select(VoteRow)) };
+		case "election_result_vote_get":	// 開票済み (終了して結果のある) 選挙への、まだ受け取っていない投票
+			{
+				var done = MasterRows("elections").Select(Dated).Where(e => Long(e["end_date"]) <= now && Long(e["has_result"]) != 0).Select(e => Long(e["uid"])).ToHashSet();
+				return new JsonObject { ["my_vote_ranking"] = Arr(m_Votes.Where(v => Long(v["user"]) == user.id && done.Contains(Long(v["election_uid"])) && !user.acceptedVotes.Contains(Long(v["uid"]))).Select(VoteRow)) };
+			}
 		case "election_result_vote_accept":
 			user.acceptedVotes.Add(Long(d["vote_uid"]));
 			return new JsonObject { ["vote_uid"] = Long(d["vote_uid"]) };
