@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
 public static class Host
@@ -81,7 +82,9 @@ public static class Host
 	public static bool Tap(string p_NameOrPath)
 	{
 		GameObject go = Find(p_NameOrPath);
+		IPointerUpHandler up = go?.GetComponents<MonoBehaviour>().OfType<IPointerUpHandler>().FirstOrDefault();
 		if (p_NameOrPath == "screen") Input.Touch();
+		else if (up != null) { var e = new PointerEventData(); (up as IPointerDownHandler)?.OnPointerDown(e); up.OnPointerUp(e); (up as IPointerClickHandler)?.OnPointerClick(e); }
 		else if (go != null) UICamera.Click(go);
 		else if (GUI.LastButtons.Contains(p_NameOrPath)) GUI.PressNext(p_NameOrPath);
 		else return false;
@@ -96,7 +99,7 @@ public static class Host
 		return input != null;
 	}
 
-	static bool Clickable(GameObject go) => go.GetComponents<MonoBehaviour>().Any(c => c.GetType().GetMethod("OnClick",
+	static bool Clickable(GameObject go) => go.GetComponents<MonoBehaviour>().Any(c => c is IPointerUpHandler || c.GetType().GetMethod("OnClick",
 		System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null);
 
 	/// <summary>The active UI: each label's text with its path, each clickable object, the IMGUI buttons of the last frame.</summary>

@@ -476,6 +476,7 @@ public class Reel : StateMachine, IPointerClickHandler, IPointerDownHandler, IPo
                 {
                     // While Stopped, this re-snaps to the stop cell every frame, which keeps drags
                     // or tweens from leaving the reel between cells.
+                    if (isEmptyReel) { break; }     // 空リールはセルがない
                     int nStopIndex = m_nStopIndex % m_nCellNum_All;
                     float fRX = nStopIndex * m_fCellR;
                     StopPosition_Set(fRX, nStopIndex);

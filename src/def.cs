@@ -210,6 +210,7 @@ public class def : MonoBehaviour
 		catTable = CharTable.CreateCatTable();
 		monsterTable = CharTable.CreateMonsterTable();
 		fxTable = FxTable.Create();
+		FxDraw.Prefab_Load(fxTable);
 		growDataManager = GrowDataManager.Create();
 		growDataManager.transform.parent = transform;	// def と一緒にシーンをまたぐ
 		skillTable = SkillTable.CreateSkillTable();
