@@ -155,4 +155,19 @@ public class CatBoxTests
 		Assert.False(run.Shows("DialogPlayerStatus(Clone)"));
 		Assert.False(DialogPlayerStatus.isEnable);
 	}
+
+	[Fact]
+	public void Drag_CatOntoCat_SwapsTheirSlots()
+	{
+		using var run = AtBox(my => my.Cat_Add(HotdogUtils.CreateNCat("cat02", 0, false)));
+		NMyInfo my = GameInfo.instance.myInfo;
+		NCat cat1 = my.Cat_Find("cat01"), cat2 = my.Cat_Find("cat02");
+		Assert.Equal((0, 1), (cat1.palaceIndex, cat2.palaceIndex));
+		CatInfoDraw Card(NCat c) => Object.FindObjectsOfType<CatInfoDraw>().First(d => d.m_NCat == c && d.GetComponentInParent<SBoxCatListDraw>() != null);
+		UICamera.Drag(Card(cat1).dragDrop.gameObject, Card(cat2).dropReceiver.gameObject);
+		run.Frames(60);
+		Assert.Equal((1, 0), (cat1.palaceIndex, cat2.palaceIndex));
+		Assert.Equal(cat2.uid, my.palace[0].catUid);
+		Assert.Equal(cat1.uid, my.palace[1].catUid);
+	}
 }
