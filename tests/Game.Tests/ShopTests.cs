@@ -73,9 +73,13 @@ public class ShopTests
 	public void PaidOnlyByTestCall_TopUpFromNotEnoughCompletesTheItem()
 	{
 		using var run = ShopRun();
-		BuyFirst(run);
-		BuyFirst(run);	// 復活カード 2 枚で 10 dia を使い切る
-		run.Until(() => Dia == 0, "dia spent");
+		int n = 0;
+		for (; Dia >= 5; n++)	// 復活カード (5 dia) でダイヤを使い切る（ログインボーナスで増えることもある）
+		{
+			BuyFirst(run);
+			run.Until(() => GameInfo.instance.myInfo.Item_HasCount(11) == n + 1, "item bought");
+		}
+		int dia = Dia;
 		BuyFirst(run);
 		run.Frames(60);
 		run.Tap("button0");	// 足りません。購入しますか？
@@ -86,12 +90,12 @@ public class ShopTests
 		UICamera.Click(Object.FindObjectsOfType<DialogShop>().Last().transform.Find("contentGrid/ShopItem0/button").gameObject);
 		run.Frames(60);
 		run.Tap("yesButton");
-		run.Until(() => Dia == 10, "dia granted");
+		run.Until(() => Dia == dia + 10, "dia granted");
 		Assert.Equal(new[] { ("dia_10", true) }, run.server.Purchases());
 		run.Frames(60);
 		run.Tap("closeButton");
-		run.Until(() => GameInfo.instance.myInfo.Item_HasCount(11) == 3, "the item bought after the top-up");
-		Assert.Equal(5, Dia);
+		run.Until(() => GameInfo.instance.myInfo.Item_HasCount(11) == n + 1, "the item bought after the top-up");
+		Assert.Equal(dia + 5, Dia);
 	}
 
 	[Fact]
