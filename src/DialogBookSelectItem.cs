@@ -46,15 +46,15 @@ public class DialogBookSelectItem : MonoBehaviour
 	}
 
 	/// <summary>
-	/// 購入状態の表示. p_nPurchaseType -1:無制限 1:1日 0:期限付き
+	/// 購入状態の表示. p_nPurchaseType 1:1日（期限まで） 0,-1:制限なし
 	/// </summary>
 	public void ButtonUpdate(bool p_bBuyed, int p_nPurchaseType, long p_ExpireDate)
 	{
-		bool a_bCanRead = p_bBuyed && (p_nPurchaseType == -1 || p_ExpireDate > GameUtils.UnixTime());
+		bool a_bCanRead = p_bBuyed && (p_nPurchaseType != 1 || p_ExpireDate > GameUtils.UnixTime());
 		readButton.gameObject.SetActive(a_bCanRead);
 		readFreeButton.gameObject.SetActive(!a_bCanRead);
 		buyButton.gameObject.SetActive(!a_bCanRead);
 		buy1dayButton.gameObject.SetActive(!a_bCanRead && bookData.price_1day > 0);
-		expireLabel.text = (a_bCanRead && p_nPurchaseType != -1) ? GameUtils.UnixTimeToDateTime(p_ExpireDate).ToString("yyyy/MM/dd HH:mm") : string.Empty;
+		expireLabel.text = (a_bCanRead && p_nPurchaseType == 1) ? GameUtils.UnixTimeToDateTime(p_ExpireDate).ToString("yyyy/MM/dd HH:mm") : string.Empty;
 	}
 }
