@@ -15,19 +15,22 @@ public class BarTests
 		return res;
 	}
 
-	// a new player registers at the title and reads the room's tutorial up to the news it shows
-	static GameRun InRoom()
+	// a new player registers at the title (the server's clock p_nDaysAgo back) and reads the room's tutorial up to the news it shows
+	static GameRun InRoom(int p_nDaysAgo = 0)
 	{
 		var run = new GameRun();
+		Func<long> now = run.server.Now;
+		run.server.Now = () => now() - p_nDaysAgo * 86400L;
 		run.NewPlayer("tama", 0);
+		run.server.Now = now;
 		run.ReadUntil(() => Host.Find("DialogNews(Clone)/closeButton") != null, "room news");
 		return run;
 	}
 
 	// then the login bonus, and the room's bar button
-	static GameRun AtBar(Action<GameRun> p_InRoom = null)
+	static GameRun AtBar(Action<GameRun> p_InRoom = null, int p_nDaysAgo = 0)
 	{
-		var run = InRoom();
+		var run = InRoom(p_nDaysAgo);
 		p_InRoom?.Invoke(run);
 		run.TapIn("DialogNews(Clone)/closeButton");
 		run.TapIn("DialogLoginBonus(Clone)/okButton");
@@ -64,6 +67,14 @@ public class BarTests
 		Assert.False(run.Shows("AchieveButton(Clone)/badge"));	// nothing cleared
 		run.Tap("PresentButton(Clone)");
 		Assert.False(run.Shows("PresentButton(Clone)/badge"));
+	}
+
+	[Fact]
+	public void Bar_WelcomeBonusEnds30DaysAfterRegistration()
+	{
+		using var run = AtBar(null, 30);
+		Assert.NotNull(Host.Find("PresentButton(Clone)"));
+		Assert.Null(Host.Find("WelcomeButton(Clone)"));
 	}
 
 	[Fact]
