@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using obvitro.network;
 
-/// <summary>Job 15: items — use, sell, strengthen, evolve, exchange; a strengthen the code refuses.</summary>
+/// <summary>Job 15: items — use, sell, strengthen, evolve, exchange, equip (cat, battle setup slot); a strengthen the code refuses.</summary>
 public class ItemTests
 {
 	const string c_MixList = "itemListDrawRoot/ItemListDraw(Clone)/scrollContainer/";
@@ -188,6 +188,24 @@ public class ItemTests
 		run.Frames(60);
 		Assert.Equal(0, GameInfo.instance.myInfo.Item_isAttached(sword));
 		Assert.Equal(1, Count("練習用の剣"));
+	}
+
+	[Fact]
+	public void ItemSlot_SetAndUnset_InTheBattleSetup()
+	{
+		using var run = At("mapButton", new[] { ("drink01", 2, 0) });
+		long drink = Owned("drink01").uid;
+		run.Tap("Point0");
+		TapOpened(run, "itemContainer/prefItem(Clone)/button");
+		TapOpened(run, "Item0/button");
+		TapOpened(run, "useOkButton");
+		run.Frames(60);
+		Assert.Equal(drink, GameInfo.instance.myInfo.ItemBox_Get(0));
+		TapOpened(run, "itemContainer/prefItem(Clone)/button");
+		TapOpened(run, "unsetButton");
+		run.Frames(60);
+		Assert.Equal(0, GameInfo.instance.myInfo.ItemBox_Get(0));
+		Assert.Equal(2, Count("drink01"));
 	}
 
 	[Fact]
