@@ -1,0 +1,118 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Job 19: the election — votes stored at the server and ranked in the results, a vote without tickets, the result check after the end.</summary>
+public class ElectionTests
+{
+	const string c_Cat = "prefSBoxItemDraw(Clone)/catInfoDrawRoot/prefCatInfoDraw(Clone)/button";
+
+	// a new player through the title and the room, the vote opened (as scenario 6 does) with p_nTickets, then the bar's vote button
+	static GameRun AtElection(int p_nTickets)
+	{
+		var run = new GameRun();
+		run.NewPlayer("tama", 1);
+		run.ReadUntil(() => Host.Find("DialogNews(Clone)/closeButton") != null, "room's news");
+		run.TapIn("DialogNews(Clone)/closeButton");
+		run.TapIn("DialogLoginBonus(Clone)/okButton");
+		NMyInfo my = GameInfo.instance.myInfo;
+		my.Feauture_Enable(NMyInfo.eFeauture.Election);
+		TutoHelper.instance.Completed(TutoHelper.eTuto.t010_2);
+		my.VoteN_Use(my.VoteN_Get());
+		my.VoteN_Add(p_nTickets);
+		run.TapIn("BarButton(Clone)");
+		run.TapIn("VoteButton(Clone)");
+		return run;
+	}
+
+	// the first cat left in the list, to vote for
+	static NCat Pick(GameRun run)
+	{
+		run.Until(() => Host.Find(c_Cat) != null, "cat list");
+		NCat cat = Host.Find(c_Cat).transform.parent.GetComponent<CatInfoDraw>().m_NCat;
+		run.TapIn(c_Cat);
+		run.TapIn("DialogCatDetail(Clone)/okButton");
+		return cat;
+	}
+
+	// the tickets less p_nLess, voted and confirmed
+	static void Cast(GameRun run, int p_nLess)
+	{
+		for (int i = 0; i < p_nLess; i++) run.TapIn("DialogElectionVote(Clone)/minusButton");
+		run.TapIn("DialogElectionVote(Clone)/voteButton");
+		run.TapIn("DialogM(Clone)/button0");	// yes
+	}
+
+	static NCat Vote(GameRun run, int p_nLess)
+	{
+		NCat cat = Pick(run);
+		Cast(run, p_nLess);
+		return cat;
+	}
+
+	static (string, string, string)[] Rows() =>
+		Object.FindObjectsOfType<DialogElectionResultItem>().Select(i => (i.nameLabel.text, i.voteNumLabel.text, i.rankingSp.spriteName)).ToArray();
+
+	static string Name(NCat p_Cat) => def.instance.catTable.tableList[p_Cat.charID].Name;
+
+	[Fact]
+	public void Votes_StoredAtTheServer_RankedInTheInterimResult()
+	{
+		using var run = AtElection(5);
+		run.TapIn("Election1/buttonVote");
+		NCat a = Vote(run, 1);
+		run.TapIn("DialogElectionVoteConfirm(Clone)/okButton");
+		NCat b = Vote(run, 0);
+		run.TapIn("DialogElectionVoteConfirm(Clone)/okButton");
+		Assert.Equal(0, GameInfo.instance.myInfo.VoteN_Get());
+		run.TapIn("DialogElectionSelect(Clone)/closeButton");
+		run.TapIn("Election1/buttonInter");
+		run.Until(() => Rows().Length == 2, "interim result");
+		Assert.Equal(new[] { (Name(a), "4", def.c_RankIcon[1]), (Name(b), "1", def.c_RankIcon[2]) }, Rows());
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void NoTickets_OffersTheShop_AndSendsNoVote()
+	{
+		using var run = AtElection(0);
+		run.TapIn("Election1/buttonVote");
+		Pick(run);
+		run.Until(() => run.Shows("dialog_election_select_no_ticket"), "no tickets");
+		run.TapIn("Dialog(Clone)/button0");	// yes: the item shop
+		run.TapIn("DialogShop(Clone)/closeButton");
+		Cast(run, 0);
+		run.Frames(60);
+		Assert.Null(Host.Find("DialogElectionVoteConfirm(Clone)"));
+		run.TapIn("DialogElectionSelect(Clone)/closeButton");
+		run.TapIn("Election1/buttonInter");
+		run.Until(() => run.Shows("DialogElectionResult(Clone)/electionTitleLabel: election_1"), "interim result");
+		Assert.Empty(Rows());
+	}
+
+	[Fact]
+	public void AfterTheEnd_TheResultCheckShowsMyCatsRankAndOshimenOnce()
+	{
+		using var run = AtElection(3);
+		run.TapIn("Election1/buttonVote");
+		NCat cat = Vote(run, 0);
+		run.TapIn("DialogElectionVoteConfirm(Clone)/okButton");
+		run.TapIn("DialogElectionSelect(Clone)/closeButton");
+		run.TapIn("DialogElection(Clone)/closeButton");
+		long now = run.server.Now();
+		run.server.Now = () => now + 8 * 86400;	// the election has ended
+		run.TapIn("VoteButton(Clone)");
+		run.TapIn("DialogElectionVoteResult(Clone)/okButton");
+		Assert.Equal(new[] { (Name(cat), "3", def.c_RankIcon[1]) }, Rows());
+		run.Until(() => Host.Find("DialogElectionVoteResultReward(Clone)/okButton") != null, "reward");
+		Assert.True(Object.FindObjectOfType<DialogElectionVoteResultReward>().oshimenRoot.gameObject.activeSelf);
+		Assert.Equal(1, cat.oshimenTimes);
+		run.TapIn("DialogElectionVoteResultReward(Clone)/okButton");
+		run.TapIn("DialogElection(Clone)/closeButton");
+		run.TapIn("VoteButton(Clone)");	// accepted: not shown again
+		run.Until(() => Host.Find("Election1") != null, "election list");
+		Assert.Null(Host.Find("DialogElectionVoteResult(Clone)"));
+		Assert.Equal(1, cat.oshimenTimes);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+}
