@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -9,14 +10,21 @@ public class BookTests
 	// the page shown, as the game decrypted and loaded it (the stand-in's page N is N pixels wide)
 	static int Page => Reader?.texture.mainTexture?.width ?? 0;
 
-	// a new player in the room, then the room's book button
-	static GameRun AtBooks()
+	// a new player in the room, its news and login bonus closed
+	static GameRun InRoom()
 	{
 		var run = new GameRun();
 		run.NewPlayer("tama", 1);
 		run.ReadUntil(() => Host.Find("DialogNews(Clone)/closeButton") != null, "room's news");
 		run.TapIn("DialogNews(Clone)/closeButton");
 		run.TapIn("DialogLoginBonus(Clone)/okButton");
+		return run;
+	}
+
+	// then the room's book button
+	static GameRun AtBooks()
+	{
+		var run = InRoom();
 		run.TapIn("HotdogButton(Clone)");
 		run.Until(() => Host.Find("Book1") != null, "book list");
 		return run;
@@ -82,16 +90,23 @@ public class BookTests
 	}
 
 	[Fact]
-	public void Help_FromTheHeader_OpensAtTheScenesPage_TimeStopped()
+	public void Help_FromTheHeaderAtTheScenesPage_TimeStopped_AndTheEventsHelp()
 	{
-		using var run = AtBooks();
+		using var run = InRoom();
+		run.TapIn("BarButton(Clone)");
+		run.ReadUntil(() => run.Shows("ToEventBanner(Clone): あと"), "bar's event banners");
 		run.TapIn("helpButton");
-		run.Until(() => Page == 9, "BOOK's help page");	// HELP_PAGE_NO for BOOK
+		run.Until(() => Page == 2, "BAR's help page");	// HELP_PAGE_NO for BAR
 		run.Frames(30);
-		Assert.Equal("9/10", Reader.pageLabel.text);
+		Assert.Equal("2/10", Reader.pageLabel.text);
 		Assert.Equal(0f, Time.timeScale);
 		run.Tap("DialogBookReader(Clone)/closeButton");
 		run.Until(() => Reader == null, "help closed");
 		Assert.Equal(1f, Time.timeScale);
+
+		// the hell event's banner with its time left (the other one, of the same name, is its bingo)
+		UICamera.Click(UnityEngine.Object.FindObjectsOfType<UILabel>().Single(l => l.text?.StartsWith("あと") == true).gameObject);
+		run.Until(() => Page == 1, "event help");
+		Assert.Equal("1/2", Reader.pageLabel.text);
 	}
 }
