@@ -41,8 +41,7 @@ public class UICamera : MonoBehaviour
 		s_Hovered = surface;
 		Notify(go, "OnDrag", delta);
 		Notify(surface, "OnDragOver", go);
-		Notify(go, "OnDragEnd", null);
-		Notify(surface, "OnDragEnd", null);
+		Notify(go, "OnDragEnd", null);	// NGUI ends the drag on the dragged object only (a touch's release-time drag-out is ignored by its receivers)
 		Notify(go, "OnPress", false);
 		End();
 	}

@@ -56,6 +56,7 @@ public class CatBoxTests
 		Assert.False(cat.isKakera);
 		Assert.Equal(1, cat.level);
 		Assert.Equal(2, BoxRows("1"));	// the starter and the new cat
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
@@ -71,6 +72,7 @@ public class CatBoxTests
 		Assert.Equal(2, cat.level);
 		Assert.Equal(0, cat.exp);
 		Assert.Equal(1, BoxRows("2"));
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	// taps the box card that shows this cat (the cards are alike by name; the player tells them by what they show)
@@ -104,6 +106,7 @@ public class CatBoxTests
 		Assert.Equal(coins + price, CommonUI.instance.header.Coin_Get());
 		Assert.False(run.Shows("DialogCatDetail(Clone)"));
 		Assert.Equal(1, BoxRows("1"));	// the sold cat's card is an empty slot
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
@@ -116,6 +119,7 @@ public class CatBoxTests
 		Assert.True(run.Shows("messageLabel: dialog_battle_setting_no_member"));
 		Assert.False(run.Shows("DialogCatSell(Clone)"));
 		Assert.NotNull(GameInfo.instance.myInfo.Cat_Find("cat01"));
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
@@ -141,6 +145,7 @@ public class CatBoxTests
 		Assert.False(palace.isBuilding());
 		Assert.Equal(dia - diaInstant, CommonUI.instance.header.Dia_Get());
 		Assert.False(run.Shows("DialogShopBuildFinishConfirm(Clone)"));
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
@@ -154,6 +159,7 @@ public class CatBoxTests
 		run.Frames(60);
 		Assert.False(run.Shows("DialogPlayerStatus(Clone)"));
 		Assert.False(DialogPlayerStatus.isEnable);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
@@ -169,5 +175,6 @@ public class CatBoxTests
 		Assert.Equal((1, 0), (cat1.palaceIndex, cat2.palaceIndex));
 		Assert.Equal(cat2.uid, my.palace[0].catUid);
 		Assert.Equal(cat1.uid, my.palace[1].catUid);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 }
