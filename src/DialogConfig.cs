@@ -33,6 +33,7 @@ public class DialogConfig : Dialog
 		// must keep this.
 		UIToggleButton utb = (UIToggleButton)buttons[1];
 		utb.toggleValue = ( PlayerInfo.instance.sound )? ( 1 ):( 0 );
+		((UIToggleButton)buttons[2]).toggleValue = ( PlayerInfo.instance.push )? ( 1 ):( 0 );
 	}
 
 	void OnDestroy()
