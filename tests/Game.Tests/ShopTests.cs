@@ -5,42 +5,17 @@ using Xunit;
 
 public class ShopTests
 {
-	static void TapIn(GameRun run, string p_Path)
-	{
-		run.Until(() => Host.Find(p_Path) != null, p_Path);
-		run.Frames(30);	// ダイアログが開ききるまで
-		run.Tap(p_Path);
-	}
-
-	// 吹き出しを読み進めながら待つ
-	static void ReadUntil(GameRun run, string p_Path)
-	{
-		for (int i = 0; i < 100 && Host.Find(p_Path) == null; i++)
-		{
-			if (Host.Find("A_fuki(Clone)") != null) Host.Tap("screen");
-			run.Frames(30);
-		}
-	}
-
 	// 新しいプレイヤーが登録し、部屋からバーへ出てフッターのショップボタンでショップを開く
 	static GameRun ShopRun()
 	{
 		var run = new GameRun();
-		run.Until(() => Object.FindObjectOfType<scn_Title>()?.isInitialized == true, "title");
-		run.Tap("startButton");
-		TapIn(run, "newGameButton");
-		run.Until(() => Host.Find("nicknameInput") != null, "nickname");
-		Assert.True(Host.Type("nicknameInput", "tama"));
-		TapIn(run, "registButton");
-		TapIn(run, "DialogUserRegistConfirm(Clone)/okButton");
-		TapIn(run, "Cat0/button");
-		TapIn(run, "DialogCatDetail(Clone)/okButton");
-		ReadUntil(run, "DialogNews(Clone)/closeButton");
-		TapIn(run, "DialogNews(Clone)/closeButton");
-		TapIn(run, "DialogLoginBonus(Clone)/okButton");
-		TapIn(run, "BarButton(Clone)");
-		ReadUntil(run, "Footer(Clone)/shopButton");
-		TapIn(run, "Footer(Clone)/shopButton");
+		run.NewPlayer("tama", 0);
+		run.ReadUntil(() => Host.Find("DialogNews(Clone)/closeButton") != null, "news");
+		run.TapIn("DialogNews(Clone)/closeButton");
+		run.TapIn("DialogLoginBonus(Clone)/okButton");
+		run.TapIn("BarButton(Clone)");
+		run.ReadUntil(() => Host.Find("Footer(Clone)/shopButton") != null, "the bar's footer");
+		run.TapIn("Footer(Clone)/shopButton");
 		run.Until(() => Host.Find("ShopItem0") != null, "shop list");
 		run.Frames(60);
 		return run;
