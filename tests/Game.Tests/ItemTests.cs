@@ -95,6 +95,24 @@ public class ItemTests
 	}
 
 	[Fact]
+	public void Use_SpMaxUpOnTheChosenCat_AndCostUp()
+	{
+		using var run = AtItems(1, ("spup01", 2, 0), ("costup01", 2, 0));
+		NMyInfo my = GameInfo.instance.myInfo;
+		run.Tap("Item0/button");
+		TapOpened(run, "useOkButton");
+		TapOpened(run, "prefCatInfoDraw(Clone)/button");
+		TapOpened(run, "button0");
+		TapOpened(run, "Item1/button");
+		TapOpened(run, "useOkButton");
+		run.Frames(60);
+		Assert.Equal(10, my.cats.Values.Single().spMaxRev);
+		Assert.Equal(5, my.costRev);
+		Assert.Equal(1, Count("spup01"));
+		Assert.Equal(1, Count("costup01"));
+	}
+
+	[Fact]
 	public void Sell_Count_ForCoins_IsSaved()
 	{
 		string dir;
