@@ -133,7 +133,7 @@ public class BarTests
 	}
 
 	[Fact]
-	public void News_TheRoomListsIt_AnItemRead_TellsTheServer()
+	public void News_TheRoomListsIt_AnItemRead_TellsTheServer_TheNewsButtonListsItAgain()
 	{
 		using var run = InRoom();	// something new: shown by itself
 		Shown(run, "news_title_1");
@@ -141,6 +141,10 @@ public class BarTests
 		Shown(run, "news_message_1");
 		run.Tap("DialogLA(Clone)/button0");
 		run.Until(() => run.server.Users().Single().newsRead.SequenceEqual(new long[] { 1 }), "news_user_read");
+		run.TapIn("DialogNews(Clone)/closeButton");
+		run.TapIn("DialogLoginBonus(Clone)/okButton");
+		run.TapIn("NewsButton(Clone)");	// nothing new now, but the player asks
+		Shown(run, "news_title_1");
 	}
 
 	// the player's tile of the day on the card that button opens; the bonus rows shown
