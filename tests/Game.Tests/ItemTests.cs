@@ -113,7 +113,7 @@ public class ItemTests
 	}
 
 	[Fact]
-	public void Sell_Count_ForCoins_IsSaved()
+	public void Sell_Count_ForCoins_NoMoreThanOwned_IsSaved()
 	{
 		string dir;
 		int coins;
@@ -123,7 +123,9 @@ public class ItemTests
 			run.Tap("Item0/button");
 			TapOpened(run, "sellButton");
 			TapOpened(run, "plus");
-			run.Tap("plus");
+			for (int i = 0; i < 3; i++) run.Tap("plus");
+			Assert.True(run.Shows("totalSellNum: 3 / 3"));	// no more than owned
+			run.Tap("minus");
 			run.Tap("sell");
 			run.Frames(60);
 			Assert.Equal(1, Count("coinbag02"));
