@@ -265,14 +265,13 @@ public class GameServer : IDisposable
 		["last_login_date"] = Date(user?.lastLogin ?? 0), ["login_bonus"] = 0,
 	};
 
-	// マスターの日時: *_in はサーバー起動時からの秒数 (Now を進めると期間が過ぎる)
-	readonly long m_Epoch = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+	// マスターの日時: *_in は実時間の現在からの秒数 (Now を進めると期間が過ぎる)
 	JsonObject Dated(JsonNode p_Row)
 	{
 		var row = p_Row.DeepClone().AsObject();
 		foreach (var key in row.Select(kv => kv.Key).Where(k => k.EndsWith("_in")).ToList())
 		{
-			row[key.Substring(0, key.Length - 3)] = m_Epoch + Long(row[key]);
+			row[key.Substring(0, key.Length - 3)] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + Long(row[key]);
 			row.Remove(key);
 		}
 		return row;
