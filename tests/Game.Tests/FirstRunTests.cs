@@ -11,68 +11,30 @@ public class FirstRunTests
 
 	static bool InScene(defSystem.Scene p_Scene) => GameSystem.currentSceneNo == p_Scene && UnityEngine.Object.FindObjectOfType<SceneBase>()?.isInitialized == true;
 
-	/// <summary>A dialog takes taps once it has slid in.</summary>
-	static void TapIn(GameRun run, string p_Path)
-	{
-		run.Until(() => Host.Find(p_Path) != null, p_Path);
-		run.Frames(30);
-		run.Tap(p_Path);
-	}
-
-	static void TypeIn(GameRun run, string p_Path, string p_Text)
-	{
-		run.Until(() => Host.Find(p_Path) != null, p_Path);
-		run.Frames(30);
-		Assert.True(Host.Type(p_Path, p_Text));
-	}
-
-	/// <summary>Script texts are read on with a touch until the condition holds.</summary>
-	static void ReadUntil(GameRun run, Func<bool> p_Cond, string p_What)
-	{
-		for (int i = 0; i < 100 && !p_Cond(); i++)
-		{
-			if (Host.Find("A_fuki(Clone)") != null) Host.Tap("screen");
-			run.Frames(30);
-		}
-		run.Until(p_Cond, p_What, 1);
-	}
-
-	static void NewPlayer(GameRun run, string p_Name, int p_nCat)
-	{
-		Title(run);
-		run.Tap("startButton");
-		TapIn(run, "newGameButton");
-		TypeIn(run, "nicknameInput", p_Name);
-		TapIn(run, "registButton");
-		TapIn(run, "DialogUserRegistConfirm(Clone)/okButton");
-		TapIn(run, "Cat" + p_nCat + "/button");
-		TapIn(run, "DialogCatDetail(Clone)/okButton");
-	}
-
 	[Fact]
 	public void NewPlayerRegistersPicksStarterCatAndDownloads()
 	{
 		using var run = new GameRun();
 		Title(run);
 		run.Tap("startButton");
-		TapIn(run, "newGameButton");
-		TypeIn(run, "nicknameInput", new string('a', def.c_UserNameLengthMax + 1));
+		run.TapIn("newGameButton");
+		run.TypeIn("nicknameInput", new string('a', def.c_UserNameLengthMax + 1));
 		Assert.Equal(Color.gray, Host.Find("registButton").GetComponent<UIButtonTween>().tweenTarget.GetComponent<UIWidget>().color);
-		TapIn(run, "registButton");
+		run.TapIn("registButton");
 		run.Frames(60);
 		Assert.Empty(run.server.Users());
 
 		Host.Type("nicknameInput", "tama");
-		TapIn(run, "registButton");
-		TapIn(run, "DialogUserRegistConfirm(Clone)/okButton");
+		run.TapIn("registButton");
+		run.TapIn("DialogUserRegistConfirm(Clone)/okButton");
 		var user = Assert.Single(run.server.Users());
 		Assert.Equal("tama", user.nickname);
 		Assert.Equal(user.id, PlayerInfo.instance.getLong(PlayerInfo.eKey.UserID));
 		Assert.Equal(user.uuid, PlayerInfo.instance.getStr(PlayerInfo.eKey.Uuid));
 		Assert.NotEmpty(PlayerInfo.instance.getStr(PlayerInfo.eKey.Token));
 
-		TapIn(run, "Cat2/button");
-		TapIn(run, "DialogCatDetail(Clone)/okButton");
+		run.TapIn("Cat2/button");
+		run.TapIn("DialogCatDetail(Clone)/okButton");
 		run.Until(() => InScene(defSystem.Scene.ROOM), "room");
 		Assert.Equal(def.c_RegistSelectCat[2], GameInfo.instance.myInfo.Party_Get(0).charID);
 		Assert.Equal("20260101000000", PlayerPrefs.GetString("BundleVersionTime"));
@@ -84,23 +46,23 @@ public class FirstRunTests
 	public void RoomShowsNewsAndGivesTheLoginBonusOnceADay()
 	{
 		using var run = new GameRun();
-		NewPlayer(run, "tama", 0);
-		ReadUntil(run, () => Host.Find("DialogNews(Clone)/closeButton") != null, "news");
-		TapIn(run, "prefDialogNewsItem(Clone)/button");
-		TapIn(run, "DialogLA(Clone)/button0");
+		run.NewPlayer("tama", 0);
+		run.ReadUntil(() => Host.Find("DialogNews(Clone)/closeButton") != null, "news");
+		run.TapIn("prefDialogNewsItem(Clone)/button");
+		run.TapIn("DialogLA(Clone)/button0");
 		run.Until(() => run.server.Users()[0].newsRead.Contains(1), "news_user_read");
 
 		var info = GameInfo.instance.myInfo;
 		var counts = new (string name, Func<int> get)[] { ("コイン", () => info.nCoinFree), ("ダイヤ", () => info.nDiaFree), ("投票券", () => info.nVoteN) };
 		int[] before = counts.Select(c => c.get()).ToArray();
-		TapIn(run, "DialogNews(Clone)/closeButton");
+		run.TapIn("DialogNews(Clone)/closeButton");
 		run.Until(() => Host.Find("DialogLoginBonus(Clone)/okButton") != null, "login bonus");
 		string name = Host.Find("DialogLoginBonus(Clone)/itemListItemRoot/prefItemListItem(Clone)/nameLabel").GetComponent<UILabel>().text;
 		int num = int.Parse(Host.Find("DialogLoginBonus(Clone)/itemListItemRoot/prefItemListItem(Clone)/numLabel").GetComponent<UILabel>().text.TrimStart('x'));
 		int k = Array.FindIndex(counts, c => c.name == name);
 		Assert.Equal(before[k] + num, counts[k].get());
 		Assert.NotNull(run.server.Users()[0].bonusDay);
-		TapIn(run, "DialogLoginBonus(Clone)/okButton");
+		run.TapIn("DialogLoginBonus(Clone)/okButton");
 		run.Until(() => Host.Find("DialogLoginBonus(Clone)") == null, "bonus closed");
 		Assert.All(new[] { "Bar", "Config", "News", "Hotdog" }, b => Assert.NotNull(Host.Find(b + "Button(Clone)")));
 
@@ -121,7 +83,7 @@ public class FirstRunTests
 	public void TransferInTakesTheOtherPlayersData()
 	{
 		using var run = new GameRun();
-		NewPlayer(run, "mike", 1);
+		run.NewPlayer("mike", 1);
 		run.Until(() => InScene(defSystem.Scene.DOWNLOAD), "download");
 		string code = null;
 		TANetworkManager.instance.Get(TANetworkManager.instance.user_transferout(GameInfo.instance.Serialize()),
@@ -134,10 +96,10 @@ public class FirstRunTests
 		Host.Boot();
 		Title(run);
 		run.Tap("startButton");
-		TapIn(run, "transferInButton");
-		TypeIn(run, "codeInput", code);
-		TapIn(run, "transferButton");
-		TapIn(run, "DialogUserRegistConfirm(Clone)/okButton");
+		run.TapIn("transferInButton");
+		run.TypeIn("codeInput", code);
+		run.TapIn("transferButton");
+		run.TapIn("DialogUserRegistConfirm(Clone)/okButton");
 		run.Until(() => InScene(defSystem.Scene.ROOM), "room");
 		Assert.Equal(run.server.Users()[0].id, PlayerInfo.instance.getLong(PlayerInfo.eKey.UserID));
 		Assert.Equal("mike", PlayerInfo.instance.getStr(PlayerInfo.eKey.NickName));

@@ -55,6 +55,14 @@ public sealed class GameRun : IDisposable
 		Tap(p_Path);
 	}
 
+	/// <summary>Waits for the input field, lets its dialog slide in, then types into it.</summary>
+	public void TypeIn(string p_Path, string p_Text)
+	{
+		Until(() => Host.Find(p_Path) != null, p_Path);
+		Frames(30);
+		Assert.True(Host.Type(p_Path, p_Text));
+	}
+
 	/// <summary>Script texts are read on with a touch until the condition holds.</summary>
 	public void ReadUntil(Func<bool> p_Cond, string p_What)
 	{
@@ -72,9 +80,7 @@ public sealed class GameRun : IDisposable
 		Until(() => UnityEngine.Object.FindObjectOfType<scn_Title>()?.isInitialized == true, "title");
 		Tap("startButton");
 		TapIn("newGameButton");
-		Until(() => Host.Find("nicknameInput") != null, "nicknameInput");
-		Frames(30);
-		Assert.True(Host.Type("nicknameInput", p_Name));
+		TypeIn("nicknameInput", p_Name);
 		TapIn("registButton");
 		TapIn("DialogUserRegistConfirm(Clone)/okButton");
 		TapIn("Cat" + p_nCat + "/button");

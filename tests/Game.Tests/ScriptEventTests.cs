@@ -4,28 +4,6 @@ using Xunit;
 
 public class ScriptEventTests
 {
-	// ダイアログはスライドインしてからタップを受ける
-	static void TapIn(GameRun run, string p_Path)
-	{
-		run.Until(() => Host.Find(p_Path) != null, p_Path);
-		run.Frames(30);
-		run.Tap(p_Path);
-	}
-
-	// タイトルから新規登録 (名前、最初の猫) してルームへ
-	static void ToRoom(GameRun run)
-	{
-		run.Until(() => Object.FindObjectOfType<scn_Title>()?.isInitialized == true, "title");
-		run.Tap("startButton");
-		TapIn(run, "newGameButton");
-		run.Until(() => Host.Find("nicknameInput") != null, "nickname");
-		Assert.True(Host.Type("nicknameInput", "tama"));
-		TapIn(run, "registButton");
-		TapIn(run, "DialogUserRegistConfirm(Clone)/okButton");
-		TapIn(run, "Cat0/button");
-		TapIn(run, "DialogCatDetail(Clone)/okButton");
-	}
-
 	// 吹き出しの文章 (1文字1ラベル)
 	static string Talk() => string.Concat(Object.FindObjectsOfType<UILabel>()
 		.Where(l => l.text.Length == 1 && l.transform.parent?.parent?.name == "A_fuki(Clone)").Select(l => l.text));
@@ -34,7 +12,7 @@ public class ScriptEventTests
 	public void RoomTutorialsWaitForTouchUnlockFeaturesAndRunOnce()
 	{
 		using var run = new GameRun();
-		ToRoom(run);
+		run.NewPlayer("tama", 0);
 		run.Until(() => Talk() == "tuto_t001", "t001 text");
 		run.Frames(120);
 		Assert.Equal("tuto_t001", Talk());
@@ -62,10 +40,10 @@ public class ScriptEventTests
 	public void SkipAllFromTheFirstTutorial_CompletesTheTutorials()
 	{
 		using var run = new GameRun();
-		ToRoom(run);
+		run.NewPlayer("tama", 0);
 		run.Until(() => Talk() == "tuto_t001", "t001 text");
 		run.Tap("skipButton");
-		TapIn(run, "skipAllCheckBox");
+		run.TapIn("skipAllCheckBox");
 		run.Tap("yesButton");
 		// 全スキップはシナリオ6まで進める (t099 まで完了)。t012 はその一覧に無いので続けて流れる
 		run.Until(() => Talk() == "tuto_t012", "t012 text");
@@ -79,7 +57,7 @@ public class ScriptEventTests
 	public void HellEventFromServer_BannersStaminaBoughtAndUsed_EventAreaBattle()
 	{
 		using var run = new GameRun();
-		ToRoom(run);
+		run.NewPlayer("tama", 0);
 		run.Until(() => Talk() == "tuto_t001", "t001 text");
 		run.Tap("screen");
 		run.Until(() => Talk() == "tuto_t012", "t012 text");
@@ -94,19 +72,19 @@ public class ScriptEventTests
 		GameInfo.EventInfo info = GameInfo.instance.EventInfoGet(6);
 		Assert.Equal(5, info.nStamina);
 		run.Tap("plusButton");
-		TapIn(run, "Dialog(Clone)/button0");
+		run.TapIn("Dialog(Clone)/button0");
 		run.Until(() => info.nStamina == 10, "stamina bought");
 		Assert.Equal(9, GameInfo.instance.myInfo.Dia_Get());
 		run.Until(() => run.Shows("messageLabel: event_stamina_heal_msg"), "stamina bought, said");
-		TapIn(run, "Dialog(Clone)/button0");
+		run.TapIn("Dialog(Clone)/button0");
 		run.Frames(30);
 		run.Tap("ToEventBanner(Clone)");
-		TapIn(run, "veryeasyButton");
+		run.TapIn("veryeasyButton");
 		run.Until(() => run.Shows("AreaMap(Clone)/nameLabel: イベント"), "the event area");
 		run.Tap("Point0");
 		run.Until(() => Talk() == "tuto_t003", "t003 text");
 		run.Tap("screen");
-		TapIn(run, "battleButton");
+		run.TapIn("battleButton");
 		run.Until(() => Talk() == "scn_event_06", "the event scenario");
 		Assert.Equal(9, info.nStamina);
 		run.Tap("screen");
