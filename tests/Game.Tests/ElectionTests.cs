@@ -69,6 +69,9 @@ public class ElectionTests
 		run.TapIn("Election1/buttonInter");
 		run.Until(() => Rows().Length == 2, "interim result");
 		Assert.Equal(new[] { (Name(a), "4", def.c_RankIcon[1]), (Name(b), "1", def.c_RankIcon[2]) }, Rows());
+		run.TapIn("prefDialogElectionResultItem(Clone)/button");	// the first's top supporters
+		run.Until(() => run.Shows("prefDialogElectionResultOshimenItem(Clone)/nameLabel: tama"), "top supporters");
+		Assert.True(run.Shows("prefDialogElectionResultOshimenItem(Clone)/voteNumLabel: 4"));
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
