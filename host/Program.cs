@@ -20,6 +20,7 @@ public static class Host
 		EngineLoop.Reset();
 		def.ColdInit();
 		GameInfo.SavePause(false);		// as in a new process: no save pause left by an earlier run's tutorial
+		DialogPlayerStatus.touchDisable = false;	// nor the header's status/help lock of an earlier run's battle
 		SceneManager.sceneLoaded -= OnSceneLoaded;
 		SceneManager.sceneLoaded += OnSceneLoaded;
 		BuildUI();

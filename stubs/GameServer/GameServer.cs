@@ -132,10 +132,14 @@ public class GameServer : IDisposable
 			code = 404;
 			body = new byte[0];
 		}
-		ctx.Response.StatusCode = code;
-		ctx.Response.ContentLength64 = body.Length;
-		ctx.Response.OutputStream.Write(body, 0, body.Length);
-		ctx.Response.Close();
+		try
+		{
+			ctx.Response.StatusCode = code;
+			ctx.Response.ContentLength64 = body.Length;
+			ctx.Response.OutputStream.Write(body, 0, body.Length);
+			ctx.Response.Close();
+		}
+		catch (Exception e) when (e is ObjectDisposedException || e is HttpListenerException) { }	// stopped while answering
 	}
 
 	//---------------- コンテンツ ----------------
