@@ -17,7 +17,6 @@ public class ElectionTests
 		run.TapIn("DialogLoginBonus(Clone)/okButton");
 		NMyInfo my = GameInfo.instance.myInfo;
 		my.Feauture_Enable(NMyInfo.eFeauture.Election);
-		TutoHelper.instance.Completed(TutoHelper.eTuto.t010_2);
 		my.VoteN_Use(my.VoteN_Get());
 		my.VoteN_Add(p_nTickets);
 		run.TapIn("BarButton(Clone)");
