@@ -6,8 +6,8 @@ using obvitro.network;
 /// <summary>Jobs 16 and 17: the cat box (souls, level up, sell, palace grade-up) and the player's status.</summary>
 public class CatBoxTests
 {
-	// boot, register as the title's registration does (its starter cat), own what p_Own gives, then to SBOX by the footer's box button
-	static GameRun AtBox(System.Action<NMyInfo> p_Own = null)
+	// boot, register as the title's registration does (its starter cat), own what p_Own gives, then on by that footer button
+	static GameRun At(string p_Footer, System.Action<NMyInfo> p_Own)
 	{
 		var run = new GameRun();
 		run.Until(() => Object.FindObjectOfType<scn_Title>()?.isInitialized == true, "title");
@@ -27,7 +27,13 @@ public class CatBoxTests
 		p_Own?.Invoke(GameInfo.instance.myInfo);
 		scn_Download.nextScene = defSystem.Scene.SHOP;
 		GameSystem.SceneMove(defSystem.Scene.DOWNLOAD, () => { });
-		run.Tap("Footer(Clone)/boxButton");
+		run.Tap("Footer(Clone)/" + p_Footer);
+		return run;
+	}
+
+	static GameRun AtBox(System.Action<NMyInfo> p_Own = null)
+	{
+		var run = At("boxButton", p_Own);
 		run.Until(() => GameSystem.currentSceneNo == defSystem.Scene.SBOX && Object.FindObjectOfType<scn_SBox>()?.isInitialized == true, "box");
 		return run;
 	}
@@ -175,6 +181,28 @@ public class CatBoxTests
 		Assert.Equal((1, 0), (cat1.palaceIndex, cat2.palaceIndex));
 		Assert.Equal(cat2.uid, my.palace[0].catUid);
 		Assert.Equal(cat1.uid, my.palace[1].catUid);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void Party_CatDraggedIn_WithinCostLimit()
+	{
+		using var run = At("mapButton", my => { my.Cat_Add(HotdogUtils.CreateNCat("cat02", 0, false)); my.Feauture_Enable(NMyInfo.eFeauture.BattleParty); });
+		NMyInfo mine = GameInfo.instance.myInfo;
+		run.Tap("Point0");
+		run.Frames(120);
+		run.Tap("PartyDraw(Clone)/changeButton");
+		run.Until(() => Host.Find("DialogParty(Clone)/partyCatDrawRoot/CatListDraw(Clone)/container/prefCatInfoDraw(Clone)") != null, "garden cats");
+		run.Frames(60);
+		CatInfoDraw[] cards = Object.FindObjectsOfType<CatInfoDraw>().Where(d => d.GetComponentInParent<DialogParty>() != null).ToArray();
+		CatInfoDraw cat2 = cards.First(d => d.GetComponentInParent<CatListDraw>() != null && d.m_NCat.charID == 2);
+		CatInfoDraw empty = cards.First(d => d.GetComponentInParent<PartyDraw>() != null && d.m_NCat.uid == 0);
+		UICamera.Drag(cat2.dragDrop.gameObject, empty.dropReceiver.gameObject);
+		run.Frames(60);
+		Assert.Contains(cat2.m_NCat.uid, mine.party);
+		int cost = mine.Cat_Find("cat01").Cost_Get() + cat2.m_NCat.Cost_Get();
+		Assert.True(cost <= mine.cost);
+		Assert.True(run.Shows("DialogParty(Clone)/partyDrawRoot/PartyDraw(Clone)/costLabel: " + cost + "/" + mine.cost));
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 }
