@@ -50,6 +50,10 @@ public class GameServer : IDisposable
 	public int Port { get; private set; }
 	public string Origin => "http://127.0.0.1:" + Port;
 	public Func<long> Now = () => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+	/// <summary>Under maintenance every API request is answered 501.</summary>
+	public bool Maintenance;
+	/// <summary>The newest app version released (null: the one the client runs); an older client is told to update (902).</summary>
+	public string AppVersion;
 	/// <summary>Registered users: id, uuid, nickname, the day of the last login bonus, the news read.</summary>
 	public (long id, string uuid, string nickname, string bonusDay, long[] newsRead)[] Users() { lock (m_Lock) return m_Users.Values.Select(u => (u.id, u.uuid, u.nickname, u.bonusDay, u.newsRead.ToArray())).ToArray(); }
 	/// <summary>Purchases started (purchase_start), each with whether purchase_end finished it.</summary>
@@ -226,7 +230,8 @@ public class GameServer : IDisposable
 			try { req = JsonNode.Parse(p_Text).AsObject(); }
 			catch (Exception) { throw new ApiError(400, "bad json"); }
 			var reqHeader = req["header"] as JsonObject ?? new JsonObject();
-			header["version_appli"] = Str(reqHeader["version_app"]);
+			if (Maintenance) throw new ApiError(501, "maintenance");
+			header["version_appli"] = AppVersion ?? Str(reqHeader["version_app"]);
 			string uuid = Str(reqHeader["uuid"]), token = Str(reqHeader["token"]);
 			m_Users.TryGetValue(uuid, out User user);
 			var done = new HashSet<string>();

@@ -63,4 +63,84 @@ public class ConfigErrorTests
 		run.Until(() => PlayerInfo.instance.userID == id, "the account on the new device");
 		Assert.Empty(EngineLoop.Exceptions);
 	}
+
+	/// <summary>At the title, a new player's nickname sent (user_regist).</summary>
+	static void Regist(GameRun run)
+	{
+		run.Until(AtTitle, "title");
+		run.Tap("startButton");
+		run.TapIn("newGameButton");
+		run.Until(() => Host.Find("nicknameInput") != null, "nicknameInput");
+		run.Frames(30);
+		Assert.True(Host.Type("nicknameInput", "tama"));
+		run.TapIn("registButton");
+	}
+
+	/// <summary>The error dialog shows the message; its button taken, the game starts again at the title.</summary>
+	static void TitleAfter(GameRun run, string p_Message, string p_Button = "Dialog(Clone)/button0")
+	{
+		scn_Title title = UnityEngine.Object.FindObjectOfType<scn_Title>();
+		run.Until(() => run.Shows("Dialog(Clone)/messageLabel: " + p_Message), p_Message);
+		run.TapIn(p_Button);
+		run.Until(() => title == null && AtTitle(), "title after " + p_Message);
+	}
+
+	[Fact]
+	public void Errors_Maintenance_VersionUp_ErrorStatus_CommError()
+	{
+		using var run = new GameRun();
+		run.server.Maintenance = true;
+		Regist(run);
+		TitleAfter(run, "dialog_net_msg_maintenance");
+		Assert.Empty(run.server.Users());
+
+		run.server.Maintenance = false;
+		run.server.AppVersion = "1.0.1";
+		string log = Log(() => { Regist(run); TitleAfter(run, "dialog_net_902"); });
+		Assert.Contains("OpenURL: " + def.c_MarketURL, log);
+		Assert.False(PlayerInfo.instance.isRegistered());
+
+		// an error status: its message, then the caller's own answer, no restart
+		run.server.AppVersion = null;
+		run.Tap("startButton");
+		run.TapIn("transferInButton");
+		run.Until(() => Host.Find("codeInput") != null, "codeInput");
+		Assert.True(Host.Type("codeInput", "1"));
+		run.TapIn("transferButton");
+		run.Until(() => run.Shows("Dialog(Clone)/messageLabel: no data\\nエラーコード：[406]"), "406");
+		run.TapIn("Dialog(Clone)/button0");
+		run.Until(() => run.Shows("messageLabel: dialog_transferin_error_message"), "transfer-in refused");
+		run.TapIn("Dialog(Clone)/button0");
+		run.TapIn("DialogTransferIn(Clone)/cancelButton");
+		run.Until(() => Host.Find("DialogTransferIn(Clone)") == null, "transfer-in closed");
+
+		// no server: retry fails again; cancel asks, no keeps trying, yes goes to the title
+		run.server.Dispose();
+		Regist(run);
+		run.Until(() => run.Shows("messageLabel: dialog_net_comm_error"), "comm error");
+		run.TapIn("Dialog(Clone)/button0");
+		run.Until(() => Host.Find("Dialog(Clone)") == null, "retrying");
+		run.Until(() => run.Shows("messageLabel: dialog_net_comm_error\n"), "comm error again");
+		run.TapIn("Dialog(Clone)/button1");
+		run.Until(() => run.Shows("messageLabel: dialog_net_comm_error_reboot"), "reboot question");
+		run.TapIn("Dialog(Clone)/button0");
+		run.Until(() => !run.Shows("dialog_net_comm_error_reboot"), "the retry dialog again");
+		run.TapIn("Dialog(Clone)/button1");
+		TitleAfter(run, "dialog_net_comm_error_reboot", "Dialog(Clone)/button1");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void Error_AccountUnknownToTheServer_Reboots()
+	{
+		using var run = new GameRun();
+		run.NewPlayer("tama", 0);
+		// the server has lost its accounts
+		run.server.Dispose();
+		using var fresh = new GameServer().Start();
+		Environment.SetEnvironmentVariable("GAME_SERVER", fresh.Origin);
+		run.ReadUntil(() => run.Shows("messageLabel: dialog_net_504"), "504");
+		TitleAfter(run, "dialog_net_504");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
 }
