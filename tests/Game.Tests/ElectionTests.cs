@@ -115,6 +115,8 @@ public class ElectionTests
 		run.Until(() => Host.Find("Election1") != null, "election list");
 		Assert.Null(Host.Find("DialogElectionVoteResult(Clone)"));
 		Assert.Equal(1, cat.oshimenTimes);
+		run.TapIn("Election1/buttonResult");	// the final result: my cat the winner
+		run.Until(() => run.Shows("prefDialogElectionResultWinnerItem(Clone)/voteNumLabel: 3"), "final result");
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 }
