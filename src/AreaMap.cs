@@ -95,11 +95,28 @@ public class AreaMap : MonoBehaviour
 		m_OnEvent(scn_Map.eEvent.AreaClose, 0, null);
 	}
 
-	// 戦闘準備 → 開始シナリオ → 戦闘
+	// 助っ人選択 → 戦闘準備 → 開始シナリオ → 戦闘
 	IEnumerator Battle_Exec(int p_nPointNo)
 	{
 		bool a_bWait = true;
 		bool a_bBattle = false;
+		if (GameInfo.instance.myInfo.Feauture_isEnable(NMyInfo.eFeauture.BattleHelper))
+		{
+			// 選ばずに閉じたら助っ人なし
+			DialogBattleHelper a_Helper = DialogBattleHelper.Create(null, (Dialog dialog, string btag) => {
+				if (btag != Dialog.eOK)
+				{
+					GameInfo.instance.helper = null;
+				}
+				dialog.Close(true, (Dialog dialog_) => { a_bWait = false; });
+			});
+			a_Helper.Open();
+			while (a_bWait)
+			{
+				yield return 0;
+			}
+			a_bWait = true;
+		}
 		DialogBattleConfirm a_Dialog = DialogBattleConfirm.Create(null, (Dialog dialog, string btag) => {
 			dialog.Close(true, (Dialog dialog_) => {
 				a_bBattle = (btag == Dialog.eYes);

@@ -1,0 +1,151 @@
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+using obvitro.network;
+
+/// <summary>Jobs 7, 8, 9: world map and area fee, pre-battle setup, the slot battle and its result.</summary>
+public class MapBattleTests
+{
+	static string Talk() => string.Concat(Object.FindObjectsOfType<UILabel>()
+		.Where(l => l.text.Length == 1 && l.transform.parent?.parent?.name == "A_fuki(Clone)").Select(l => l.text));
+
+	static void Read(GameRun run, string p_Text)
+	{
+		run.Until(() => Talk() == p_Text, p_Text);
+		run.Tap("screen");
+	}
+
+	// ダイアログは開き終えてから押せる
+	static void Press(GameRun run, string p_Name)
+	{
+		run.Until(() => Host.Find(p_Name) != null, p_Name);
+		run.Frames(40);
+		run.Tap(p_Name);
+	}
+
+	static int Coin() => CommonUI.instance.header.Coin_Get();
+
+	// 登録はゲームの登録ダイアログと同じ呼び出しで、タイトル → ルーム → バー → フッターでマップへ
+	static void ToMap(GameRun run)
+	{
+		run.Until(() => Object.FindObjectOfType<scn_Title>()?.isInitialized == true, "title");
+		bool done = false;
+		TANetworkManager.instance.Get(TANetworkManager.instance.user_regist("tama", ""), r => {
+			var x = r.Get<ResultUserRegist>();
+			PlayerInfo.instance.UserRegist(x.nickname, x.user_id, x.uuid, x.token, x.regist_date);
+			PlayerInfo.instance.RegisteredSet(true);
+			HotdogUtils.instance.Login_Done();
+			PlayerInfo.Save(true);
+			GameInfo.instance.playMyInfo = x.myInfo;
+			GameInfo.instance.playMyInfo.InitAfterRegist();
+			GameInfo.instance.Party_Apply();
+			GameInfo.Save(true);
+			done = true;
+		}, false);
+		run.Until(() => done, "user_regist");
+		run.Tap("startButton");
+		Read(run, "tuto_t001");
+		Read(run, "tuto_t012");
+		Press(run, "DialogNews(Clone)/closeButton");
+		Press(run, "DialogLoginBonus(Clone)/okButton");
+		run.Tap("BarButton(Clone)");
+		run.Tap("mapButton");
+		Read(run, "tuto_t015");
+		run.Until(() => Talk() == "", "map");
+	}
+
+	// リールを止め続け、会話は読み進めて結果まで
+	static DialogBattleResult Fight(GameRun run)
+	{
+		run.Until(() => {
+			if (Host.Find("Reel_00") != null) Host.Tap("Reel_00");
+			Host.Tap("screen");
+			run.Frames(20);
+			return Object.FindObjectOfType<DialogBattleResult>() != null;
+		}, "battle result", 400);
+		return Object.FindObjectOfType<DialogBattleResult>();
+	}
+
+	static void WinFirstBattle(GameRun run)
+	{
+		run.Tap("Area0/button");
+		run.Tap("Point0");
+		Read(run, "tuto_t003");
+		Press(run, "battleButton");
+		Fight(run);
+		Press(run, "clearButtonRoot/okButton");
+		run.Until(() => Object.FindObjectOfType<WorldMap>() != null && Talk() == "", "map after the win");
+	}
+
+	[Fact]
+	public void Map_LockedAreaSaysWhy_WinOpensPricedArea_LossBackToMap()
+	{
+		using var run = new GameRun();
+		ToMap(run);
+		NMyInfo me = GameInfo.instance.myInfo;
+		run.Tap("Area3/button");
+		run.Until(() => run.Shows(Localization.Get("scn_map_cant_play_yet")), "locked area's reason");
+		Press(run, "DialogMapLocked(Clone)/fade");
+
+		int exp = me.exp;
+		WinFirstBattle(run);
+		Assert.Equal(MapTable.eAREASTAT.CLEARED, me.AreaOpenInfo_Get(1, 0));
+		Assert.True(me.exp > exp);
+
+		int coin = Coin();
+		run.Tap("Area2/button");
+		Press(run, "DialogMapArea(Clone)/okButton");
+		run.Until(() => Host.Find("AreaMap(Clone)/pointRoot/Point0") != null, "area 2 points");
+		Assert.Equal(coin - 50, Coin());
+		run.Tap("Point0");
+		Press(run, "DialogBattleHelper(Clone)/closeButton");
+		Press(run, "battleButton");
+		DialogBattleResult lost = Fight(run);
+		Assert.True(lost.continueButtonRoot.activeSelf);
+		Press(run, "continueButtonRoot/giveupButton");
+		run.Until(() => GameSystem.currentSceneNo == defSystem.Scene.MAP && Object.FindObjectOfType<WorldMap>() != null, "map after the loss");
+		Assert.NotEqual(MapTable.eAREASTAT.CLEARED, me.AreaOpenInfo_Get(1, 2));
+	}
+
+	static JsonNode Post(GameServer p_Server, JsonObject p_Header, string p_Action, JsonObject p_Data)
+	{
+		using var http = new HttpClient();
+		var body = new JsonObject { ["header"] = p_Header, ["requests"] = new JsonArray(new JsonObject { ["action"] = p_Action, ["data"] = p_Data }) };
+		return JsonNode.Parse(http.PostAsync(p_Server.Origin + "/php/" + def.c_NetApiGet, new StringContent(body.ToJsonString())).Result.Content.ReadAsStringAsync().Result)["results"][0]["data"];
+	}
+
+	// 他のプレイヤーが戦闘で助っ人を公開しておく
+	static JsonObject OtherPlayersHelper(GameServer p_Server)
+	{
+		JsonNode reg = Post(p_Server, new JsonObject(), "user_regist", new JsonObject { ["nickname"] = "mike" });
+		var header = new JsonObject { ["uuid"] = (string)reg["uuid"], ["token"] = (string)reg["token"] };
+		Post(p_Server, header, "user_modify", new JsonObject {
+			["helper_cat"] = 2, ["helper_cat_rank"] = 0, ["helper_cat_level"] = 3, ["helper_item0"] = 0, ["helper_item1"] = 0, ["helper_item2"] = 0 });
+		return header;
+	}
+
+	[Fact]
+	public void Setup_HelperFromServer_BetTakesCoins_StartPublishesHelper()
+	{
+		using var run = new GameRun();
+		JsonObject mike = OtherPlayersHelper(run.server);
+		ToMap(run);
+		WinFirstBattle(run);
+
+		run.Tap("Area0/button");
+		run.Tap("Point0");
+		Press(run, "DialogBattleHelper(Clone)/contentGrid/prefDialogItemListItemL(Clone)/okButton");
+		run.Until(() => run.Shows("nicknameLabel: mike"), "helper in the confirm");
+		Assert.Equal(2, GameInfo.instance.helper.charID);
+		Press(run, "betButton");
+		run.Until(() => run.Shows("betLabel: x100"), "bet level 1");
+		int coin = Coin();
+		Press(run, "battleButton");
+		run.Until(() => GameSystem.currentSceneNo == defSystem.Scene.BATTLE, "battle");
+		Assert.Equal(coin - 100, Coin());
+		Assert.Equal(1, GameInfo.instance.betLevel);
+		Assert.Contains("\"helperNickname\":\"tama\"", Post(run.server, mike, "helper_get", new JsonObject()).ToJsonString());
+	}
+}
