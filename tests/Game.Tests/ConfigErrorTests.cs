@@ -34,6 +34,13 @@ public class ConfigErrorTests
 		string mail = Log(() => { run.Tap("DialogConfig(Clone)/supportButton"); run.Frames(5); });
 		Assert.Contains("showEmailComposer to=" + def.c_SupportEMail, mail);
 
+		string web = Log(() => { run.Tap("DialogConfig(Clone)/termsButton"); run.TapIn("DialogWebView(Clone)/closeButton"); });
+		Assert.Contains("UniWebView.Load " + def.c_KiyakuURL, web);
+		run.Until(() => Host.Find("DialogWebView(Clone)") == null, "web view closed");
+		run.Tap("DialogConfig(Clone)/diaButton");
+		run.Until(() => run.Shows("freeNumLabel: " + GameInfo.instance.myInfo.nDiaFree), "dia balance");
+		run.TapIn("DialogDiaConfirm(Clone)/closeButton");
+		run.Until(() => Host.Find("DialogDiaConfirm(Clone)") == null, "dia balance closed");
 		run.Tap("DialogConfig(Clone)/transferButton");
 		run.TapIn("DialogTransferConfirm(Clone)/okButton");
 		run.TapIn("DialogTransferConfirm2(Clone)/yesButton");
