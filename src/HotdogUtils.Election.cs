@@ -107,6 +107,21 @@ public partial class HotdogUtils
 					yield return 0;
 				}
 
+				// 推しメンなら猫に推しんぼが付く演出 (規定回数でレベルアップ).
+				if ( a_bOshimen ){
+					a_bWait = true;
+					DialogCatDetail	a_Detail = DialogCatDetail.CreateWithOshimen( DialogCatDetail.eInfoType.ElectionReward, a_MyInfo.cats[ a_Vote.cat_uid ], true, false, null,
+							( Dialog dialog, string btag ) => {
+								dialog.Close( true, ( Dialog dialog_ ) => {
+									a_bWait = false;
+								} );
+							} );
+					a_Detail.Open();
+					while ( a_bWait ){
+						yield return 0;
+					}
+				}
+
 				// 受け取りをサーバーに送信.
 				TANetworkManager.instance.Get( TANetworkManager.instance.election_result_vote_accept( a_Vote.uid ), ( Results results ) => {}, false );
 				a_bShown = true;

@@ -110,6 +110,7 @@ public class ElectionTests
 		Assert.True(Object.FindObjectOfType<DialogElectionVoteResultReward>().oshimenRoot.gameObject.activeSelf);
 		Assert.Equal(1, cat.oshimenTimes);
 		run.TapIn("DialogElectionVoteResultReward(Clone)/okButton");
+		run.TapIn("DialogCatDetail(Clone)/okButton");	// the cat's oshimen stamp added
 		run.TapIn("DialogElection(Clone)/closeButton");
 		run.TapIn("VoteButton(Clone)");	// accepted: not shown again
 		run.Until(() => Host.Find("Election1") != null, "election list");
