@@ -75,17 +75,22 @@ public static class Host
 
 	public static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 
-	/// <summary>The first active object whose name, or the end of whose path, is the given text.</summary>
+	/// <summary>The first active object whose name, or the end of whose path, is the given text; else the uGUI button showing that text.</summary>
 	public static GameObject Find(string p_NameOrPath) => UnityEngine.Object.FindObjectsOfType<Transform>()
-		.FirstOrDefault(t => t.name == p_NameOrPath || (p_NameOrPath.Contains('/') && ("/" + PathOf(t)).EndsWith("/" + p_NameOrPath)))?.gameObject;
+		.FirstOrDefault(t => t.name == p_NameOrPath || (p_NameOrPath.Contains('/') && ("/" + PathOf(t)).EndsWith("/" + p_NameOrPath)))?.gameObject
+		?? UguiButtons().FirstOrDefault(b => UguiLabel(b) == p_NameOrPath)?.gameObject;
+
+	static UnityEngine.UI.Button[] UguiButtons() => UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>();
+	static string UguiLabel(UnityEngine.UI.Button b) => b.GetComponentsInChildren<UnityEngine.UI.Text>().FirstOrDefault()?.text;
 
 	/// <summary>NGUI's click on that object, else the IMGUI button of that label in the next OnGUI pass; "screen" touches the screen (Input's mouse button for one frame).</summary>
 	public static bool Tap(string p_NameOrPath)
 	{
 		GameObject go = Find(p_NameOrPath);
 		IPointerUpHandler up = go?.GetComponents<MonoBehaviour>().OfType<IPointerUpHandler>().FirstOrDefault();
+		IPointerClickHandler click = go?.GetComponents<MonoBehaviour>().OfType<IPointerClickHandler>().FirstOrDefault();
 		if (p_NameOrPath == "screen") Input.Touch();
-		else if (up != null) { var e = new PointerEventData(); (up as IPointerDownHandler)?.OnPointerDown(e); up.OnPointerUp(e); (up as IPointerClickHandler)?.OnPointerClick(e); }
+		else if (up != null || click != null) { var e = new PointerEventData(); (up as IPointerDownHandler)?.OnPointerDown(e); up?.OnPointerUp(e); click?.OnPointerClick(e); }
 		else if (go != null) UICamera.Click(go);
 		else if (GUI.LastButtons.Contains(p_NameOrPath)) GUI.PressNext(p_NameOrPath);
 		else return false;
@@ -100,10 +105,10 @@ public static class Host
 		return input != null;
 	}
 
-	static bool Clickable(GameObject go) => go.GetComponents<MonoBehaviour>().Any(c => c is IPointerUpHandler || c.GetType().GetMethod("OnClick",
+	static bool Clickable(GameObject go) => go.GetComponents<MonoBehaviour>().Any(c => c is IPointerUpHandler || c is IPointerClickHandler || c.GetType().GetMethod("OnClick",
 		System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null);
 
-	/// <summary>The active UI: each label's text with its path, each clickable object, the IMGUI buttons of the last frame.</summary>
+	/// <summary>The active UI: each label's text with its path, each clickable object, each uGUI button's text, the IMGUI buttons of the last frame.</summary>
 	public static string Show()
 	{
 		var sb = new StringBuilder();
@@ -111,6 +116,7 @@ public static class Host
 			if (label.enabled && label.text.Length > 0) sb.AppendLine("label " + PathOf(label.transform) + ": " + label.text.Replace("\n", "\\n"));
 		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
 			if (Clickable(t.gameObject)) sb.AppendLine("button " + PathOf(t));
+		foreach (UnityEngine.UI.Button b in UguiButtons()) sb.AppendLine("ugui " + UguiLabel(b));
 		foreach (string b in GUI.LastButtons) sb.AppendLine("gui " + b);
 		return sb.ToString();
 	}
@@ -141,9 +147,10 @@ public static class Host
 	/// <summary>Unity's quit: OnApplicationQuit to every behaviour (the game saves its data).</summary>
 	public static void Quit() => EngineLoop.Broadcast("OnApplicationQuit");
 
-	public static void Main()
+	/// <summary>An argument names the boot scene's initScene (a debug build's TEST, TEST_NET); NOTICE without.</summary>
+	public static void Main(string[] args)
 	{
-		Boot();
+		Boot(args.Length > 0 ? Enum.Parse<defSystem.Scene>(args[0]) : defSystem.Scene.NOTICE);
 		EngineLoop.Frame();
 		Run(Console.In, Console.Out);
 		Quit();

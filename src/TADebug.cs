@@ -360,6 +360,42 @@ public class TADebug : MonoBehaviour
         // =============================================================
         // GUI描画
         // =============================================================
+        /// <summary>
+        /// デバッグ中 (GameInfo.isDebug) だけ開閉ボタンを出し、表示中は各ツールバーで選んだウィンドウ
+        /// (Open で開いたものも) を描く
+        /// </summary>
+        void OnGUI()
+        {
+            if(GameInfo.instance == null || !GameInfo.instance.isDebug)
+                return;
+            GUI.skin = skin;
+            GUIMatrixSet();
+            if(GUILayout.Button(s_bVisible ? "DEBUG OFF" : "DEBUG ON"))
+            {
+                s_bVisible	=	!s_bVisible;
+            }
+            if(s_bVisible)
+            {
+                selectedToolbar0	=	ToolbarDraw(selectedToolbar0, selectLabel0, s_ToolbarInfo0);
+                selectedToolbar		=	ToolbarDraw(selectedToolbar, selectLabel, s_ToolbarInfo);
+            }
+            GUIMatrixClear();
+        }
+
+        static int ToolbarDraw( int p_nSelected, string[] p_Labels, Dictionary<guiDrawDelegate, stDrawInfo> p_Info )
+        {
+            if(p_Labels == null || p_Labels.Length == 0)
+                return 0;
+            p_nSelected = Math.Min(GUILayout.Toolbar(p_nSelected, p_Labels), p_Labels.Length - 1);
+            int nIndex = 0;
+            foreach(stDrawInfo Val in p_Info.Values.ToArray())
+            {
+                if(nIndex++ == p_nSelected || Val.m_bVisible)
+                    Val.m_Delegate(Val.m_WindowID);
+            }
+            return p_nSelected;
+        }
+
         public void OnGuiDrawButtonWindow( int p_WindowID )
         {
             m_ButtonRect = GUI.Window( p_WindowID, m_ButtonRect, onButtonWindow, "SWITCH" );

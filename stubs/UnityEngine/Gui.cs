@@ -42,6 +42,11 @@ namespace UnityEngine
 	public class GUILayout
 	{
 		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Pressed(text); }
+		public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] options)
+		{
+			for (int i = 0; i < texts.Length; i++) if (GUI.Pressed(texts[i])) selected = i;
+			return selected;
+		}
 		public static void Label(string text, params GUILayoutOption[] options) { }
 		public static void Space(float pixels) { }
 		public static void BeginVertical(params GUILayoutOption[] options) { }

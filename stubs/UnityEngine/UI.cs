@@ -30,10 +30,11 @@ namespace UnityEngine.UI
 	public class Selectable : UIBehaviour { }
 	public class Graphic : UIBehaviour { }
 	public class MaskableGraphic : Graphic { }
-	public class Button : Selectable
+	public class Button : Selectable, EventSystems.IPointerClickHandler
 	{
 		public class ButtonClickedEvent : UnityEvent { }
 		public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
+		public void OnPointerClick(EventSystems.PointerEventData eventData) { if (isActiveAndEnabled) onClick.Invoke(); }
 	}
 	public class Text : MaskableGraphic
 	{

@@ -1,0 +1,58 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Job 30: the debug scenes from a debug build's boot (init scene TEST / TEST_NET) and the TADebug overlay.</summary>
+public class DebugSceneTests
+{
+	static bool InScene(defSystem.Scene p_Scene) => GameSystem.currentSceneNo == p_Scene && Object.FindObjectOfType<SceneBase>()?.isInitialized == true;
+
+	static GameRun Test()
+	{
+		var run = new GameRun(defSystem.Scene.TEST);
+		run.Until(() => InScene(defSystem.Scene.TEST), "TEST");
+		return run;
+	}
+
+	[Fact]
+	public void DataBrowserAndOverlayCheatsThenCacheClear()
+	{
+		using var run = Test();
+		run.Tap("キャット");
+		run.Tap("003:ミケ");
+		run.Until(() => run.Shows("DialogCatDetail(Clone)/catDetailRoot/prefCatDetailDraw(Clone)/nameLabel: ミケ"), "cat row opened");
+
+		run.Tap("DEBUG ON");
+		run.Tap("コイン +1000");
+		run.Until(() => run.Shows("coinNumLabel: 2000"), "coin cheat");
+		run.Tap("CahceClear");
+		run.Until(() => Object.FindObjectOfType<scn_Title>()?.isInitialized == true, "title after cache clear");
+		Assert.Equal(1, PlayerPrefs.GetInt("AssetBundleForceDownload"));
+	}
+
+	[Fact]
+	public void GalleryOpensADialog()
+	{
+		using var run = Test();
+		run.Tap("DEBUG ON");
+		run.Tap("Design画面へ");
+		run.Until(() => InScene(defSystem.Scene.DESIGN), "DESIGN");
+		run.Tap("シナリオスキップ確認");
+		run.TapIn("DialogSkipConfirm(Clone)/noButton");
+		run.Until(() => Host.Find("DialogSkipConfirm(Clone)") == null, "dialog closed");
+	}
+
+	[Fact]
+	public void ApiTesterRequestsReachTheServer()
+	{
+		using var run = new GameRun(defSystem.Scene.TEST_NET);
+		run.Until(() => InScene(defSystem.Scene.TEST_NET), "TEST_NET");
+		run.Tap("登録");
+		run.Tap("UserRegist");
+		run.Until(() => run.server.Users().Count() == 1, "user_regist");
+		var label = Object.FindObjectOfType<scn_TestNet>().messageLabel;
+		run.Until(() => label.text.Contains(run.server.Users()[0].uuid), "ids shown");
+		run.Tap("UserModify");
+		run.Until(() => run.server.Users()[0].nickname == "testnick", "user_modify");
+	}
+}
