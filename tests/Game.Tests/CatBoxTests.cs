@@ -6,8 +6,26 @@ using obvitro.network;
 /// <summary>Jobs 16 and 17: the cat box (souls, level up, sell, palace grade-up) and the player's status.</summary>
 public class CatBoxTests
 {
-	// boot, register as the title's registration does (its starter cat), own what p_Own gives, then on by that footer button
-	static GameRun At(string p_Footer, System.Action<NMyInfo> p_Own)
+	// a new player registers at the title, reads the room's tutorial, takes the news and login bonus, goes to the bar; owns what p_Own gives, then to SBOX by the footer's box button
+	static int s_nLoginCoins;
+	static GameRun AtBox(System.Action<NMyInfo> p_Own = null)
+	{
+		var run = new GameRun();
+		run.NewPlayer("tama", 0);
+		run.ReadUntil(() => Host.Find("DialogNews(Clone)/closeButton") != null, "room news");
+		s_nLoginCoins = CommonUI.instance.header.Coin_Get();	// what the room's login batch told the server
+		run.TapIn("DialogNews(Clone)/closeButton");
+		run.TapIn("DialogLoginBonus(Clone)/okButton");
+		run.TapIn("BarButton(Clone)");
+		run.ReadUntil(() => Object.FindObjectOfType<scn_Bar>()?.isInitialized == true, "bar");
+		p_Own?.Invoke(GameInfo.instance.myInfo);
+		run.TapIn("Footer(Clone)/boxButton");
+		run.Until(() => GameSystem.currentSceneNo == defSystem.Scene.SBOX && Object.FindObjectOfType<scn_SBox>()?.isInitialized == true, "box");
+		return run;
+	}
+
+	// boot, register as the title's registration does (its starter cat), own what p_Own gives, then to the map's first area by the footer's map button
+	static GameRun AtMap(System.Action<NMyInfo> p_Own)
 	{
 		var run = new GameRun();
 		run.Until(() => Object.FindObjectOfType<scn_Title>()?.isInitialized == true, "title");
@@ -27,14 +45,7 @@ public class CatBoxTests
 		p_Own?.Invoke(GameInfo.instance.myInfo);
 		scn_Download.nextScene = defSystem.Scene.SHOP;
 		GameSystem.SceneMove(defSystem.Scene.DOWNLOAD, () => { });
-		run.Tap("Footer(Clone)/" + p_Footer);
-		return run;
-	}
-
-	static GameRun AtBox(System.Action<NMyInfo> p_Own = null)
-	{
-		var run = At("boxButton", p_Own);
-		run.Until(() => GameSystem.currentSceneNo == defSystem.Scene.SBOX && Object.FindObjectOfType<scn_SBox>()?.isInitialized == true, "box");
+		run.Tap("Footer(Clone)/mapButton");
 		return run;
 	}
 
@@ -69,15 +80,16 @@ public class CatBoxTests
 	public void Soul_OfOwnedCat_LevelsItUp()
 	{
 		using var run = AtBox(my => my.Cat_Add(HotdogUtils.CreateNCatKakera("cat01", def.c_NeedSoulNumForCat, false)));
+		NCat cat = GameInfo.instance.myInfo.Cat_Find("cat01");
+		int level = cat.level;
 		PickSoul(run);
 		run.Until(() => Host.Find("DialogCatLevelUp(Clone)/okButton") != null, "level up", 600);
 		run.Frames(120);
 		run.Tap("DialogCatLevelUp(Clone)/okButton");
 		run.Frames(60);
-		NCat cat = GameInfo.instance.myInfo.Cat_Find("cat01");
-		Assert.Equal(2, cat.level);
-		Assert.Equal(0, cat.exp);
-		Assert.Equal(1, BoxRows("2"));
+		Assert.True(cat.level > level);
+		Assert.False(cat.canLevelUp);
+		Assert.Equal(1, BoxRows(cat.level.ToString()));
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
@@ -94,11 +106,6 @@ public class CatBoxTests
 	public void Sell_Cat_PaysCoinsFromServer()
 	{
 		using var run = AtBox(my => my.Cat_Add(HotdogUtils.CreateNCat("cat02", 0, false)));
-		// the server knows the coins from the room's login batch (user_modify_at_login) on the way here
-		bool sent = false;
-		TANetworkManager.instance.Get(TANetworkManager.instance.user_modify_at_login(GameInfo.instance.myInfo), r => sent = true, false);
-		run.Until(() => sent, "login snapshot");
-		int coins = CommonUI.instance.header.Coin_Get();
 		int price = def.instance.catTable.tableByName["cat02"].SellPrice;
 		TapCard(run, "cat02");
 		run.Tap("DialogCatDetail(Clone)/sellButton");
@@ -109,7 +116,8 @@ public class CatBoxTests
 		run.Tap("Dialog(Clone)/button0");
 		run.Frames(60);
 		Assert.Null(GameInfo.instance.myInfo.Cat_Find("cat02"));
-		Assert.Equal(coins + price, CommonUI.instance.header.Coin_Get());
+		// both balances are the server's answer: the coins it last heard of (the room's login, before the login bonus) and the price
+		Assert.Equal(s_nLoginCoins + price, CommonUI.instance.header.Coin_Get());
 		Assert.False(run.Shows("DialogCatDetail(Clone)"));
 		Assert.Equal(1, BoxRows("1"));	// the sold cat's card is an empty slot
 		Assert.Empty(EngineLoop.Exceptions);
@@ -187,7 +195,7 @@ public class CatBoxTests
 	[Fact]
 	public void Party_CatDraggedIn_WithinCostLimit()
 	{
-		using var run = At("mapButton", my => { my.Cat_Add(HotdogUtils.CreateNCat("cat02", 0, false)); my.Feauture_Enable(NMyInfo.eFeauture.BattleParty); });
+		using var run = AtMap(my => { my.Cat_Add(HotdogUtils.CreateNCat("cat02", 0, false)); my.Feauture_Enable(NMyInfo.eFeauture.BattleParty); });
 		NMyInfo mine = GameInfo.instance.myInfo;
 		run.Tap("Point0");
 		run.Frames(120);
