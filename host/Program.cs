@@ -21,6 +21,18 @@ public static class Host
 		def.ColdInit();
 		GameInfo.SavePause(false);		// as in a new process: no save pause left by an earlier run's tutorial
 		DialogPlayerStatus.touchDisable = false;	// nor the header's status/help lock of an earlier run's battle
+		DialogPlayerStatus.isEnable = false;
+		ButtonProxy.ColdInit();		// nor the touch/button locks and pauses a run left mid-script, mid-dialog or mid-battle
+		TouchPad.isDisable = false;
+		TouchDisable.isDisable = false;
+		UIButtonTween.disableAll = false;
+		UIButtonTween.clearOnClick();
+		UIButtonTween.MaskTarget_Clear();
+		UIButtonTween.MaskTarget_Ignore(false);
+		TAMonoBehaviour.Continue();
+		Loading.longLoading = false;
+		def.c_bForceCommError = false;		// the debug menu's toggles
+		def.c_DbgForceResoureVersionUp = false;
 		SceneManager.sceneLoaded -= OnSceneLoaded;
 		SceneManager.sceneLoaded += OnSceneLoaded;
 		BuildUI();

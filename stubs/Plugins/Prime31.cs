@@ -59,6 +59,13 @@ namespace Prime31
 			s_TestOrderId = orderId;
 		}
 
+		// テスト専用：新しい端末とストアアカウント（次の購入は失敗、所有品なし）
+		public static void TestNewStore()
+		{
+			s_TestOrderId = null;
+			s_Owned.Clear();
+		}
+
 		public static void init(string publicKey)
 		{
 			Debug.Log("GoogleIAB.init " + publicKey);

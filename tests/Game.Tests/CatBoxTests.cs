@@ -63,6 +63,8 @@ public class CatBoxTests
 	public void Soul_Enough_BecomesCat()
 	{
 		using var run = AtBox(my => my.Cat_Add(HotdogUtils.CreateNCatKakera("cat02", def.c_NeedSoulNumForCat, false)));
+		run.ReadUntil(() => Host.Find("A_fuki(Clone)") == null, "t016 read");	// a ripe soul starts the soul tutorial, which opens the palace
+		Assert.True(GameInfo.instance.myInfo.Feauture_isEnable(NMyInfo.eFeauture.Palace));
 		PickSoul(run);
 		run.Until(() => Host.Find("DialogCatGet(Clone)/okButton") != null, "cat got", 1200);
 		Assert.True(run.Shows("DialogCatGet(Clone)/titleLabel: cat02"));

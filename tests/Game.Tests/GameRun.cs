@@ -21,6 +21,7 @@ public sealed class GameRun : IDisposable
 		dataDir = p_DataDir ?? Directory.CreateTempSubdirectory("catslot").FullName;
 		Environment.SetEnvironmentVariable("GAME_SERVER", server.Origin);
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+		Prime31.GoogleIAB.TestNewStore();	// a paid test that failed leaves no purchase for the next run
 		Host.Boot(p_InitScene);
 	}
 
