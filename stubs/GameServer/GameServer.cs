@@ -136,6 +136,12 @@ public class GameServer : IDisposable
 			code = 404;
 			body = new byte[0];
 		}
+		catch (Exception e)	// answered as a server error (on this pool thread it would end the whole process)
+		{
+			Console.Error.WriteLine("GameServer: " + e);
+			code = 500;
+			body = new byte[0];
+		}
 		try
 		{
 			ctx.Response.StatusCode = code;
@@ -143,7 +149,7 @@ public class GameServer : IDisposable
 			ctx.Response.OutputStream.Write(body, 0, body.Length);
 			ctx.Response.Close();
 		}
-		catch (Exception e) when (e is ObjectDisposedException || e is HttpListenerException) { }	// stopped while answering
+		catch (Exception e) when (e is InvalidOperationException || e is HttpListenerException) { }	// stopped while answering (its response already aborted)
 	}
 
 	//---------------- コンテンツ ----------------
