@@ -93,11 +93,13 @@ public class ElectionTests
 	}
 
 	[Fact]
-	public void AfterTheEnd_TheResultCheckShowsMyCatsRankAndOshimenOnce()
+	public void AfterTheEnd_TheResultCheckShowsMyCatsRank_ItsOshimenStampLevelsItUp_Once()
 	{
 		using var run = AtElection(3);
 		run.TapIn("Election1/buttonVote");
 		NCat cat = Vote(run, 0);
+		cat.oshimenTimes = def.c_OshimenLevelUpTimes - 1;	// stamps from earlier elections
+		int exp = cat.exp;
 		run.TapIn("DialogElectionVoteConfirm(Clone)/okButton");
 		run.TapIn("DialogElectionSelect(Clone)/closeButton");
 		run.TapIn("DialogElection(Clone)/closeButton");
@@ -107,15 +109,19 @@ public class ElectionTests
 		run.TapIn("DialogElectionVoteResult(Clone)/okButton");
 		Assert.Equal(new[] { (Name(cat), "3", def.c_RankIcon[1]) }, Rows());
 		run.Until(() => Host.Find("DialogElectionVoteResultReward(Clone)/okButton") != null, "reward");
-		Assert.True(Object.FindObjectOfType<DialogElectionVoteResultReward>().oshimenRoot.gameObject.activeSelf);
-		Assert.Equal(1, cat.oshimenTimes);
+		var reward = Object.FindObjectOfType<DialogElectionVoteResultReward>();
+		Assert.True(reward.oshimenRoot.gameObject.activeSelf && reward.evoRoot.gameObject.activeSelf);
 		run.TapIn("DialogElectionVoteResultReward(Clone)/okButton");
-		run.TapIn("DialogCatDetail(Clone)/okButton");	// the cat's oshimen stamp added
+		run.Until(() => Host.Find("DialogCatLevelUp(Clone)/okButton") != null, "the stamp added in the cat detail: the set count levels it up");
+		run.Frames(120);
+		run.Tap("DialogCatLevelUp(Clone)/okButton");
+		run.TapIn("DialogCatDetail(Clone)/okButton");
+		Assert.Equal((0, exp + def.c_SoulBonusAtOshimenLevelUp), (cat.oshimenTimes, cat.exp));
 		run.TapIn("DialogElection(Clone)/closeButton");
 		run.TapIn("VoteButton(Clone)");	// accepted: not shown again
 		run.Until(() => Host.Find("Election1") != null, "election list");
 		Assert.Null(Host.Find("DialogElectionVoteResult(Clone)"));
-		Assert.Equal(1, cat.oshimenTimes);
+		Assert.Equal(0, cat.oshimenTimes);
 		run.TapIn("Election1/buttonResult");	// the final result: my cat the winner
 		run.Until(() => run.Shows("prefDialogElectionResultWinnerItem(Clone)/voteNumLabel: 3"), "final result");
 		Assert.Empty(EngineLoop.Exceptions);
