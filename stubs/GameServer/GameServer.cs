@@ -54,6 +54,8 @@ public class GameServer : IDisposable
 	public bool Maintenance;
 	/// <summary>The newest app version released (null: the one the client runs); an older client is told to update (902).</summary>
 	public string AppVersion;
+	/// <summary>The data version (master's version_data); a version-checked request from older data is told to update (903).</summary>
+	public int DataVersion;
 	/// <summary>Registered users: id, uuid, nickname, the day of the last login bonus, the news read.</summary>
 	public (long id, string uuid, string nickname, string bonusDay, long[] newsRead)[] Users() { lock (m_Lock) return m_Users.Values.Select(u => (u.id, u.uuid, u.nickname, u.bonusDay, u.newsRead.ToArray())).ToArray(); }
 	/// <summary>Purchases started (purchase_start), each with whether purchase_end finished it.</summary>
@@ -64,6 +66,7 @@ public class GameServer : IDisposable
 		p_Dir ??= AppContext.BaseDirectory;
 		m_Master = JsonNode.Parse(File.ReadAllText(Path.Combine(p_Dir, "master.json"))).AsObject();
 		m_BundleDir = Path.Combine(p_Dir, "bundles");
+		DataVersion = (int)(m_Master["version_data"] ?? 1);
 	}
 
 	/// <summary>Listens on 127.0.0.1:p_nPort (0 = a free port) and serves in the background.</summary>
@@ -237,6 +240,7 @@ public class GameServer : IDisposable
 			catch (Exception) { throw new ApiError(400, "bad json"); }
 			var reqHeader = req["header"] as JsonObject ?? new JsonObject();
 			if (Maintenance) throw new ApiError(501, "maintenance");
+			if (Long(reqHeader["version_check"]) == 1 && Long(reqHeader["version_data"]) < DataVersion) throw new ApiError(903, "data version");
 			header["version_appli"] = AppVersion ?? Str(reqHeader["version_app"]);
 			string uuid = Str(reqHeader["uuid"]), token = Str(reqHeader["token"]);
 			m_Users.TryGetValue(uuid, out User user);
@@ -276,7 +280,7 @@ public class GameServer : IDisposable
 
 	JsonObject Common(User user) => new JsonObject
 	{
-		["version_appli"] = "", ["version_api"] = "", ["version_data"] = (int)(m_Master["version_data"] ?? 1),
+		["version_appli"] = "", ["version_api"] = "", ["version_data"] = DataVersion,
 		["last_login_date"] = Date(user?.lastLogin ?? 0), ["login_bonus"] = 0,
 	};
 

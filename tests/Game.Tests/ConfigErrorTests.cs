@@ -150,4 +150,25 @@ public class ConfigErrorTests
 		TitleAfter(run, "dialog_net_504");
 		Assert.Empty(EngineLoop.Exceptions);
 	}
+
+	[Fact]
+	public void Error_DataUpdate_RestartsAndTakesTheNewData()
+	{
+		using var run = new GameRun();
+		run.NewPlayer("tama", 0);
+		run.ReadUntil(() => Host.Find("DialogNews(Clone)/closeButton") != null, "news");
+		run.TapIn("DialogNews(Clone)/closeButton");
+		run.TapIn("DialogLoginBonus(Clone)/okButton");
+		// the server's data updated while the player is in the room; the bar asks with a version check
+		run.server.DataVersion = 2;
+		run.TapIn("BarButton(Clone)");
+		run.ReadUntil(() => run.Shows("messageLabel: dialog_net_903"), "903");
+		TitleAfter(run, "dialog_net_903");
+		run.Tap("startButton");
+		run.Until(() => GameSystem.currentSceneNo == defSystem.Scene.ROOM, "room");
+		Assert.Equal("2", PlayerInfo.instance.getStr(PlayerInfo.eKey.VersionData));
+		run.Frames(120);
+		Assert.False(run.Shows("dialog_net_903"));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
 }
