@@ -80,7 +80,7 @@ public class MapBattleTests
 	}
 
 	[Fact]
-	public void Map_LockedAreaSaysWhy_WinOpensPricedArea_LossBackToMap()
+	public void Map_LockedAreaSaysWhy_WinOpensPricedArea_FeeRefundedWhenLeft()
 	{
 		using var run = new GameRun();
 		ToMap(run);
@@ -99,14 +99,8 @@ public class MapBattleTests
 		Press(run, "DialogMapArea(Clone)/okButton");
 		run.Until(() => Host.Find("AreaMap(Clone)/pointRoot/Point0") != null, "area 2 points");
 		Assert.Equal(coin - 50, Coin());
-		run.Tap("Point0");
-		Press(run, "DialogBattleHelper(Clone)/closeButton");
-		Press(run, "battleButton");
-		DialogBattleResult lost = Fight(run);
-		Assert.True(lost.continueButtonRoot.activeSelf);
-		Press(run, "continueButtonRoot/giveupButton");
-		run.Until(() => GameSystem.currentSceneNo == defSystem.Scene.MAP && Object.FindObjectOfType<WorldMap>() != null, "map after the loss");
-		Assert.NotEqual(MapTable.eAREASTAT.CLEARED, me.AreaOpenInfo_Get(1, 2));
+		run.Tap("AreaMap(Clone)/backButton");
+		run.Until(() => Coin() == coin, "fee refunded when the area is left");
 	}
 
 	static JsonNode Post(GameServer p_Server, JsonObject p_Header, string p_Action, JsonObject p_Data)
@@ -145,5 +139,32 @@ public class MapBattleTests
 		run.Until(() => { Host.Tap("screen"); run.Frames(20); return GameSystem.currentSceneNo == defSystem.Scene.BATTLE; }, "battle", 300);
 		Assert.Equal(coin - 100, Coin());
 		Assert.Equal(1, GameInfo.instance.betLevel);
+	}
+
+	[Fact]
+	public void Battle_PauseAndBack_ContinueWithDia_GiveUpBackToMap()
+	{
+		using var run = new GameRun();
+		ToMap(run);
+		WinFirstBattle(run);
+		run.Tap("Area2/button");
+		Press(run, "DialogMapArea(Clone)/okButton");
+		run.Tap("Point0");
+		Press(run, "DialogBattleHelper(Clone)/closeButton");
+		Press(run, "battleButton");
+		run.Until(() => { Host.Tap("screen"); run.Frames(20); return Host.Find("Reel_00") != null; }, "reels", 300);
+		Press(run, "pauseButton");
+		Assert.Equal(0f, Time.timeScale);
+		Press(run, "DialogPause(Clone)/retreatButton");
+		Press(run, "giveupButtonRoot/backButton");
+		run.Until(() => Time.timeScale == 1f, "battle resumed");
+		Fight(run);
+		int dia = CommonUI.instance.header.Dia_Get();
+		Press(run, "continueButtonRoot/btn_0");
+		run.Until(() => CommonUI.instance.header.HP_Get() > 0 && Object.FindObjectOfType<DialogBattleResult>() == null, "battle goes on");
+		Assert.Equal(dia - def.c_NeedDiaNumContinue, CommonUI.instance.header.Dia_Get());
+		Fight(run);
+		Press(run, "continueButtonRoot/giveupButton");
+		run.Until(() => GameSystem.currentSceneNo == defSystem.Scene.MAP && Object.FindObjectOfType<WorldMap>() != null, "map after giving up");
 	}
 }
