@@ -31,8 +31,6 @@ public class scn_Boot : SceneBase
 		HotdogUtils.instance.BattleRecoverConfirm_Start((defSystem.Scene nextScene)=>{ if(nextScene!=defSystem.Scene.NULL){ scn_Download.nextScene = nextScene; a_InitScene = defSystem.Scene.DOWNLOAD; } a_bWait = false; });
 		while(a_bWait)
 			yield return 0;
-		// デバッグ画面 (TEST/DESIGN) もバンドルを使うので DOWNLOAD 経由
-		if(a_InitScene == defSystem.Scene.TEST || a_InitScene == defSystem.Scene.DESIGN){ scn_Download.nextScene = a_InitScene; a_InitScene = defSystem.Scene.DOWNLOAD; }
 		GameSystem.SceneLoad(a_InitScene);
 	}
 
