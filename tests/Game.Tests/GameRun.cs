@@ -15,8 +15,12 @@ public sealed class GameRun : IDisposable
 	public readonly GameServer server;
 	public readonly string dataDir;
 
+	static GameRun s_Open;
+
 	public GameRun(defSystem.Scene p_InitScene = defSystem.Scene.NOTICE, string p_DataDir = null)
 	{
+		s_Open?.Dispose();	// a helper that failed before handing its run to a using leaves no server behind
+		s_Open = this;
 		server = new GameServer().Start();
 		dataDir = p_DataDir ?? Directory.CreateTempSubdirectory("catslot").FullName;
 		Environment.SetEnvironmentVariable("GAME_SERVER", server.Origin);
@@ -90,6 +94,7 @@ public sealed class GameRun : IDisposable
 
 	public void Dispose()
 	{
+		if (s_Open == this) s_Open = null;
 		server.Dispose();
 		EngineLoop.Reset();
 	}
