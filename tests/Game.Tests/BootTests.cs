@@ -8,25 +8,10 @@ public class BootTests
 	static scn_Title Title() => Object.FindObjectOfType<scn_Title>();
 	static bool AtTitle() => Title() != null && Title().isInitialized;
 
-	/// <summary>At the title, the player registered (registration itself is job 3's: here only what it stores).</summary>
-	static void RegisteredAtTitle(GameRun run)
-	{
-		run.Until(AtTitle, "title");
-		bool done = false;
-		TANetworkManager.instance.Get(TANetworkManager.instance.user_regist("tama", ""), r => {
-			var u = r.Get<ResultUserRegist>();
-			PlayerInfo.instance.UserRegist(u.nickname, u.user_id, u.uuid, u.token, u.regist_date);
-			PlayerInfo.instance.RegisteredSet(true);
-			PlayerInfo.Save(true);
-			done = true;
-		});
-		run.Until(() => done, "registered");
-	}
-
 	/// <summary>A registered player enters an area (GameInfo's own battle save); the app is closed and started again.</summary>
 	static void QuitInBattle(GameRun run)
 	{
-		RegisteredAtTitle(run);
+		run.Registered();
 		GameInfo.instance.MapChange(1, MapTable.Create(1));
 		GameInfo.instance.AreaInit(1);
 		GameInfo.instance.AreaStart_Main();
@@ -90,7 +75,7 @@ public class BootTests
 	public void CacheClear_ThenTitle_ForcesTheNextDownload()
 	{
 		using var run = new GameRun();
-		RegisteredAtTitle(run);
+		run.Registered();
 		Object oldTitle = Title();
 		GameSystem.SceneMove(defSystem.Scene.CACHECLEAR, () => { });
 		run.Until(() => oldTitle == null && AtTitle(), "title after cache clear");

@@ -28,20 +28,7 @@ public class CatBoxTests
 	static GameRun AtMap(System.Action<NMyInfo> p_Own)
 	{
 		var run = new GameRun();
-		run.Until(() => Object.FindObjectOfType<scn_Title>()?.isInitialized == true, "title");
-		bool done = false;
-		TANetworkManager.instance.Get(TANetworkManager.instance.user_regist("tama", ""), r =>
-		{
-			var x = r.Get<ResultUserRegist>();
-			PlayerInfo.instance.UserRegist(x.nickname, x.user_id, x.uuid, x.token, x.regist_date);
-			PlayerInfo.instance.RegisteredSet(true);
-			HotdogUtils.instance.Login_Done();
-			GameInfo.instance.playMyInfo = x.myInfo;
-			x.myInfo.InitAfterRegist();
-			GameInfo.instance.Party_Apply();
-			done = true;
-		}, false);
-		run.Until(() => done, "registered");
+		run.Registered();
 		p_Own?.Invoke(GameInfo.instance.myInfo);
 		scn_Download.nextScene = defSystem.Scene.SHOP;
 		GameSystem.SceneMove(defSystem.Scene.DOWNLOAD, () => { });

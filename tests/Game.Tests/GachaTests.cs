@@ -12,15 +12,7 @@ public class GachaTests
 	static GameRun AtGacha()
 	{
 		var run = new GameRun();
-		run.Until(() => Object.FindObjectOfType<scn_Title>()?.isInitialized == true, "title");
-		bool done = false;
-		TANetworkManager.instance.Get(TANetworkManager.instance.user_regist("tama", ""), r =>
-		{
-			var x = r.Get<ResultUserRegist>();
-			PlayerInfo.instance.UserRegist(x.nickname, x.user_id, x.uuid, x.token, x.regist_date);
-			done = true;
-		}, false);
-		run.Until(() => done, "registered");
+		run.Registered();
 		scn_Download.nextScene = defSystem.Scene.GACHA;
 		GameSystem.SceneMove(defSystem.Scene.DOWNLOAD, () => { });
 		run.ReadUntil(AtRows, "gacha rows");

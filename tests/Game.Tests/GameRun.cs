@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using obvitro.network;
 using UnityEngine;
 using Xunit;
 
@@ -58,6 +59,27 @@ public sealed class GameRun : IDisposable
 		Until(() => Host.Find(p_Path) != null, p_Path);
 		Frames(30);
 		Tap(p_Path);
+	}
+
+	/// <summary>At the title, the player registered by the game's own request and stored as the registration dialogs store it (the dialogs themselves are job 3's).</summary>
+	public void Registered()
+	{
+		Until(() => UnityEngine.Object.FindObjectOfType<scn_Title>()?.isInitialized == true, "title");
+		bool done = false;
+		TANetworkManager.instance.Get(TANetworkManager.instance.user_regist("tama", ""), r =>
+		{
+			var x = r.Get<ResultUserRegist>();
+			PlayerInfo.instance.UserRegist(x.nickname, x.user_id, x.uuid, x.token, x.regist_date);
+			PlayerInfo.instance.RegisteredSet(true);
+			HotdogUtils.instance.Login_Done();
+			PlayerInfo.Save(true);
+			GameInfo.instance.playMyInfo = x.myInfo;
+			GameInfo.instance.playMyInfo.InitAfterRegist();
+			GameInfo.instance.Party_Apply();
+			GameInfo.Save(true);
+			done = true;
+		}, false);
+		Until(() => done, "registered");
 	}
 
 	/// <summary>Waits for the input field, lets its dialog slide in, then types into it.</summary>

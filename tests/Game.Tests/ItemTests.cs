@@ -12,20 +12,7 @@ public class ItemTests
 	static GameRun At(string p_Footer, (string name, int num, int mixLevel)[] p_Items)
 	{
 		var run = new GameRun();
-		run.Until(() => Object.FindObjectOfType<scn_Title>()?.isInitialized == true, "title");
-		bool done = false;
-		TANetworkManager.instance.Get(TANetworkManager.instance.user_regist("tama", ""), r =>
-		{
-			var x = r.Get<ResultUserRegist>();
-			PlayerInfo.instance.UserRegist(x.nickname, x.user_id, x.uuid, x.token, x.regist_date);
-			PlayerInfo.instance.RegisteredSet(true);
-			HotdogUtils.instance.Login_Done();
-			GameInfo.instance.playMyInfo = x.myInfo;
-			GameInfo.instance.playMyInfo.InitAfterRegist();
-			GameInfo.instance.Party_Apply();
-			done = true;
-		}, false);
-		run.Until(() => done, "registered");
+		run.Registered();
 		NMyInfo my = GameInfo.instance.myInfo;
 		my.Feauture_Enable(NMyInfo.eFeauture.ItemSell);
 		my.Feauture_Enable(NMyInfo.eFeauture.ItemMix);

@@ -30,21 +30,7 @@ public class MapBattleTests
 	// 登録はゲームの登録ダイアログと同じ呼び出しで、タイトル → ルーム → バー → フッターでマップへ
 	static void ToMap(GameRun run)
 	{
-		run.Until(() => Object.FindObjectOfType<scn_Title>()?.isInitialized == true, "title");
-		bool done = false;
-		TANetworkManager.instance.Get(TANetworkManager.instance.user_regist("tama", ""), r => {
-			var x = r.Get<ResultUserRegist>();
-			PlayerInfo.instance.UserRegist(x.nickname, x.user_id, x.uuid, x.token, x.regist_date);
-			PlayerInfo.instance.RegisteredSet(true);
-			HotdogUtils.instance.Login_Done();
-			PlayerInfo.Save(true);
-			GameInfo.instance.playMyInfo = x.myInfo;
-			GameInfo.instance.playMyInfo.InitAfterRegist();
-			GameInfo.instance.Party_Apply();
-			GameInfo.Save(true);
-			done = true;
-		}, false);
-		run.Until(() => done, "user_regist");
+		run.Registered();
 		run.Tap("startButton");
 		Read(run, "tuto_t001");
 		Read(run, "tuto_t012");
