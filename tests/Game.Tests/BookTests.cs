@@ -15,9 +15,7 @@ public class BookTests
 	{
 		var run = new GameRun();
 		run.NewPlayer("tama", 1);
-		run.ReadUntil(() => Host.Find("DialogNews(Clone)/closeButton") != null, "room's news");
-		run.TapIn("DialogNews(Clone)/closeButton");
-		run.TapIn("DialogLoginBonus(Clone)/okButton");
+		run.InRoom();
 		return run;
 	}
 

@@ -24,9 +24,7 @@ public class ConfigErrorTests
 	{
 		using var run = new GameRun();
 		run.NewPlayer("tama", 0);
-		run.ReadUntil(() => Host.Find("DialogNews(Clone)/closeButton") != null, "news");
-		run.TapIn("DialogNews(Clone)/closeButton");
-		run.TapIn("DialogLoginBonus(Clone)/okButton");
+		run.InRoom();
 		run.TapIn("ConfigButton(Clone)");
 		run.TapIn("DialogConfig(Clone)/soundButton");
 		run.Tap("DialogConfig(Clone)/pushButton");
@@ -156,9 +154,7 @@ public class ConfigErrorTests
 	{
 		using var run = new GameRun();
 		run.NewPlayer("tama", 0);
-		run.ReadUntil(() => Host.Find("DialogNews(Clone)/closeButton") != null, "news");
-		run.TapIn("DialogNews(Clone)/closeButton");
-		run.TapIn("DialogLoginBonus(Clone)/okButton");
+		run.InRoom();
 		// the server's data updated while the player is in the room; the bar asks with a version check
 		run.server.DataVersion = 2;
 		run.TapIn("BarButton(Clone)");

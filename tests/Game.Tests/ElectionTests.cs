@@ -12,9 +12,7 @@ public class ElectionTests
 	{
 		var run = new GameRun();
 		run.NewPlayer("tama", 1);
-		run.ReadUntil(() => Host.Find("DialogNews(Clone)/closeButton") != null, "room's news");
-		run.TapIn("DialogNews(Clone)/closeButton");
-		run.TapIn("DialogLoginBonus(Clone)/okButton");
+		run.InRoom();
 		NMyInfo my = GameInfo.instance.myInfo;
 		my.Feauture_Enable(NMyInfo.eFeauture.Election);
 		my.VoteN_Use(my.VoteN_Get());

@@ -43,9 +43,7 @@ public class GachaTests
 	{
 		using var run = new GameRun();
 		run.NewPlayer("tama", 1);
-		run.ReadUntil(() => Host.Find("DialogNews(Clone)/closeButton") != null, "room's news");
-		run.TapIn("DialogNews(Clone)/closeButton");
-		run.TapIn("DialogLoginBonus(Clone)/okButton");
+		run.InRoom();
 		run.TapIn("BarButton(Clone)");
 		run.TapIn("gachaButton");
 		run.ReadUntil(AtRows, "gacha rows");

@@ -61,6 +61,14 @@ public sealed class GameRun : IDisposable
 		Tap(p_Path);
 	}
 
+	/// <summary>After NewPlayer: the room's tutorial read on, its news and login bonus closed.</summary>
+	public void InRoom()
+	{
+		ReadUntil(() => Host.Find("DialogNews(Clone)/closeButton") != null, "room's news");
+		TapIn("DialogNews(Clone)/closeButton");
+		TapIn("DialogLoginBonus(Clone)/okButton");
+	}
+
 	/// <summary>At the title, the player registered by the game's own request and stored as the registration dialogs store it (the dialogs themselves are job 3's).</summary>
 	public void Registered()
 	{

@@ -10,9 +10,7 @@ public class ShopTests
 	{
 		var run = new GameRun();
 		run.NewPlayer("tama", 0);
-		run.ReadUntil(() => Host.Find("DialogNews(Clone)/closeButton") != null, "news");
-		run.TapIn("DialogNews(Clone)/closeButton");
-		run.TapIn("DialogLoginBonus(Clone)/okButton");
+		run.InRoom();
 		run.TapIn("BarButton(Clone)");
 		run.ReadUntil(() => Host.Find("Footer(Clone)/shopButton") != null, "the bar's footer");
 		run.TapIn("Footer(Clone)/shopButton");
