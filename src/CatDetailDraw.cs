@@ -20,6 +20,14 @@ public class CatDetailDraw : MonoBehaviour
 	public GameObject	expRoot;
 	public ExpGageDraw	expGageDraw;
 
+	// 桁数 (上限) は NumberDraw.Init で決まる: Start 前の NumberSet が 0 に切られないよう先に初期化
+	void Awake()
+	{
+		foreach( NumberDraw draw in new[] { lifeLabel, attackLabel, guardLabel, costLabel } ){
+			draw.Init();
+		}
+	}
+
 	/// <summary>
 	/// p_nLevel, p_nExp が -1 なら猫の現在値を使う。p_bKakera : 魂（EXP なし）
 	/// </summary>

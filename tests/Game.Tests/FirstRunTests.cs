@@ -34,6 +34,8 @@ public class FirstRunTests
 		Assert.NotEmpty(PlayerInfo.instance.getStr(PlayerInfo.eKey.Token));
 
 		run.TapIn("Cat2/button");
+		run.Until(() => Host.Find("costLabel/m_uiLabel")?.GetComponent<UILabel>().text.Trim() == "5", "the starter's detail");	// grow_cat_csv, level 1: life 60, attack 24, guard 13, cost 5
+		Assert.Equal(new[] { "60", "24", "13" }, new[] { "lifeLabel", "attackLabel", "guardLabel" }.Select(n => Host.Find(n + "/m_uiLabel").GetComponent<UILabel>().text.Trim()));
 		run.TapIn("DialogCatDetail(Clone)/okButton");
 		run.Until(() => InScene(defSystem.Scene.ROOM), "room");
 		Assert.Equal(def.c_RegistSelectCat[2], GameInfo.instance.myInfo.Party_Get(0).charID);
