@@ -96,4 +96,19 @@ public class ShopTests
 		Assert.Equal(1, GameInfo.instance.myInfo.Item_HasCount(11));
 		Assert.Equal(dia - 8, Dia);
 	}
+
+	[Fact]
+	public void ItemConfirm_PlusBuysTwoForTwiceThePrice()
+	{
+		using var run = ShopRun();
+		run.Tap("itemTab");
+		run.Frames(60);
+		int coin = CommonUI.instance.header.Coin_Get();
+		run.Tap("ShopItem3/button");	// 練習用の剣: 100 coins
+		run.Frames(60);
+		run.Tap("plusButton");
+		run.Tap("yesButton");
+		run.Until(() => GameInfo.instance.myInfo.Item_HasCount(30) == 2, "two bought");
+		Assert.Equal(coin - 200, CommonUI.instance.header.Coin_Get());
+	}
 }
