@@ -1,7 +1,9 @@
 // Stand-in for the game's server (not part of this code and not rebuilt): answers the client's API
 // (POST /php/<api>) and its content downloads (bundle catalog, bundles, book and help pages) on
 // loopback, computing each answer from the request and a small in-memory state. Master rows (news,
-// events, elections, achievements, gacha, shop, books, bundle names) come from master.json.
+// events, elections, achievements, gacha, shop, books, bundle names) come from master.json. Given a
+// state file (GAME_SERVER_STATE when run as a program), the state is loaded from it at the start and
+// written to it after each API request, so the accounts outlive a restart as a real server's do.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,7 +12,9 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.Json.Serialization;
 using System.Threading;
 
 public class GameServer : IDisposable
@@ -41,12 +45,24 @@ public class GameServer : IDisposable
 	readonly JsonObject m_Master;
 	readonly string m_BundleDir;
 	readonly object m_Lock = new object();
-	readonly Dictionary<string, User> m_Users = new Dictionary<string, User>();
-	readonly Dictionary<string, (User user, string data)> m_TransferCodes = new Dictionary<string, (User, string)>();
-	readonly List<JsonObject> m_Votes = new List<JsonObject>();
-	readonly Dictionary<string, (User user, string productId, bool done)> m_Payloads = new Dictionary<string, (User, string, bool)>();
+	Dictionary<string, User> m_Users = new Dictionary<string, User>();
+	Dictionary<string, (User user, string data)> m_TransferCodes = new Dictionary<string, (User, string)>();
+	List<JsonObject> m_Votes = new List<JsonObject>();
+	Dictionary<string, (User user, string productId, bool done)> m_Payloads = new Dictionary<string, (User, string, bool)>();
 	readonly Random m_Random = new Random();
 	long m_NextId = 1000;
+	readonly string m_StateFile;
+
+	// ファイルに保存する状態 (ユーザーは参照のまま: 引き継ぎコードや購入が同じユーザーを指す)
+	class State
+	{
+		public Dictionary<string, User> users;
+		public Dictionary<string, (User user, string data)> transferCodes;
+		public List<JsonObject> votes;
+		public Dictionary<string, (User user, string productId, bool done)> payloads;
+		public long nextId;
+	}
+	static readonly JsonSerializerOptions s_StateJson = new JsonSerializerOptions { IncludeFields = true, ReferenceHandler = ReferenceHandler.Preserve };
 	public int Port { get; private set; }
 	public string Origin => "http://127.0.0.1:" + Port;
 	public Func<long> Now = () => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
@@ -61,12 +77,26 @@ public class GameServer : IDisposable
 	/// <summary>Purchases started (purchase_start), each with whether purchase_end finished it.</summary>
 	public (string productId, bool done)[] Purchases() { lock (m_Lock) return m_Payloads.Values.Select(p => (p.productId, p.done)).ToArray(); }
 
-	public GameServer(string p_Dir = null)
+	/// <summary>p_StateFile: where the state is kept between starts (null: in memory only).</summary>
+	public GameServer(string p_Dir = null, string p_StateFile = null)
 	{
 		p_Dir ??= AppContext.BaseDirectory;
 		m_Master = JsonNode.Parse(File.ReadAllText(Path.Combine(p_Dir, "master.json"))).AsObject();
 		m_BundleDir = Path.Combine(p_Dir, "bundles");
 		DataVersion = (int)(m_Master["version_data"] ?? 1);
+		m_StateFile = p_StateFile;
+		if (m_StateFile == null || !File.Exists(m_StateFile)) return;
+		var state = JsonSerializer.Deserialize<State>(File.ReadAllText(m_StateFile), s_StateJson);
+		(m_Users, m_TransferCodes, m_Votes, m_Payloads, m_NextId) = (state.users, state.transferCodes, state.votes, state.payloads, state.nextId);
+	}
+
+	// 別のサーバーが同じファイルを読んでいても壊れたものを読まないよう、書いてから置き換える
+	void Save()
+	{
+		if (m_StateFile == null) return;
+		string tmp = m_StateFile + "." + Environment.ProcessId;
+		File.WriteAllText(tmp, JsonSerializer.Serialize(new State { users = m_Users, transferCodes = m_TransferCodes, votes = m_Votes, payloads = m_Payloads, nextId = m_NextId }, s_StateJson));
+		File.Move(tmp, m_StateFile, true);
 	}
 
 	/// <summary>Listens on 127.0.0.1:p_nPort (0 = a free port) and serves in the background.</summary>
@@ -93,7 +123,7 @@ public class GameServer : IDisposable
 
 	public static void Main(string[] args)
 	{
-		var server = new GameServer().Start(args.Length > 0 ? int.Parse(args[0]) : 0);
+		var server = new GameServer(null, Environment.GetEnvironmentVariable("GAME_SERVER_STATE")).Start(args.Length > 0 ? int.Parse(args[0]) : 0);
 		Console.WriteLine(server.Origin);
 		Thread.Sleep(Timeout.Infinite);
 	}
@@ -119,7 +149,11 @@ public class GameServer : IDisposable
 			if (ctx.Request.HttpMethod == "POST" && path.StartsWith("/php/"))
 			{
 				string text = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
-				lock (m_Lock) body = Encoding.UTF8.GetBytes(Api(text));
+				lock (m_Lock)
+				{
+					body = Encoding.UTF8.GetBytes(Api(text));
+					Save();
+				}
 			}
 			else if (path.Contains("/p/") && path.EndsWith(".dat"))
 			{

@@ -1,3 +1,4 @@
+using System.Linq;
 using obvitro.network;
 using UnityEngine;
 using Xunit;
@@ -41,6 +42,20 @@ public class BootTests
 		run.Tap("Dialog(Clone)/button1");
 		run.Until(AtTitle, "title");
 		Assert.False(GameInfo.instance.isInBattle());
+	}
+
+	[Fact]
+	public void ServerStartedAgain_KnowsThePlayer_Room()
+	{
+		using var run = new GameRun();
+		string state = System.IO.Path.Combine(run.dataDir, "server.json");
+		GameServer Serve() { var s = new GameServer(null, state).Start(); System.Environment.SetEnvironmentVariable("GAME_SERVER", s.Origin); return s; }
+		run.server.Dispose();
+		using (Serve()) run.Registered();
+		using var again = Serve();
+		run.Tap("startButton");
+		run.InRoom();
+		Assert.Equal(PlayerInfo.instance.userID, again.Users().Single().id);
 	}
 
 	[Fact]
