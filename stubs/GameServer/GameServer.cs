@@ -1,7 +1,7 @@
 // Stand-in for the game's server (not part of this code and not rebuilt): answers the client's API
 // (POST /php/<api>) and its content downloads (bundle catalog, bundles, book and help pages) on
 // loopback, computing each answer from the request and a small in-memory state. Master rows (news,
-// events, elections, achievements, gacha, shop, books, bundle names) come from master.json. Given a
+// events, elections, achievements, gacha, shop, books, presents, bundle names) come from master.json. Given a
 // state file (GAME_SERVER_STATE when run as a program), the state is loaded from it at the start and
 // written to it after each API request, so the accounts outlive a restart as a real server's do.
 using System;
@@ -410,7 +410,7 @@ public class GameServer : IDisposable
 		case "bar_someupdate_check":
 			return new JsonObject
 			{
-				["is_update_present"] = user.presents.Count(p => Long(p["got_date"]) == 0),
+				["is_update_present"] = Box(user).Count(),
 				["is_update_achievement"] = user.achievements.Count(a => Long(a["got_date"]) == 0),
 				["is_update_election"] = MasterRows("elections").Select(Dated).Count(e => Long(e["start_date"]) <= now && now < Long(e["end_date"])),
 			};
@@ -538,10 +538,11 @@ public class GameServer : IDisposable
 				user.presents.Add(present);
 				return new JsonObject { ["uid"] = Long(present["uid"]) };
 			}
-		case "present_get": return new JsonObject { ["presents"] = Arr(user.presents.Where(p => Long(p["got_date"]) == 0)) };
+		case "present_get": return new JsonObject { ["presents"] = Arr(Box(user)) };
 		case "present_user_got":
 			{
-				var present = user.presents.FirstOrDefault(p => Long(p["uid"]) == Long(d["present_uid"]) && Long(p["got_date"]) == 0) ?? throw new ApiError(406, "no data");
+				var present = Box(user).FirstOrDefault(p => Long(p["uid"]) == Long(d["present_uid"])) ?? throw new ApiError(406, "no data");
+				if (!user.presents.Contains(present)) user.presents.Add(present);
 				present["got_date"] = now;
 				return new JsonObject { ["uid"] = Long(present["uid"]), ["got_date"] = now };
 			}
@@ -562,6 +563,10 @@ public class GameServer : IDisposable
 		}
 		throw new ApiError(900, "illegal action: " + action);
 	}
+
+	// 受け取っていないプレゼント: マスターのもの (受け取るとそのユーザーの行になる) と、そのユーザーに贈られたもの
+	IEnumerable<JsonObject> Box(User user) => MasterRows("presents").Where(m => !user.presents.Any(p => Long(p["uid"]) == Long(m["uid"])))
+		.Select(m => m.DeepClone().AsObject()).Concat(user.presents).Where(p => Long(p["got_date"]) == 0);
 
 	static JsonObject Identity(User user) => new JsonObject { ["user_id"] = user.id, ["uuid"] = user.uuid, ["token"] = user.token, ["nickname"] = user.nickname, ["regist_date"] = user.registDate };
 

@@ -28,10 +28,9 @@ public class BarTests
 	}
 
 	// then the login bonus, and the room's bar button
-	static GameRun AtBar(Action<GameRun> p_InRoom = null, int p_nDaysAgo = 0)
+	static GameRun AtBar(int p_nDaysAgo = 0)
 	{
 		var run = InRoom(p_nDaysAgo);
-		p_InRoom?.Invoke(run);
 		run.TapIn("DialogNews(Clone)/closeButton");
 		run.TapIn("DialogLoginBonus(Clone)/okButton");
 		run.TapIn("BarButton(Clone)");
@@ -52,18 +51,15 @@ public class BarTests
 		run.Frames(30);	// open animation
 	}
 
-	static void Present(GameRun run, string p_Title, string p_Type, int p_nNum) =>
-		Assert.Equal(200, Call(run, TANetworkManager.instance.present_set(p_Title, "", p_Type, "", p_nNum)).resCode);
-
 	static int Coins => CommonUI.instance.header.Coin_Get();
 
 	[Fact]
 	public void Bar_ShowsTheUnlockedFeatures_WithUpdateBadges()
 	{
-		using var run = AtBar(r => Present(r, "gift", "COIN", 500));
+		using var run = AtBar();
 		foreach (string b in new[] { "Room", "Achieve", "Bingo", "Present", "Welcome" }) Assert.NotNull(Host.Find(b + "Button(Clone)"));
 		Assert.Null(Host.Find("VoteButton(Clone)"));	// the election isn't unlocked yet
-		Assert.True(run.Shows("PresentButton(Clone)/badge/numberLabel: !"));	// an unreceived present
+		Assert.True(run.Shows("PresentButton(Clone)/badge/numberLabel: !"));	// the master's presents, unreceived
 		Assert.False(run.Shows("AchieveButton(Clone)/badge"));	// nothing cleared
 		run.Tap("PresentButton(Clone)");
 		Assert.False(run.Shows("PresentButton(Clone)/badge"));
@@ -72,7 +68,7 @@ public class BarTests
 	[Fact]
 	public void Bar_WelcomeBonusEnds30DaysAfterRegistration()
 	{
-		using var run = AtBar(null, 30);
+		using var run = AtBar(30);
 		Assert.NotNull(Host.Find("PresentButton(Clone)"));
 		Assert.Null(Host.Find("WelcomeButton(Clone)"));
 	}
@@ -116,20 +112,22 @@ public class BarTests
 	}
 
 	[Fact]
-	public void PresentBox_APresentFromTheServer_ReceivedOnce()
+	public void PresentBox_TheMastersTwo_OneReceivedOnce_TheOtherLeft_WithItsBadge()
 	{
-		using var run = AtBar(r => Present(r, "gift", "COIN", 500));
+		using var run = AtBar();
 		int coins = Coins;
-		Open(run, "PresentButton(Clone)", "gift");
-		run.Tap("contentGrid/Present" + Call(run, TANetworkManager.instance.present_get()).Get<ResultPresentGet>().presents.Single().uid);
+		Open(run, "PresentButton(Clone)", "Present2/Label: present_2");
+		run.Tap("contentGrid/Present1");	// present_1: 500 coins
 		Shown(run, "dialog_present_got");
 		Assert.Equal(coins + 500, Coins);
-		Assert.Empty(Call(run, TANetworkManager.instance.present_get()).Get<ResultPresentGet>().presents);
+		Assert.Equal(2, Call(run, TANetworkManager.instance.present_get()).Get<ResultPresentGet>().presents.Single().uid);
 		run.Tap("Dialog(Clone)/button0");
 		run.Tap("DialogPresentBox(Clone)/closeButton");
-		run.Until(() => Host.Find("DialogPresentBox(Clone)") == null, "closed");
-		Open(run, "PresentButton(Clone)", "DialogPresentBox(Clone)/closeButton");
-		Assert.False(run.Shows("gift"));
+		run.TapIn("RoomButton(Clone)");
+		run.TapIn("BarButton(Clone)");
+		run.Until(() => run.Shows("PresentButton(Clone)/badge/numberLabel: !"), "the badge for the one left");
+		Open(run, "PresentButton(Clone)", "present_2");
+		Assert.False(run.Shows("present_1"));
 	}
 
 	[Fact]
