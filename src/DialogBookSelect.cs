@@ -72,6 +72,22 @@ public class DialogBookSelect : Dialog
 		Container_Reposition();
 	}
 
+	// free本クイズ（正解で答えの本が出る）。ほかのボタンは呼び出し元へ
+	public override bool onButtonWillPush(string p_nButtonTag)
+	{
+		if (p_nButtonTag != "quiz")
+		{
+			return true;
+		}
+		DialogFreeQuiz.Create(null, (Dialog dialog, string btag) => {
+			if (btag != eOK)	// 正解なら本を読む・買うまで開いたまま
+			{
+				dialog.Close();
+			}
+		}).OpenAndParentScrollOut(this, true, null);
+		return false;
+	}
+
 	void onItemDidPush(UIButtonTween p_Sender)
 	{
 		DialogBookSelectItem a_Item = (DialogBookSelectItem)p_Sender.objValue;

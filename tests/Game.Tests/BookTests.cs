@@ -87,6 +87,28 @@ public class BookTests
 		Assert.Null(Host.Find("Book1/readButton"));
 	}
 
+	// the free quiz's answer (the first choice of its row) or another
+	static void Answer(GameRun run, bool p_bRight)
+	{
+		run.TapIn("freeQuizButton");
+		run.Until(() => UnityEngine.Object.FindObjectsOfType<DialogQuizItem>().Length == 4, "answers");
+		run.Frames(30);
+		UICamera.Click(UnityEngine.Object.FindObjectsOfType<DialogQuizItem>().First(q => (q.label.text == QuizTable.Create().tableList[2].A) == p_bRight).button.gameObject);
+		run.Until(() => run.Shows(Localization.Get(p_bRight ? "dialog_free_quiz_complete" : "dialog_quiz_failed")), "the quiz's result");
+		run.TapIn("Dialog(Clone)/button0");
+	}
+
+	[Fact]
+	public void FreeQuiz_WrongAnswerSaysSoAndCloses_RightOneOffersTheBookItNames()
+	{
+		using var run = AtBooks();
+		Answer(run, false);
+		run.Until(() => UnityEngine.Object.FindObjectOfType<DialogFreeQuiz>() == null, "quiz closed");
+		Answer(run, true);
+		Assert.True(run.Shows("container2/prefBookItem(Clone)/titleLabel: book_2"));	// b002, the row's answer
+		Read(run, "prefBookItem(Clone)/readFreeButton", 2);
+	}
+
 	[Fact]
 	public void Help_FromTheHeaderAtTheScenesPage_TimeStopped_AndTheEventsHelp()
 	{
