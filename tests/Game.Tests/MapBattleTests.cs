@@ -89,6 +89,26 @@ public class MapBattleTests
 		run.Until(() => Coin() == coin, "fee refunded when the area is left");
 	}
 
+	[Fact]
+	public void Battle_SecondWinLevelsUp_DialogClosesBackToMap()
+	{
+		using var run = new GameRun();
+		ToMap(run);
+		WinFirstBattle(run);
+		run.Tap("Area0/button");
+		run.Tap("Point0");
+		Press(run, "DialogBattleHelper(Clone)/closeButton");
+		Press(run, "battleButton");
+		Fight(run);
+		Press(run, "clearButtonRoot/okButton");
+		run.Until(() => run.Shows("DialogLevelUp(Clone)/levelLabel: `L1 `> `L2"), "level-up dialog");
+		Press(run, "DialogLevelUp(Clone)/okButton");
+		Press(run, "DialogAchievementArrival(Clone)/okButton");	// the level's bonus
+		run.Until(() => Object.FindObjectOfType<WorldMap>() != null, "map after the level-up");
+		Assert.Equal(2, GameInfo.instance.myInfo.level);
+		Assert.True(run.Shows("levelNumLabel: `L2"));
+	}
+
 	static JsonNode Post(GameServer p_Server, JsonObject p_Header, string p_Action, JsonObject p_Data)
 	{
 		using var http = new HttpClient();
