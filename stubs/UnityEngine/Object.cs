@@ -258,7 +258,11 @@ namespace UnityEngine
 		public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
 		public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
 		public int childCount { get { return m_Children.Count; } }
-		public Transform GetChild(int index) { return m_Children[index]; }
+		public Transform GetChild(int index)	// a placeholder answers with a new placeholder part, as Find does
+		{
+			while (index >= m_Children.Count && gameObject.m_Placeholder > 0) Placeholder.Part(gameObject, "child" + m_Children.Count);
+			return m_Children[index];
+		}
 
 		public Vector3 position
 		{
