@@ -458,11 +458,12 @@ public class Dialog : MonoBehaviour
 			else
 			{
 				// ボタン2つ以上の場合
-				if( buttonLabels[ 0 ] != null )
+				for( int i = 0; i < nButtonCount; i++ )
 				{
-					// Only the label of button 0 is set here. Labels of other buttons keep their
-					// prefab text unless ButtonLabelSet is called.
-					buttonLabels[ 0 ].text = Localization.Get( labels[ 0 ] );
+					if( buttonLabels[ i ] != null )
+					{
+						buttonLabels[ i ].text = Localization.Get( labels[ i ] );
+					}
 				}
 			}
 		}

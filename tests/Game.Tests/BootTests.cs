@@ -39,6 +39,7 @@ public class BootTests
 	{
 		using var run = new GameRun();
 		QuitInBattle(run);
+		Assert.True(run.Shows("Dialog(Clone)/button1/Label: " + Localization.Get("btn_no")));	// the second button says what it does
 		run.Tap("Dialog(Clone)/button1");
 		run.Until(AtTitle, "title");
 		Assert.False(GameInfo.instance.isInBattle());
