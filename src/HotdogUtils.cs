@@ -157,6 +157,7 @@ public partial class HotdogUtils : MonoBehaviour{
 
 											// プレイヤー(管理系)情報、登録状態にセット、保存.
 											PlayerInfo.instance.UserRegist( newacount, user_id, uuid, token, regist_date );
+											def.Keyword_Apply();	// 文言の %NICKNAME% を登録した名前に
 											// The registered flag and the last login time are set
 											// before PlayerInfo.Save, so both are persisted in the
 											// same save.

@@ -78,12 +78,12 @@ public class BarTests
 	{
 		using var run = AtBar();
 		HotdogUtils.instance.StartCoroutine(GameInfo.instance.LevelUpBonus_Check(2));	// as a battle's level-up to 2 does
-		Shown(run, "dialog_achievement_arrival_message");
+		Shown(run, string.Format(Localization.Get("dialog_achievement_arrival_message"), "レベル２達成"));
 		run.Tap("DialogAchievementArrival(Clone)/okButton");
 		int coins = Coins;
 		Open(run, "AchieveButton(Clone)", "achievement_level_2");
 		run.Tap("prefDialogAchievementItem(Clone)/button");	// the cleared one sorts first
-		Shown(run, "dialog_achievement_got_success");
+		Shown(run, Localization.Get("dialog_achievement_got_success"));
 		Assert.Equal(coins + 100, Coins);
 		var mine = Call(run, TANetworkManager.instance.achievement_user_get()).Get<ResultAchievementUserGet>().user_achievements;
 		Assert.True(mine.Single().got_date > 0);
@@ -96,19 +96,19 @@ public class BarTests
 		using var run = AtBar();
 		Assert.True(run.Shows("WelcomeButton(Clone)/badge/numberLabel: !"));
 		int coins = Coins;
-		Open(run, "WelcomeButton(Clone)", "dialog_welcome_bonus_message");
+		Open(run, "WelcomeButton(Clone)", Localization.Get("dialog_welcome_bonus_message"));
 		Assert.Equal(30, UnityEngine.Object.FindObjectsOfType<DialogWelcomeBonusItem>().Length);
 		run.Tap("WelcomeBonusDay(Clone)/okButtonRoot/okButton");	// day 1, today
-		Shown(run, "dialog_welcome_bonus_confirm");
+		Shown(run, string.Format(Localization.Get("dialog_welcome_bonus_confirm"), 100, "コイン"));
 		Assert.Equal(coins + 100, Coins);
 		run.Tap("DialogIconMessage(Clone)/okButton");
 		run.Tap("DialogWelcomeBonus(Clone)/closeButton");
 		run.Until(() => Host.Find("DialogWelcomeBonus(Clone)") == null, "closed");
-		Open(run, "WelcomeButton(Clone)", "dialog_welcome_bonus_message");
+		Open(run, "WelcomeButton(Clone)", Localization.Get("dialog_welcome_bonus_message"));
 		run.Tap("WelcomeBonusDay(Clone)/okButtonRoot/okButton");	// now tomorrow's: not yet
 		run.Frames(30);
 		Assert.Equal(coins + 100, Coins);
-		Assert.False(run.Shows("dialog_welcome_bonus_confirm"));
+		Assert.False(run.Shows(string.Format(Localization.Get("dialog_welcome_bonus_confirm"), 100, "コイン")));
 	}
 
 	[Fact]
@@ -118,7 +118,7 @@ public class BarTests
 		int coins = Coins;
 		Open(run, "PresentButton(Clone)", "Present2/Label: present_2");
 		run.Tap("contentGrid/Present1");	// present_1: 500 coins
-		Shown(run, "dialog_present_got");
+		Shown(run, string.Format(Localization.Get("dialog_present_got"), "present_1"));
 		Assert.Equal(coins + 500, Coins);
 		Assert.Equal(2, Call(run, TANetworkManager.instance.present_get()).Get<ResultPresentGet>().presents.Single().uid);
 		run.Tap("Dialog(Clone)/button0");
@@ -176,22 +176,22 @@ public class BarTests
 	{
 		using var run = AtBar();
 		Assert.True(run.Shows("BingoButton(Clone)/badge/numberLabel: !"));
-		Assert.Equal(new[] { "dialog_bingo_bonus_label_dairy" }, BingoDay(run));
-		SameDayAgain(run, "BingoButton(Clone)", "dialog_bingo_error_day");
+		Assert.Equal(new[] { Localization.Get("dialog_bingo_bonus_label_dairy") }, BingoDay(run));
+		SameDayAgain(run, "BingoButton(Clone)", Localization.Get("dialog_bingo_error_day"));
 
 		int lines = 0, tickets = GameInfo.instance.myInfo.GachaS_Get();
 		string[] rows = null;
 		for (int day = 2; day <= 25; day++)
 		{
 			rows = BingoDay(run);
-			lines += rows.Count(r => r == "dialog_bingo_bonus_label_bingo");
+			lines += rows.Count(r => r == Localization.Get("dialog_bingo_bonus_label_bingo"));
 		}
 		Assert.Equal(12, lines);	// 5 rows, 5 columns, 2 diagonals
-		Assert.Contains("dialog_bingo_bonus_label_complete", rows);
+		Assert.Contains(Localization.Get("dialog_bingo_bonus_label_complete"), rows);
 		Assert.Equal(tickets + 1, GameInfo.instance.myInfo.GachaS_Get());
 
 		// the server's hell event has its own card, from the bar's event banner
-		Assert.Equal(new[] { "dialog_bingo_bonus_label_dairy" }, Tile(run, "ToEventBanner(Clone)", "DialogBingoEvent(Clone)"));
-		SameDayAgain(run, "ToEventBanner(Clone)", "dialog_free_gacha_next_item_message");
+		Assert.Equal(new[] { Localization.Get("dialog_bingo_bonus_label_dairy") }, Tile(run, "ToEventBanner(Clone)", "DialogBingoEvent(Clone)"));
+		SameDayAgain(run, "ToEventBanner(Clone)", string.Format(Localization.Get("dialog_free_gacha_next_item_message"), GameInfo.instance.EventInfoGet(6).GetNextBingo()));
 	}
 }

@@ -18,7 +18,7 @@ public class BootTests
 		GameInfo.instance.AreaStart_Main();
 		Host.Quit();
 		Host.Boot();
-		run.Until(() => run.Shows("messageLabel: scn_boot_continue_battle"), "the continue question");
+		run.Until(() => run.Shows("messageLabel: " + Localization.Get("scn_boot_continue_battle")), "the continue question");
 		run.Frames(60);
 	}
 

@@ -101,7 +101,7 @@ public class CatBoxTests
 		run.Frames(60);
 		run.Tap("DialogCatSell(Clone)/yesButton");
 		run.Frames(60);
-		Assert.True(run.Shows("messageLabel: dialog_cat_sell_done"));
+		Assert.True(run.Shows("messageLabel: " + Localization.Get("dialog_cat_sell_done")));
 		run.Tap("Dialog(Clone)/button0");
 		run.Frames(60);
 		Assert.Null(GameInfo.instance.myInfo.Cat_Find("cat02"));
@@ -119,7 +119,7 @@ public class CatBoxTests
 		TapCard(run, "cat01");
 		run.Tap("DialogCatDetail(Clone)/sellButton");
 		run.Frames(60);
-		Assert.True(run.Shows("messageLabel: dialog_battle_setting_no_member"));
+		Assert.True(run.Shows("messageLabel: " + Localization.Get("dialog_battle_setting_no_member")));
 		Assert.False(run.Shows("DialogCatSell(Clone)"));
 		Assert.NotNull(GameInfo.instance.myInfo.Cat_Find("cat01"));
 		Assert.Empty(EngineLoop.Exceptions);
@@ -139,7 +139,7 @@ public class CatBoxTests
 		Assert.True(palace.isBuilding());
 		Assert.True(run.Shows("constTime/uiLabel: " + (def.instance.etcTable.table["PALACE_UPGRADE_TIME"].Int(1) - 1) + ":59"));	// hours:minutes left
 		Assert.Equal(coins - coinPrice, CommonUI.instance.header.Coin_Get());
-		Assert.True(run.Shows("messageLabel: sbox_cat_list_draw_build_started"));
+		Assert.True(run.Shows("messageLabel: " + Localization.Get("sbox_cat_list_draw_build_started")));
 		run.Tap("Dialog(Clone)/button0");
 		run.Frames(60);
 		run.Tap("DialogShopBuildFinishConfirm(Clone)/diaButton");

@@ -96,12 +96,12 @@ public class ConfigErrorTests
 		using var run = new GameRun();
 		run.server.Maintenance = true;
 		Regist(run);
-		TitleAfter(run, "dialog_net_msg_maintenance");
+		TitleAfter(run, Localization.Get("dialog_net_msg_maintenance"));
 		Assert.Empty(run.server.Users());
 
 		run.server.Maintenance = false;
 		run.server.AppVersion = "1.0.1";
-		string log = Log(() => { Regist(run); TitleAfter(run, "dialog_net_902"); });
+		string log = Log(() => { Regist(run); TitleAfter(run, Localization.Get("dialog_net_902")); });
 		Assert.Contains("OpenURL: " + def.c_MarketURL, log);
 		Assert.False(PlayerInfo.instance.isRegistered());
 
@@ -114,7 +114,7 @@ public class ConfigErrorTests
 		run.TapIn("transferButton");
 		run.Until(() => run.Shows("Dialog(Clone)/messageLabel: no data\\nエラーコード：[406]"), "406");
 		run.TapIn("Dialog(Clone)/button0");
-		run.Until(() => run.Shows("messageLabel: dialog_transferin_error_message"), "transfer-in refused");
+		run.Until(() => run.Shows("messageLabel: " + Localization.Get("dialog_transferin_error_message")), "transfer-in refused");
 		run.TapIn("Dialog(Clone)/button0");
 		run.TapIn("DialogTransferIn(Clone)/cancelButton");
 		run.Until(() => Host.Find("DialogTransferIn(Clone)") == null, "transfer-in closed");
@@ -122,16 +122,16 @@ public class ConfigErrorTests
 		// no server: retry fails again; cancel asks, no keeps trying, yes goes to the title
 		run.server.Dispose();
 		Regist(run);
-		run.Until(() => run.Shows("messageLabel: dialog_net_comm_error"), "comm error");
+		run.Until(() => run.Shows("messageLabel: " + Localization.Get("dialog_net_comm_error")), "comm error");
 		run.TapIn("Dialog(Clone)/button0");
 		run.Until(() => Host.Find("Dialog(Clone)") == null, "retrying");
-		run.Until(() => run.Shows("messageLabel: dialog_net_comm_error\n"), "comm error again");
+		run.Until(() => run.Shows("messageLabel: " + Localization.Get("dialog_net_comm_error") + "\n"), "comm error again");
 		run.TapIn("Dialog(Clone)/button1");
-		run.Until(() => run.Shows("messageLabel: dialog_net_comm_error_reboot"), "reboot question");
+		run.Until(() => run.Shows("messageLabel: " + Localization.Get("dialog_net_comm_error_reboot")), "reboot question");
 		run.TapIn("Dialog(Clone)/button0");
-		run.Until(() => !run.Shows("dialog_net_comm_error_reboot"), "the retry dialog again");
+		run.Until(() => !run.Shows(Localization.Get("dialog_net_comm_error_reboot")), "the retry dialog again");
 		run.TapIn("Dialog(Clone)/button1");
-		TitleAfter(run, "dialog_net_comm_error_reboot", "Dialog(Clone)/button1");
+		TitleAfter(run, Localization.Get("dialog_net_comm_error_reboot"), "Dialog(Clone)/button1");
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
@@ -144,8 +144,8 @@ public class ConfigErrorTests
 		run.server.Dispose();
 		using var fresh = new GameServer().Start();
 		Environment.SetEnvironmentVariable("GAME_SERVER", fresh.Origin);
-		run.ReadUntil(() => run.Shows("messageLabel: dialog_net_504"), "504");
-		TitleAfter(run, "dialog_net_504");
+		run.ReadUntil(() => run.Shows("messageLabel: " + Localization.Get("dialog_net_504")), "504");
+		TitleAfter(run, Localization.Get("dialog_net_504"));
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
@@ -158,13 +158,13 @@ public class ConfigErrorTests
 		// the server's data updated while the player is in the room; the bar asks with a version check
 		run.server.DataVersion = 2;
 		run.TapIn("BarButton(Clone)");
-		run.ReadUntil(() => run.Shows("messageLabel: dialog_net_903"), "903");
-		TitleAfter(run, "dialog_net_903");
+		run.ReadUntil(() => run.Shows("messageLabel: " + Localization.Get("dialog_net_903")), "903");
+		TitleAfter(run, Localization.Get("dialog_net_903"));
 		run.Tap("startButton");
 		run.Until(() => GameSystem.currentSceneNo == defSystem.Scene.ROOM, "room");
 		Assert.Equal("2", PlayerInfo.instance.getStr(PlayerInfo.eKey.VersionData));
 		run.Frames(120);
-		Assert.False(run.Shows("dialog_net_903"));
+		Assert.False(run.Shows(Localization.Get("dialog_net_903")));
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 }

@@ -78,7 +78,7 @@ public class ElectionTests
 		using var run = AtElection(0);
 		run.TapIn("Election1/buttonVote");
 		Pick(run);
-		run.Until(() => run.Shows("dialog_election_select_no_ticket"), "no tickets");
+		run.Until(() => run.Shows(Localization.Get("dialog_election_select_no_ticket")), "no tickets");
 		run.TapIn("Dialog(Clone)/button0");	// yes: the item shop
 		run.TapIn("DialogShop(Clone)/closeButton");
 		Cast(run, 0);

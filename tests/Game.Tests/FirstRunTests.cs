@@ -26,6 +26,7 @@ public class FirstRunTests
 
 		Host.Type("nicknameInput", "tama");
 		run.TapIn("registButton");
+		run.Until(() => Host.Find("DialogUserRegistConfirm(Clone)/messageLabel")?.GetComponent<UILabel>().text.Contains("tama") == true, "the confirm names the player");
 		run.TapIn("DialogUserRegistConfirm(Clone)/okButton");
 		var user = Assert.Single(run.server.Users());
 		Assert.Equal("tama", user.nickname);

@@ -61,7 +61,7 @@ public class GachaTests
 
 		run.Tap("Gacha4/button");	// the free draw is used up until its next time
 		run.Frames(60);
-		Assert.True(run.Shows("dialog_free_gacha_next_item_message"));
+		Assert.True(run.Shows(string.Format(Localization.Get("dialog_free_gacha_next_item_message"), GameInfo.instance.GetNextFreeGacha())));
 		Assert.Null(Host.Find("yesButton"));
 	}
 
@@ -74,7 +74,7 @@ public class GachaTests
 		int cats = GameInfo.instance.myInfo.cats.Count, items = GameInfo.instance.myInfo.items.Count;
 		run.Tap("Gacha1/buttonDiaCoin");
 		run.Frames(60);
-		Assert.True(run.Shows("dialog_shop_item_notenough_coin"));
+		Assert.True(run.Shows(Localization.Get("dialog_shop_item_notenough_coin")));
 		run.Tap("button0");	// yes
 		run.Until(() => run.Shows("DialogShop(Clone)/contentGrid/ShopItem0/nameLabel: coin 1000"), "coin shop");
 		Assert.Null(Object.FindObjectOfType<DialogGachaConfirm>());
@@ -98,13 +98,13 @@ public class GachaTests
 		run.TapIn("yesButton");
 		for (int i = 0; i < def.c_QuizNum; i++) Answer(run, true);
 		run.Frames(60);
-		Assert.True(run.Shows("dialog_quiz_complete"));
+		Assert.True(run.Shows(Localization.Get("dialog_quiz_complete")));
 		run.Tap("button0");
-		run.Until(() => run.Shows("Gacha3/messageLabel: dialog_gacha_item_quiz_message_success"), "quiz row after");
+		run.Until(() => run.Shows("Gacha3/messageLabel: " + string.Format(Localization.Get("dialog_gacha_item_quiz_message_success"), def.c_QuizNum)), "quiz row after");
 		Assert.Equal(def.c_QuizNum, GameInfo.instance.Gacha_RateGet());
 		run.Tap("Gacha3/button");
 		run.Frames(60);
-		Assert.True(run.Shows("dialog_gacha_already_play_quiz"));
+		Assert.True(run.Shows(Localization.Get("dialog_gacha_already_play_quiz")));
 	}
 
 	[Fact]
@@ -116,7 +116,7 @@ public class GachaTests
 		Answer(run, true);
 		Answer(run, false);
 		run.Frames(60);
-		Assert.True(run.Shows("dialog_quiz_failed"));
+		Assert.True(run.Shows(Localization.Get("dialog_quiz_failed")));
 		run.Tap("button0");
 		run.Until(() => Object.FindObjectOfType<DialogQuiz>() == null, "quiz closed");
 		Assert.Equal(1, GameInfo.instance.Gacha_RateGet());

@@ -60,7 +60,7 @@ public class ItemTests
 		int got = CommonUI.instance.header.Coin_Get() - coins;
 		Assert.InRange(got, 10 * my.level, 29 * my.level);	// Random(value 10, turn 30) × level
 		Assert.Equal(1, Count("coinbag02"));
-		Assert.True(run.Shows(got + "COIN"));
+		Assert.True(run.Shows(got + "コイン"));
 		run.Tap("okButton");
 		Assert.True(run.Shows("Item0/numLabel: 1"));
 		Assert.Empty(EngineLoop.Exceptions);
@@ -78,7 +78,7 @@ public class ItemTests
 		run.Frames(60);
 		Assert.Equal(40 + 50, cat.sp);	// the drink's skill value 50 at the cat's attribute rate 100%
 		Assert.Equal(1, Count("drink01"));
-		Assert.True(run.Shows("hotdogutils_sp_healed"));
+		Assert.True(run.Shows(string.Format(Localization.Get("hotdogutils_sp_healed"), 50)));
 	}
 
 	[Fact]
@@ -222,7 +222,7 @@ public class ItemTests
 		run.Tap("Item1/button");
 		TapOpened(run, "mixButton");
 		run.Frames(60);
-		Assert.True(run.Shows("item_list_draw_lv_cant"));
+		Assert.True(run.Shows(Localization.Get("item_list_draw_lv_cant")));
 		Assert.Null(Host.Find("mixOkButton"));
 		run.Tap("button0");
 		TapOpened(run, "Item0/button");

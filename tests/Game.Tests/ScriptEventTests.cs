@@ -75,7 +75,7 @@ public class ScriptEventTests
 		run.TapIn("Dialog(Clone)/button0");
 		run.Until(() => info.nStamina == 10, "stamina bought");
 		Assert.Equal(9, GameInfo.instance.myInfo.Dia_Get());
-		run.Until(() => run.Shows("messageLabel: event_stamina_heal_msg"), "stamina bought, said");
+		run.Until(() => run.Shows("messageLabel: " + string.Format(Localization.Get("event_stamina_heal_msg"), Localization.Get("event_stamina_6"), 5)), "stamina bought, said");
 		run.TapIn("Dialog(Clone)/button0");
 		run.Frames(30);
 		run.Tap("ToEventBanner(Clone)");

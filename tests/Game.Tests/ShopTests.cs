@@ -36,7 +36,7 @@ public class ShopTests
 		int dia = Dia;
 		run.Tap("diaTab");
 		BuyFirst(run);
-		run.Until(() => run.Shows("dialog_shop_purchase_failed"), "player told the purchase failed");
+		run.Until(() => run.Shows(Localization.Get("dialog_shop_purchase_failed")), "player told the purchase failed");
 		Assert.Equal(dia, Dia);
 		Assert.Equal(new[] { ("dia_10", false) }, run.server.Purchases());
 		Assert.False(PlayerInfo.instance.isPurchasing_Get());
