@@ -134,15 +134,15 @@ public class BarTests
 	public void News_TheRoomListsIt_AnItemRead_TellsTheServer_TheNewsButtonListsItAgain()
 	{
 		using var run = InRoom();	// something new: shown by itself
-		Shown(run, "news_title_1");
+		Shown(run, "prefDialogNewsItem(Clone)/messageLabel: お知らせ");
 		run.Tap("DialogNews(Clone)/contentGrid/prefDialogNewsItem(Clone)/button");
-		Shown(run, "news_message_1");
+		Shown(run, "ご利用ありがとうございます");
 		run.Tap("DialogLA(Clone)/button0");
 		run.Until(() => run.server.Users().Single().newsRead.SequenceEqual(new long[] { 1 }), "news_user_read");
 		run.TapIn("DialogNews(Clone)/closeButton");
 		run.TapIn("DialogLoginBonus(Clone)/okButton");
 		run.TapIn("NewsButton(Clone)");	// nothing new now, but the player asks
-		Shown(run, "news_title_1");
+		Shown(run, "prefDialogNewsItem(Clone)/messageLabel: お知らせ");
 	}
 
 	// the player's tile of the day on the card that button opens; the bonus rows shown
