@@ -153,12 +153,14 @@ public class MapBattleTests
 		using var run = new GameRun();
 		ToMap(run);
 		WinFirstBattle(run);
-		run.Tap("Area2/button");
-		Press(run, "DialogMapArea(Clone)/okButton");
+		// 負けるのはヘルイベントの強敵 (メインのエリアは勝てる)
+		run.Tap("ToEventBanner(Clone)");
+		Press(run, "veryeasyButton");
 		run.Tap("Point0");
 		Press(run, "DialogBattleHelper(Clone)/closeButton");
 		Press(run, "battleButton");
 		run.Until(() => { Host.Tap("screen"); run.Frames(20); return Host.Find("Reel_00") != null; }, "reels", 300);
+		Assert.Equal("ebset01", GameInfo.instance.currentBattleSetName);
 		Press(run, "pauseButton");
 		Assert.Equal(0f, Time.timeScale);
 		Press(run, "DialogPause(Clone)/retreatButton");
