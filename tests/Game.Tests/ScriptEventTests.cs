@@ -54,6 +54,20 @@ public class ScriptEventTests
 	}
 
 	[Fact]
+	public void SkipFromTheFirstTutorial_OpensTheSecondArea()
+	{
+		using var run = new GameRun();
+		run.NewPlayer("tama", 0);
+		run.Until(() => Talk() == "tuto_t001", "t001 text");
+		run.Tap("skipButton");
+		run.TapIn("yesButton");
+		// シナリオ2まで: 最初のエリア (t002) は済み、次のエリアが開く
+		run.Until(() => Talk() == "tuto_t012", "t012 text");
+		Assert.True(TutoHelper.instance.isCompleted(TutoHelper.eTuto.t002));
+		Assert.Equal(MapTable.eAREASTAT.NEW_OPEN, GameInfo.instance.myInfo.AreaOpenInfo_Get(1, 2));
+	}
+
+	[Fact]
 	public void HellEventFromServer_BannersStaminaBoughtAndUsed_EventAreaBattle()
 	{
 		using var run = new GameRun();
