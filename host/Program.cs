@@ -1,11 +1,13 @@
 // The start: does Unity's part for the boot scene (builds the objects it holds: scn_Boot, the
 // PanelManager UI tree, the main camera), then runs the frame loop and reads commands on standard
-// input, one a line: tap NAME-OR-PATH (tap screen: a touch anywhere), type NAME-OR-PATH TEXT, frames N, wait SECONDS, show, quit. Everything else is
-// created by the game's own code (def.CommonInit and the classes it starts).
+// input, one a line: tap NAME-OR-PATH (tap screen: a touch anywhere), drag FROM TO, type NAME-OR-PATH TEXT, frames N, wait SECONDS, show, quit;
+// NAME#N names the N-th of that name or path as show numbers them. Everything else is created by the game's own code (def.CommonInit and the classes it starts).
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -89,10 +91,16 @@ public static class Host
 
 	public static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 
-	/// <summary>The first active object whose name, or the end of whose path, is the given text; else the uGUI button showing that text.</summary>
-	public static GameObject Find(string p_NameOrPath) => UnityEngine.Object.FindObjectsOfType<Transform>()
-		.FirstOrDefault(t => t.name == p_NameOrPath || (p_NameOrPath.Contains('/') && ("/" + PathOf(t)).EndsWith("/" + p_NameOrPath)))?.gameObject
-		?? UguiButtons().FirstOrDefault(b => UguiLabel(b) == p_NameOrPath)?.gameObject;
+	/// <summary>The first (NAME#N: the N-th) active object whose name, or the end of whose path, is the given text; else the uGUI button showing that text.</summary>
+	public static GameObject Find(string p_NameOrPath)
+	{
+		Match m = Regex.Match(p_NameOrPath, @"^(.+)#(\d+)$");
+		string name = m.Success ? m.Groups[1].Value : p_NameOrPath;
+		int n = m.Success ? int.Parse(m.Groups[2].Value) : 1;
+		return UnityEngine.Object.FindObjectsOfType<Transform>()
+			.Where(t => t.name == name || (name.Contains('/') && ("/" + PathOf(t)).EndsWith("/" + name))).ElementAtOrDefault(n - 1)?.gameObject
+			?? UguiButtons().Where(b => UguiLabel(b) == name).ElementAtOrDefault(n - 1)?.gameObject;
+	}
 
 	static UnityEngine.UI.Button[] UguiButtons() => UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>();
 	static string UguiLabel(UnityEngine.UI.Button b) => b.GetComponentsInChildren<UnityEngine.UI.Text>().FirstOrDefault()?.text;
@@ -111,6 +119,14 @@ public static class Host
 		return true;
 	}
 
+	/// <summary>NGUI's drag of the one object, let go over the other.</summary>
+	public static bool Drag(string p_From, string p_To)
+	{
+		GameObject from = Find(p_From), to = Find(p_To);
+		if (from != null && to != null) UICamera.Drag(from, to);
+		return from != null && to != null;
+	}
+
 	/// <summary>The keyboard: the text typed into the input field of that name or path.</summary>
 	public static bool Type(string p_NameOrPath, string p_Text)
 	{
@@ -119,17 +135,30 @@ public static class Host
 		return input != null;
 	}
 
-	static bool Clickable(GameObject go) => go.GetComponents<MonoBehaviour>().Any(c => c is IPointerUpHandler || c is IPointerClickHandler || c.GetType().GetMethod("OnClick",
-		System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null);
+	/// <summary>One of the behaviours has a handler for the NGUI message (OnClick, OnDragStart, OnDragOver); each class is looked at once.</summary>
+	static bool Takes(MonoBehaviour[] p_Behaviours, string p_Message) => p_Behaviours.Any(c => s_Takes.TryGetValue((c.GetType(), p_Message), out bool takes) ? takes
+		: s_Takes[(c.GetType(), p_Message)] = c.GetType().GetMethod(p_Message, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null);
+	static readonly Dictionary<(Type, string), bool> s_Takes = new Dictionary<(Type, string), bool>();
 
-	/// <summary>The active UI: each label's text with its path, each clickable object, each uGUI button's text, the IMGUI buttons of the last frame.</summary>
+	/// <summary>The active UI: each label's and uGUI text's text with its path, each clickable, draggable or drop object (a path that repeats numbered #N from its second on), each uGUI button by its text, the IMGUI buttons of the last frame.</summary>
 	public static string Show()
 	{
 		var sb = new StringBuilder();
 		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
 			if (label.enabled && label.text.Length > 0) sb.AppendLine("label " + PathOf(label.transform) + ": " + label.text.Replace("\n", "\\n"));
+		foreach (UnityEngine.UI.Text text in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>())
+			if (text.enabled && text.text.Length > 0 && text.GetComponentInParent<UnityEngine.UI.Button>() == null) sb.AppendLine("text " + PathOf(text.transform) + ": " + text.text.Replace("\n", "\\n"));
+		var count = new Dictionary<string, int>();
 		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
-			if (Clickable(t.gameObject)) sb.AppendLine("button " + PathOf(t));
+		{
+			string path = PathOf(t);
+			count[path] = count.GetValueOrDefault(path) + 1;
+			if (count[path] > 1) path += "#" + count[path];
+			MonoBehaviour[] behaviours = t.gameObject.GetComponents<MonoBehaviour>();
+			if (behaviours.Any(c => c is IPointerUpHandler || c is IPointerClickHandler) || Takes(behaviours, "OnClick")) sb.AppendLine("button " + path);
+			if (Takes(behaviours, "OnDragStart")) sb.AppendLine("drag " + path);
+			if (Takes(behaviours, "OnDragOver")) sb.AppendLine("drop " + path);
+		}
 		foreach (UnityEngine.UI.Button b in UguiButtons()) sb.AppendLine("ugui " + UguiLabel(b));
 		foreach (string b in GUI.LastButtons) sb.AppendLine("gui " + b);
 		return sb.ToString();
@@ -151,6 +180,7 @@ public static class Host
 			case "wait": EngineLoop.Frames((int)Math.Ceiling(float.Parse(arg) * 60f)); break;
 			case "show": p_Out.Write(Show()); break;
 			case "tap": if (!Tap(arg)) p_Out.WriteLine("no such object: " + arg); break;
+			case "drag": if (!Drag(arg.Split(' ')[0], arg.Split(' ').Last())) p_Out.WriteLine("no such object: " + arg); break;
 			case "type": if (!Type(arg.Split(' ')[0], arg.Contains(' ') ? arg.Split(' ', 2)[1] : "")) p_Out.WriteLine("no such input: " + arg); break;
 			default: p_Out.WriteLine("unknown command: " + w[0]); break;
 			}
