@@ -9,7 +9,7 @@ public class DialogAchievementArrival : Dialog {
 	public static string eTAG = "DialogAchievementArrival";
 	
 	/// <summary>
-	/// Dialog shown when a level milestone is reached. The uid indexes the level-up bonus table.
+	/// Dialog shown when a level milestone is reached. The uid is the ID of its row in the level-up bonus table.
 	/// </summary>
 	public static DialogAchievementArrival Create(int p_AchievementUID, UnityEngine.Transform parent, onDialogButtonDidPush del)  {
 		DialogAchievementArrival instance = ResourceManager.PrefabLoadAndInstantiate<DialogAchievementArrival>(
@@ -56,7 +56,8 @@ public class DialogAchievementArrival : Dialog {
 		buttons[0].gameObject.SetActive(false);
 		
 		//タイトルを描画
-		GameInfo.LevelUpBonus a_LevelUpBonusData = GameInfo.instance.c_LevelUpBonusTable[m_AchievementUID];
+		if(GameInfo.instance.c_LevelUpBonusTable == null){ GameInfo.instance.LevelUpBonusTable_Init(); }
+		GameInfo.LevelUpBonus a_LevelUpBonusData = GameInfo.instance.c_LevelUpBonusTable.Find(data => data.nID == m_AchievementUID);
 		
 		string a_Title = a_LevelUpBonusData.title;
 		MessageSet(string.Format(Localization.Get("dialog_achievement_arrival_message"), a_Title));

@@ -66,6 +66,17 @@ public class MapBattleTests
 	}
 
 	[Fact]
+	public void Map_FirstTrip_TutorialCompleteAnnounced_TouchBackAfterOk()
+	{
+		using var run = new GameRun();
+		ToMap(run);
+		Press(run, "DialogAchievementArrival(Clone)/okButton");
+		run.Until(() => Host.Find("DialogAchievementArrival(Clone)") == null, "closed");
+		Assert.False(TouchDisable.isDisable);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
 	public void Map_LockedAreaSaysWhy_WinOpensPricedArea_FeeRefundedWhenLeft()
 	{
 		using var run = new GameRun();
