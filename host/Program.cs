@@ -38,8 +38,8 @@ public static class Host
 		SceneManager.sceneLoaded -= OnSceneLoaded;
 		SceneManager.sceneLoaded += OnSceneLoaded;
 		BuildUI();
-		// A debug build's boot scene (TEST, DESIGN) enters through DOWNLOAD: those scenes read bundles too.
-		if (p_InitScene == defSystem.Scene.TEST || p_InitScene == defSystem.Scene.DESIGN) { scn_Download.nextScene = p_InitScene; p_InitScene = defSystem.Scene.DOWNLOAD; }
+		// A debug build's boot scene (TEST, TEST_NET, DESIGN) enters through DOWNLOAD: those scenes (and TEST_NET's battle) read bundles too.
+		if (p_InitScene == defSystem.Scene.TEST || p_InitScene == defSystem.Scene.TEST_NET || p_InitScene == defSystem.Scene.DESIGN) { scn_Download.nextScene = p_InitScene; p_InitScene = defSystem.Scene.DOWNLOAD; }
 		new GameObject("scn_Boot").AddComponent<scn_Boot>().initScene = p_InitScene;
 	}
 

@@ -80,6 +80,8 @@ public class scn_Design : SceneBase
 		});
 		while( _bWait ){ yield return 0; }
 		
+		GameInfo.instance.isDebug = true;
+
 		//============================================================================
 		m_bInitialized = true;
 	}

@@ -89,6 +89,8 @@ public class scn_TestNet : SceneBase
 
 		MainMenuCreate();
 
+		GameInfo.instance.isDebug = true;
+
 		// Update checks this flag and does nothing until setup has finished.
 		m_bInitialized = true;
 	}

@@ -54,5 +54,8 @@ public class DebugSceneTests
 		run.Until(() => label.text.Contains(run.server.Users()[0].uuid), "ids shown");
 		run.Tap("UserModify");
 		run.Until(() => run.server.Users()[0].nickname == "testnick", "user_modify");
+		run.Tap("DEBUG ON");		// its own window in the overlay (a first scene sets the debug flag too)
+		run.Tap("Reboot");
+		run.Until(() => Object.FindObjectOfType<scn_Title>()?.isInitialized == true, "title after the window's Reboot");
 	}
 }
