@@ -39,7 +39,8 @@ public class SlotBase : MonoBehaviour {
 		}
 		else {
 			//一瞬で
-			int		nNum	= int.Parse(this.labelExpNum.text);
+			int		nNum;
+			int.TryParse(this.labelExpNum.text, out nNum);	// 小計の無いバトル (デバッグのバトルセット) ではラベルが設定されない: 0 から
 			nNum			+= p_nExp;
 			this.labelExpNum.text = nNum.ToString();
 		}

@@ -37,8 +37,8 @@ public partial class scn_Battle : SceneBase
 
 		// 背景指定.
 		int nBgType = 0;
-		// Without map data, background 0 is used and m_PointData is left unset.
-		if(GameInfo.instance.currentMapData!=null)
+		// Without map data, or in a debug battle set (no map point), background 0 is used and m_PointData is left unset.
+		if(GameInfo.instance.currentMapData!=null && !GameInfo.instance.isDebugBattleSet)
 		{
 			m_PointData = GameInfo.instance.currentMapData.areaList[GameInfo.instance.currentAreaNo].pointList[GameInfo.instance.currentPointNo];
 			nBgType = GameInfo.instance.currentMapData.areaList[GameInfo.instance.currentAreaNo].BG;

@@ -596,13 +596,13 @@ public partial class scn_Battle : SceneBase
     /// </summary>
     public void BoxItemGUI()
     {
-        for (int i = 0; i < (int)def.instance.itemTable.table.Count; ++i)
+        foreach (int i in def.instance.itemTable.table.Keys)
         {
             Dictionary<string, SkillTable.Data> a_TblSkillByName = def.instance.skillTable.tableByName;
             ItemTable.Data a_ItemData = def.instance.itemTable.table[i];
 
             // Only consumable items whose skill name exists in the skill table get a button. i is
-            // the item table index handed to SkillItemData.
+            // the item's ID (the table's key) handed to SkillItemData.
             if (a_ItemData.Type != eITEMTYPE.CONSUME || !a_TblSkillByName.ContainsKey(a_ItemData.Skill))
             {
                 continue;
@@ -663,7 +663,7 @@ public partial class scn_Battle : SceneBase
     /// </summary>
     public void ItemSkillGUI()
     {
-        for (int i = 0; i < def.instance.itemTable.table.Count; ++i)
+        foreach (int i in def.instance.itemTable.table.Keys)
         {
             ItemTable.Data a_ItemData = def.instance.itemTable.table[i];
             // Items whose skill contains any of these names are left out. Only weapons and armour
@@ -693,7 +693,7 @@ public partial class scn_Battle : SceneBase
                     m_bSkillActive = true;
                     m_bLeftTimeDisable = true;
 
-                    // i is the row index in the item table, not a count of the buttons shown.
+                    // i is the item's ID (the table's key), not a count of the buttons shown.
                     ItemSkill_Exec(i, a_CatAction, true);
                 }
             }

@@ -43,6 +43,23 @@ public class DebugSceneTests
 	}
 
 	[Fact]
+	public void BattleSetAfterTheAreaMenuRunsToItsEnd()
+	{
+		using var run = Test();
+		run.Tap("編成");
+		run.Tap("+");
+		run.Tap("エリア");		// map 1's table loaded; its area 0 has no points loaded
+		run.Tap("バトルセット");
+		run.Tap("bset01");
+		run.ReadUntil(() => Host.Find("battleButton") != null, "battle confirm");
+		run.TapIn("battleButton");
+		run.Tap("DEBUG ON");
+		run.Until(() => GUI.LastButtons.Contains("練習用の剣"), "the battle's debug window: its item buttons");
+		run.Until(() => { Host.Tap("Reel_00"); Host.Tap("screen"); run.Frames(20); return InScene(defSystem.Scene.TEST); }, "back in TEST", 400);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
 	public void ApiTesterRequestsReachTheServer()
 	{
 		using var run = new GameRun(defSystem.Scene.TEST_NET);
