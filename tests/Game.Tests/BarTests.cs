@@ -190,8 +190,8 @@ public class BarTests
 		Assert.Contains(Localization.Get("dialog_bingo_bonus_label_complete"), rows);
 		Assert.Equal(tickets + 1, GameInfo.instance.myInfo.GachaS_Get());
 
-		// the server's hell event has its own card, from the bar's event banner
-		Assert.Equal(new[] { Localization.Get("dialog_bingo_bonus_label_dairy") }, Tile(run, "ToEventBanner(Clone)", "DialogBingoEvent(Clone)"));
-		SameDayAgain(run, "ToEventBanner(Clone)", string.Format(Localization.Get("dialog_free_gacha_next_item_message"), GameInfo.instance.EventInfoGet(6).GetNextBingo()));
+		// the server's ichi_naru event has its own card, from the bar's event banner (the first of ichi_naru and hell has it)
+		Assert.Equal(new[] { Localization.Get("dialog_bingo_bonus_label_dairy") }, Tile(run, "ToEventBanner(Clone)", "DialogBingo(Clone)"));
+		SameDayAgain(run, "ToEventBanner(Clone)", string.Format(Localization.Get("dialog_free_gacha_next_item_message"), GameInfo.instance.EventInfoGet(5).GetNextBingo()));
 	}
 }

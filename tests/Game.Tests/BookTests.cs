@@ -124,7 +124,7 @@ public class BookTests
 		run.Until(() => Reader == null, "help closed");
 		Assert.Equal(1f, Time.timeScale);
 
-		// the hell event's banner with its time left (the other one, of the same name, is its bingo)
+		// the ichi_naru event's banner with its time left (the other one, of the same name, is its bingo; the first of ichi_naru and hell has them)
 		UICamera.Click(UnityEngine.Object.FindObjectsOfType<UILabel>().Single(l => l.text?.StartsWith("あと") == true).gameObject);
 		run.Until(() => Page == 1, "event help");
 		Assert.Equal("1/2", Reader.pageLabel.text);

@@ -164,8 +164,8 @@ public class MapBattleTests
 		using var run = new GameRun();
 		ToMap(run);
 		WinFirstBattle(run);
-		// 負けるのはヘルイベントの強敵 (メインのエリアは勝てる)
-		run.Tap("ToEventBanner(Clone)");
+		// 負けるのはヘルイベントの強敵 (メインのエリアは勝てる)。そのバナーはコイン、ソウル、ボンボンの後
+		run.Tap("ToEventBanner(Clone)#4");
 		Press(run, "veryeasyButton");
 		run.Tap("Point0");
 		Press(run, "DialogBattleHelper(Clone)/closeButton");

@@ -8,6 +8,17 @@ public class ScriptEventTests
 	static string Talk() => string.Concat(Object.FindObjectsOfType<UILabel>()
 		.Where(l => l.text.Length == 1 && l.transform.parent?.parent?.name == "A_fuki(Clone)").Select(l => l.text));
 
+	// イベントエリアの最初のポイントから戦闘へ: そのイベントのシナリオまで
+	static void EventAreaBattle(GameRun run, string p_Scenario)
+	{
+		run.Until(() => run.Shows("AreaMap(Clone)/nameLabel: イベント"), "the event area");
+		run.Tap("Point0");
+		run.Until(() => Talk() == "tuto_t003", "t003 text");
+		run.Tap("screen");
+		run.TapIn("battleButton");
+		run.Until(() => Talk() == p_Scenario, "the event scenario");
+	}
+
 	[Fact]
 	public void RoomTutorialsWaitForTouchUnlockFeaturesAndRunOnce()
 	{
@@ -92,17 +103,33 @@ public class ScriptEventTests
 		run.Until(() => run.Shows("messageLabel: " + string.Format(Localization.Get("event_stamina_heal_msg"), Localization.Get("event_stamina_6"), 5)), "stamina bought, said");
 		run.TapIn("Dialog(Clone)/button0");
 		run.Frames(30);
-		run.Tap("ToEventBanner(Clone)");
+		run.Tap("ToEventBanner(Clone)#4");	// コイン、ソウル、ボンボンの後
 		run.TapIn("veryeasyButton");
-		run.Until(() => run.Shows("AreaMap(Clone)/nameLabel: イベント"), "the event area");
-		run.Tap("Point0");
-		run.Until(() => Talk() == "tuto_t003", "t003 text");
-		run.Tap("screen");
-		run.TapIn("battleButton");
-		run.Until(() => Talk() == "scn_event_06", "the event scenario");
+		EventAreaBattle(run, "scn_event_06");
 		Assert.Equal(9, info.nStamina);
 		run.Tap("screen");
 		run.Until(() => GameSystem.currentSceneNo == defSystem.Scene.BATTLE, "the event battle");
 		Assert.Equal("ebset01", GameInfo.instance.currentBattleSetName);
+	}
+
+	[Fact]
+	public void CoinEventFromServer_FirstTapShowsItsHelp_TheSecondItsArea()
+	{
+		using var run = new GameRun();
+		run.NewPlayer("tama", 0);
+		run.InRoom();
+		run.Tap("BarButton(Clone)");
+		run.Tap("mapButton");
+		run.Until(() => Talk() == "tuto_t015", "t015 text");
+		run.Tap("screen");
+		// 先頭のバナーはコインイベント (種別の順)。初回はヘルプだけ
+		run.Tap("ToEventBanner(Clone)");
+		run.Until(() => run.Shows("DialogBookReader(Clone)/titleLabel: event_coin"), "the coin event's help");
+		Assert.Null(Host.Find("AreaMap(Clone)"));
+		run.TapIn("DialogBookReader(Clone)/closeButton");
+		run.Until(() => Host.Find("DialogBookReader(Clone)") == null, "help closed");
+		run.Tap("ToEventBanner(Clone)");
+		EventAreaBattle(run, "scn_event_01");
+		Assert.Equal(NEvent.eType.coin, GameInfo.instance.currentEventType);
 	}
 }
