@@ -406,7 +406,8 @@ public class GameServer : IDisposable
 		case "news_user_read":
 			user.newsRead.Add(Long(d["news_uid"]));
 			return new JsonObject { ["uid"] = Long(d["news_uid"]) };
-		case "event_get": return new JsonObject { ["events"] = Arr(MasterRows("events").Select(Dated)) };
+		case "event_get":	// 開催中のものだけ (クライアントは開始日時を見ない)
+			return new JsonObject { ["events"] = Arr(MasterRows("events").Select(Dated).Where(e => Long(e["start_date"]) <= now && now < Long(e["end_date"]))) };
 		case "bar_someupdate_check":
 			return new JsonObject
 			{
