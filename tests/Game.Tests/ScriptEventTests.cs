@@ -82,6 +82,7 @@ public class ScriptEventTests
 	public void HellEventFromServer_BannersStaminaBoughtAndUsed_EventAreaBattle()
 	{
 		using var run = new GameRun();
+		run.server.Now = () => System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 4 * 86400;	// レイドの終了後 (開催中ならスタミナはレイドのもの)
 		run.NewPlayer("tama", 0);
 		run.Until(() => Talk() == "tuto_t001", "t001 text");
 		run.Tap("screen");
