@@ -62,6 +62,8 @@ public class CatBoxTests
 		Assert.False(cat.isKakera);
 		Assert.Equal(1, cat.level);
 		Assert.Equal(2, BoxRows("1"));	// the starter and the new cat
+		run.Tap("DialogKakeraList(Clone)/retButtonRoot/returnButton");
+		run.Until(() => Host.Find("kakeraListButton") != null && Host.Find("Footer(Clone)/boxButton") != null, "back in the box");
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
