@@ -123,8 +123,8 @@ public class def : MonoBehaviour
 	//----------------------------------------------
 	// マップ・チュートリアル
 	public const int c_DefaultMapNo = 1;
-	public const int c_DefaultAreaNo = 0;
-	public const int c_TutoCompAreaNo = 1;
+	public const int c_DefaultAreaNo = 18;		// 都市部エリア (シナリオ1)
+	public const int c_TutoCompAreaNo = 22;		// チュートリアル完了のエリア (シナリオ5)
 	public const int c_TutoCompAchievementNo = 100;
 	public const string c_TutoPartyCat = "ミケ";
 	public const string c_TutoEquipItemName0 = "練習用の剣";

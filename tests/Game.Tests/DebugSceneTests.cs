@@ -31,7 +31,7 @@ public class DebugSceneTests
 	}
 
 	[Fact]
-	public void GalleryOpensADialog()
+	public void GalleryOpensADialog_MapLessonOpensTheMap()
 	{
 		using var run = Test();
 		run.Tap("DEBUG ON");
@@ -40,6 +40,10 @@ public class DebugSceneTests
 		run.Tap("シナリオスキップ確認");
 		run.TapIn("DialogSkipConfirm(Clone)/noButton");
 		run.Until(() => Host.Find("DialogSkipConfirm(Clone)") == null, "dialog closed");
+		// マップのチュートリアル: エリア 19 を NEW_OPEN にしてマップへ
+		run.Tap("Tuto15:マップ");
+		run.Until(() => InScene(defSystem.Scene.MAP) && Host.Find("AreaMap(Clone)/pointRoot/Point0") != null, "the map");
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]

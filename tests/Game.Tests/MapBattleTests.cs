@@ -54,15 +54,29 @@ public class MapBattleTests
 		return Object.FindObjectOfType<DialogBattleResult>();
 	}
 
+	// 最終ではないポイントの勝利: 結果は出ず、レイドの誘いを断ってエリアマップに戻る
+	static void FightOn(GameRun run)
+	{
+		bool fought = false;
+		run.Until(() => {
+			fought |= GameSystem.currentSceneNo == defSystem.Scene.BATTLE;
+			if (Host.Find("Reel_00") != null) Host.Tap("Reel_00");
+			if (Host.Find("DialogEventRaid(Clone)/noButton") != null) Host.Tap("DialogEventRaid(Clone)/noButton");
+			Host.Tap("screen");
+			run.Frames(20);
+			return fought && Host.Find("AreaMap(Clone)/pointRoot/Point0") != null;
+		}, "the area map after the win", 400);
+	}
+
+	// 最初のエリア (18) の最初のポイントに勝つと、そのエリアマップがまた開く
 	static void WinFirstBattle(GameRun run)
 	{
-		run.Tap("Area0/button");
+		run.Tap("Area18/button");
 		run.Tap("Point0");
 		Read(run, "tuto_t003");
 		Press(run, "battleButton");
-		Fight(run);
-		Press(run, "clearButtonRoot/okButton");
-		run.Until(() => Object.FindObjectOfType<WorldMap>() != null && Talk() == "", "map after the win");
+		FightOn(run);
+		Assert.Null(Object.FindObjectOfType<WorldMap>());
 	}
 
 	[Fact]
@@ -77,47 +91,41 @@ public class MapBattleTests
 	}
 
 	[Fact]
-	public void Map_LockedAreaSaysWhy_WinOpensPricedArea_FeeRefundedWhenLeft()
+	public void Map_LockedAreaSaysWhy_FirstAreaPointByPoint_ClearLevelsUpAndOpensPricedArea_FeeRefundedWhenLeft()
 	{
 		using var run = new GameRun();
 		ToMap(run);
 		NMyInfo me = GameInfo.instance.myInfo;
-		run.Tap("Area3/button");
+		run.Tap("Area20/button");
 		run.Until(() => run.Shows(Localization.Get("scn_map_cant_play_yet")), "locked area's reason");
 		Press(run, "DialogMapLocked(Clone)/fade");
 
-		int exp = me.exp;
 		WinFirstBattle(run);
-		Assert.Equal(MapTable.eAREASTAT.CLEARED, me.AreaOpenInfo_Get(1, 0));
-		Assert.True(me.exp > exp);
-
-		int coin = Coin();
-		run.Tap("Area2/button");
-		Press(run, "DialogMapArea(Clone)/okButton");
-		run.Until(() => Host.Find("AreaMap(Clone)/pointRoot/Point0") != null, "area 2 points");
-		Assert.Equal(coin - 50, Coin());
-		run.Tap("AreaMap(Clone)/backButton");
-		run.Until(() => Coin() == coin, "fee refunded when the area is left");
-	}
-
-	[Fact]
-	public void Battle_SecondWinLevelsUp_DialogClosesBackToMap()
-	{
-		using var run = new GameRun();
-		ToMap(run);
-		WinFirstBattle(run);
-		run.Tap("Area0/button");
-		run.Tap("Point0");
+		run.Tap("Point1");
 		Press(run, "DialogBattleHelper(Clone)/closeButton");
 		Press(run, "battleButton");
+		FightOn(run);
+		// 最後のポイント 2 の戦闘で t018、クリアでレベルアップ
+		run.Tap("Point2");
+		Press(run, "DialogBattleHelper(Clone)/closeButton");
+		Press(run, "battleButton");
+		run.Until(() => Talk() == "tuto_t018", "t018 in the battle");
 		Fight(run);
 		Press(run, "clearButtonRoot/okButton");
 		run.Until(() => run.Shows("DialogLevelUp(Clone)/levelLabel: `L1 `> `L2"), "level-up dialog");
 		Press(run, "DialogLevelUp(Clone)/okButton");
 		Press(run, "DialogAchievementArrival(Clone)/okButton");	// the level's bonus
-		run.Until(() => Object.FindObjectOfType<WorldMap>() != null, "map after the level-up");
-		Assert.Equal(2, GameInfo.instance.myInfo.level);
+		run.Until(() => Object.FindObjectOfType<WorldMap>() != null && Talk() == "", "map after the clear");
+		Assert.Equal(MapTable.eAREASTAT.CLEARED, me.AreaOpenInfo_Get(1, 18));
 		Assert.True(run.Shows("levelNumLabel: `L2"));
+
+		int coin = Coin();
+		run.Tap("Area19/button");
+		Press(run, "DialogMapArea(Clone)/okButton");
+		run.Until(() => Host.Find("AreaMap(Clone)/pointRoot/Point0") != null, "area 19 points");
+		Assert.Equal(coin - 50, Coin());
+		run.Tap("AreaMap(Clone)/backButton");
+		run.Until(() => Coin() == coin, "fee refunded when the area is left");
 	}
 
 	static JsonNode Post(GameServer p_Server, JsonObject p_Header, string p_Action, JsonObject p_Data)
@@ -144,8 +152,7 @@ public class MapBattleTests
 		ToMap(run);
 		WinFirstBattle(run);
 
-		run.Tap("Area0/button");
-		run.Tap("Point0");
+		run.Tap("Point1");
 		Press(run, "DialogBattleHelper(Clone)/contentGrid/prefDialogItemListItemL(Clone)/okButton");
 		run.Until(() => run.Shows("nicknameLabel: mike"), "helper in the confirm");
 		Assert.Equal(2, GameInfo.instance.helper.charID);
@@ -164,6 +171,8 @@ public class MapBattleTests
 		using var run = new GameRun();
 		ToMap(run);
 		WinFirstBattle(run);
+		run.Tap("AreaMap(Clone)/backButton");
+		run.Until(() => Object.FindObjectOfType<WorldMap>() != null, "the world map");
 		// 負けるのはヘルイベントの強敵 (メインのエリアは勝てる)。そのバナーはコイン、ソウル、ボンボンの後
 		run.Tap("ToEventBanner(Clone)#4");
 		Press(run, "veryeasyButton");

@@ -64,18 +64,60 @@ public class ScriptEventTests
 		Assert.True(GameInfo.instance.myInfo.Feauture_isEnable(NMyInfo.eFeauture.Gacha));
 	}
 
+	// ルームからバー、フッターでマップへ (吹き出しは読み進める)
+	static void ToMap(GameRun run)
+	{
+		run.InRoom();
+		run.TapIn("BarButton(Clone)");
+		run.ReadUntil(() => Object.FindObjectOfType<scn_Bar>()?.isInitialized == true, "bar");
+		run.TapIn("mapButton");
+		run.ReadUntil(() => Object.FindObjectOfType<WorldMap>() != null && Talk() == "", "map");
+	}
+
 	[Fact]
-	public void SkipFromTheFirstTutorial_OpensTheSecondArea()
+	public void SkipFromTheFirstTutorial_OpensTheSecondArea_ItsLessonsAtTheFirstPoint()
 	{
 		using var run = new GameRun();
 		run.NewPlayer("tama", 0);
 		run.Until(() => Talk() == "tuto_t001", "t001 text");
 		run.Tap("skipButton");
 		run.TapIn("yesButton");
-		// シナリオ2まで: 最初のエリア (t002) は済み、次のエリアが開く
+		// シナリオ2まで: 最初のエリア (t002) は済み、次のエリア 19 が開く
 		run.Until(() => Talk() == "tuto_t012", "t012 text");
 		Assert.True(TutoHelper.instance.isCompleted(TutoHelper.eTuto.t002));
-		Assert.Equal(MapTable.eAREASTAT.NEW_OPEN, GameInfo.instance.myInfo.AreaOpenInfo_Get(1, 2));
+		Assert.Equal(MapTable.eAREASTAT.NEW_OPEN, GameInfo.instance.myInfo.AreaOpenInfo_Get(1, 19));
+		// エリア 19 の最初のポイント: 準備で t007、その戦闘で t019
+		ToMap(run);
+		run.TapIn("DialogAchievementArrival(Clone)/okButton");
+		run.Tap("Area19/button");
+		run.Until(() => Host.Find("DialogMapArea(Clone)/okButton") != null, "the area's fee");
+		run.Frames(60);
+		run.Tap("DialogMapArea(Clone)/okButton");
+		run.Tap("Point0");
+		run.Until(() => Talk() == "tuto_t007", "t007 at the setup");
+		run.Tap("screen");
+		run.TapIn("battleButton");
+		run.Until(() => Talk() == "scn_001_19_start", "the area's scenario");
+		run.Tap("screen");
+		run.Until(() => Talk() == "tuto_t019", "t019 in the battle");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void FourthArea_PartyLessons_AtItsSetupThenInThePartyScreen()
+	{
+		using var run = new GameRun();
+		run.NewPlayer("tama", 2);	// ミケ
+		// デバッグの章送り (第４章～) と同じ: シナリオ3まで済み、エリア 21 が開く。2匹目のクルルも来る
+		GameInfo.instance.ScenarioTo(4, 0, true, stat => { });
+		ToMap(run);
+		run.Tap("Area21/button");
+		run.Tap("Point0");
+		run.Until(() => Talk() == "tuto_t004", "t004 at the setup");
+		run.Tap("screen");
+		run.TapIn("changeButton");
+		run.Until(() => Talk() == "tuto_t006", "t006 in the party screen");
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
