@@ -19,6 +19,24 @@ public class ScriptEventTests
 		run.Until(() => Talk() == p_Scenario, "the event scenario");
 	}
 
+	// ルームからバー、フッターでマップへ (吹き出しは読み進める)
+	static void ToMap(GameRun run)
+	{
+		run.InRoom();
+		run.TapIn("BarButton(Clone)");
+		run.ReadUntil(() => Object.FindObjectOfType<scn_Bar>()?.isInitialized == true, "bar");
+		run.TapIn("mapButton");
+		run.ReadUntil(() => Object.FindObjectOfType<WorldMap>() != null && Talk() == "", "map");
+	}
+
+	// 戦闘のデバッグウィンドウの Win と同じ呼び出しで勝つ (mon02/mon03 にはどの編成でも勝てない: 猫の一撃は1)
+	static void WinByDebug(GameRun run)
+	{
+		run.Until(() => { Host.Tap("screen"); run.Frames(20); return Host.Find("Reel_00") != null; }, "reels", 300);
+		var battle = Object.FindObjectOfType<scn_Battle>();
+		battle.StartCoroutine(battle.AllDead_Enemy());
+	}
+
 	[Fact]
 	public void RoomTutorialsWaitForTouchUnlockFeaturesAndRunOnce()
 	{
@@ -62,16 +80,6 @@ public class ScriptEventTests
 		Assert.True(TutoHelper.instance.isCompleted(TutoHelper.eTuto.t099));
 		Assert.True(GameInfo.instance.tutoAllSkipFlag);
 		Assert.True(GameInfo.instance.myInfo.Feauture_isEnable(NMyInfo.eFeauture.Gacha));
-	}
-
-	// ルームからバー、フッターでマップへ (吹き出しは読み進める)
-	static void ToMap(GameRun run)
-	{
-		run.InRoom();
-		run.TapIn("BarButton(Clone)");
-		run.ReadUntil(() => Object.FindObjectOfType<scn_Bar>()?.isInitialized == true, "bar");
-		run.TapIn("mapButton");
-		run.ReadUntil(() => Object.FindObjectOfType<WorldMap>() != null && Talk() == "", "map");
 	}
 
 	[Fact]
@@ -160,11 +168,7 @@ public class ScriptEventTests
 	{
 		using var run = new GameRun();
 		run.NewPlayer("tama", 0);
-		run.InRoom();
-		run.Tap("BarButton(Clone)");
-		run.Tap("mapButton");
-		run.Until(() => Talk() == "tuto_t015", "t015 text");
-		run.Tap("screen");
+		ToMap(run);
 		// 先頭のバナーはコインイベント (種別の順)。初回はヘルプだけ
 		run.Tap("ToEventBanner(Clone)");
 		run.Until(() => run.Shows("DialogBookReader(Clone)/titleLabel: event_coin"), "the coin event's help");
@@ -174,5 +178,25 @@ public class ScriptEventTests
 		run.Tap("ToEventBanner(Clone)");
 		EventAreaBattle(run, "scn_event_01");
 		Assert.Equal(NEvent.eType.coin, GameInfo.instance.currentEventType);
+	}
+
+	[Fact]
+	public void IchiNaruEvent_WinsAtBothPoints_ReachTheResult()
+	{
+		using var run = new GameRun();
+		run.NewPlayer("tama", 0);
+		ToMap(run);
+		run.Tap("ToEventBanner(Clone)#3");	// コイン、ソウルの後
+		run.TapIn("prefDialogEventIANItem(Clone)/button");
+		EventAreaBattle(run, "scn_event_05");
+		WinByDebug(run);
+		run.Until(() => GameSystem.currentSceneNo == defSystem.Scene.MAP && Host.Find("AreaMap(Clone)/pointRoot/Point1") != null, "the event area after p00");
+		// p01 のスロット1はドロップ列 (36 + n) の n
+		run.Tap("Point1");
+		run.TapIn("DialogBattleHelper(Clone)/closeButton");
+		run.TapIn("battleButton");
+		WinByDebug(run);
+		run.Until(() => Object.FindObjectOfType<DialogBattleResult>() != null, "p01's result");
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 }
