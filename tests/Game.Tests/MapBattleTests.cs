@@ -117,6 +117,7 @@ public class MapBattleTests
 		Press(run, "DialogAchievementArrival(Clone)/okButton");	// the level's bonus
 		run.Until(() => Object.FindObjectOfType<WorldMap>() != null && Talk() == "", "map after the clear");
 		Assert.Equal(MapTable.eAREASTAT.CLEARED, me.AreaOpenInfo_Get(1, 18));
+		Assert.Equal(2, me.level);
 		Assert.True(run.Shows("levelNumLabel: `L2"));
 
 		int coin = Coin();
