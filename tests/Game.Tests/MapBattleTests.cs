@@ -174,14 +174,14 @@ public class MapBattleTests
 		WinFirstBattle(run);
 		run.Tap("AreaMap(Clone)/backButton");
 		run.Until(() => Object.FindObjectOfType<WorldMap>() != null, "the world map");
-		// 負けるのはヘルイベントの強敵 (メインのエリアは勝てる)。そのバナーはコイン、ソウル、ボンボンの後
+		// 負けるのはヘルイベントのいちばん難しい難易度 (Lv50 の mon02)。そのバナーはコイン、ソウル、ボンボンの後
 		run.Tap("ToEventBanner(Clone)#4");
-		Press(run, "veryeasyButton");
+		Press(run, "veryhardButton");
 		run.Tap("Point0");
 		Press(run, "DialogBattleHelper(Clone)/closeButton");
 		Press(run, "battleButton");
 		run.Until(() => { Host.Tap("screen"); run.Frames(20); return Host.Find("Reel_00") != null; }, "reels", 300);
-		Assert.Equal("ebset01", GameInfo.instance.currentBattleSetName);
+		Assert.Equal("ebset03", GameInfo.instance.currentBattleSetName);
 		Press(run, "pauseButton");
 		Assert.Equal(0f, Time.timeScale);
 		Press(run, "DialogPause(Clone)/retreatButton");
