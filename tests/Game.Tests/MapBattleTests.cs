@@ -166,6 +166,23 @@ public class MapBattleTests
 		Assert.Equal(1, GameInfo.instance.betLevel);
 	}
 
+	// 猫の一撃はプレイヤーの攻撃力 (grow_player_csv) に猫の補正をかけたもの: 最初の敵にも 1 より多く効く
+	[Fact]
+	public void Battle_CatHitDealsMoreThanOne()
+	{
+		using var run = new GameRun();
+		ToMap(run);
+		run.Tap("Area18/button");
+		run.Tap("Point0");
+		Read(run, "tuto_t003");
+		Press(run, "battleButton");
+		run.Until(() => { Host.Tap("screen"); run.Frames(20); return Host.Find("Reel_00") != null; }, "reels", 300);
+		var battle = Object.FindObjectOfType<scn_Battle>();
+		var command = BattleCommand.Create();
+		int attack = command.CatBaseAttack_Culc(battle.playerWork, battle.catWorkList[0], battle.enemyWorkList[0], battle.reelManagerPlayer);
+		Assert.True(command.CatBaseDamage_Culc(attack, battle.enemyWorkList[0]) > 1);
+	}
+
 	[Fact]
 	public void Battle_PauseAndBack_ContinueWithDia_GiveUpBackToMap()
 	{

@@ -29,7 +29,7 @@ public class ScriptEventTests
 		run.ReadUntil(() => Object.FindObjectOfType<WorldMap>() != null && Talk() == "", "map");
 	}
 
-	// 戦闘のデバッグウィンドウの Win と同じ呼び出しで勝つ (mon02/mon03 にはどの編成でも勝てない: 猫の一撃は1)
+	// 戦闘のデバッグウィンドウの Win と同じ呼び出しで勝つ
 	static void WinByDebug(GameRun run)
 	{
 		run.Until(() => { Host.Tap("screen"); run.Frames(20); return Host.Find("Reel_00") != null; }, "reels", 300);
