@@ -65,8 +65,8 @@ public class def : MonoBehaviour
 	public const int c_DiaMax = 99999;
 	public const int c_DiaMaxDisp = 99999;
 	public const int c_HPMax = 9999;
-	public const int c_LevelMax = 99;
-	public const int c_PlayerLevelCap = 99;
+	public const int c_LevelMax = 100;
+	public const int c_PlayerLevelCap = 100;
 	public const int c_CostRevMax = 10;
 	public const int c_SPRevMax = 100;
 	public const int c_MaxPlayerPartyNum = 4;
