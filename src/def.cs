@@ -140,7 +140,7 @@ public class def : MonoBehaviour
 	//----------------------------------------------
 	// イベント
 	public const int c_EventGachaPoint = 100;
-	public const int c_EventPointItemID = 900;
+	public const int c_EventPointItemID = 235;
 	public const int c_EventStaminaItemID = 901;
 	public const int c_EventStaminaHealMin = 10;
 	public const int c_EventHellAchivementNo = 101;

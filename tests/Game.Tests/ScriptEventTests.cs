@@ -160,7 +160,7 @@ public class ScriptEventTests
 		Assert.Equal(9, info.nStamina);
 		run.Tap("screen");
 		run.Until(() => GameSystem.currentSceneNo == defSystem.Scene.BATTLE, "the event battle");
-		Assert.Equal("ebset01", GameInfo.instance.currentBattleSetName);
+		Assert.Equal("ebset04", GameInfo.instance.currentBattleSetName);
 	}
 
 	[Fact]
@@ -198,5 +198,24 @@ public class ScriptEventTests
 		WinByDebug(run);
 		run.Until(() => Object.FindObjectOfType<DialogBattleResult>() != null, "p01's result");
 		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void HellEvent_WinsAtBothPoints_ThePointsReachItsTotal()
+	{
+		using var run = new GameRun();
+		run.NewPlayer("tama", 0);
+		ToMap(run);
+		run.Tap("ToEventBanner(Clone)#4");	// コイン、ソウル、ボンボンの後
+		run.TapIn("veryeasyButton");
+		EventAreaBattle(run, "scn_event_06");
+		WinByDebug(run);
+		run.TapIn("Dialog(Clone)/button0");	// 呪毒ポイントの獲得
+		run.Tap("Point1");
+		run.TapIn("DialogBattleHelper(Clone)/closeButton");
+		run.TapIn("battleButton");
+		WinByDebug(run);
+		run.Until(() => GameInfo.instance.currentEventPoints.Count == 2 && run.Shows("DialogBattleResult(Clone)/itemContainer/prefItemIcon(Clone)/numLabel: x" + GameInfo.instance.currentEventPoints[1]), "p01's points on the result's icon");
+		Assert.Equal(GameInfo.instance.currentEventPoints.Sum(), GameInfo.instance.EventInfoGet(6).nPoint);
 	}
 }
