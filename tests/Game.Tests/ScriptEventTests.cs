@@ -164,7 +164,7 @@ public class ScriptEventTests
 	}
 
 	[Fact]
-	public void CoinEventFromServer_FirstTapShowsItsHelp_TheSecondItsArea()
+	public void CoinEventFromServer_FirstTapShowsItsHelp_TheSecondItsArea_AClearOpensVariant02()
 	{
 		using var run = new GameRun();
 		run.NewPlayer("tama", 0);
@@ -178,6 +178,23 @@ public class ScriptEventTests
 		run.Tap("ToEventBanner(Clone)");
 		EventAreaBattle(run, "scn_event_01");
 		Assert.Equal(NEvent.eType.coin, GameInfo.instance.currentEventType);
+		// 一度クリアすると到着数が進み、マップは次の変種 (_02) のエリアを開き直す
+		WinByDebug(run);
+		run.Tap("Point1");
+		run.TapIn("DialogBattleHelper(Clone)/closeButton");
+		run.TapIn("battleButton");
+		WinByDebug(run);
+		run.TapIn("DialogIconMessage(Clone)/okButton");
+		run.TapIn("clearButtonRoot/okButton");
+		run.TapIn("DialogLevelUp(Clone)/okButton");
+		run.TapIn("DialogAchievementArrival(Clone)/okButton");
+		Assert.Equal(1, GameInfo.instance.EventInfoGet(1).nEventNowArrival);
+		System.IO.TextWriter console = System.Console.Out;
+		var log = new System.IO.StringWriter();
+		System.Console.SetOut(log);	// 変種のファイルが無ければ MapData Error がログに出る
+		try { run.Until(() => GameSystem.currentSceneNo == defSystem.Scene.MAP && Host.Find("AreaMap(Clone)/pointRoot/Point0") != null, "the event area again"); }
+		finally { System.Console.SetOut(console); }
+		Assert.DoesNotContain("MapData Error", log.ToString());
 	}
 
 	[Fact]
