@@ -36,6 +36,8 @@ public class MapBattleTests
 		Read(run, "tuto_t012");
 		Press(run, "DialogNews(Clone)/closeButton");
 		Press(run, "DialogLoginBonus(Clone)/okButton");
+		// ヘッダーはボーナス (ダイヤのこともある) をダイアログが閉じ終えてから読み直す
+		run.Until(() => Host.Find("DialogLoginBonus(Clone)") == null, "login bonus closed");
 		run.Tap("BarButton(Clone)");
 		run.Tap("mapButton");
 		Read(run, "tuto_t015");
