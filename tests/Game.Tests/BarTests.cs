@@ -15,7 +15,7 @@ public class BarTests
 		return res;
 	}
 
-	// a new player registers at the title (the server's clock p_nDaysAgo back) and reads the room's tutorial up to the news it shows
+	// a new player registers at the title (the server's clock p_nDaysAgo back), the tutorial finished, and reads the room's tutorial up to the news it shows
 	static GameRun InRoom(int p_nDaysAgo = 0)
 	{
 		var run = new GameRun();
@@ -23,6 +23,7 @@ public class BarTests
 		run.server.Now = () => now() - p_nDaysAgo * 86400L;
 		run.NewPlayer("tama", 0);
 		run.server.Now = now;
+		run.TutorialDone();
 		run.ReadUntil(() => Host.Find("DialogNews(Clone)/closeButton") != null, "room news");
 		return run;
 	}

@@ -6,12 +6,13 @@ using obvitro.network;
 /// <summary>Jobs 16 and 17: the cat box (souls, level up, sell, palace grade-up) and the player's status.</summary>
 public class CatBoxTests
 {
-	// a new player registers at the title, reads the room's tutorial, takes the news and login bonus, goes to the bar; owns what p_Own gives, then to SBOX by the footer's box button
+	// a new player registers at the title, the tutorial finished, reads the room's tutorial, takes the news and login bonus, goes to the bar; owns what p_Own gives, then to SBOX by the footer's box button
 	static int s_nLoginCoins;
 	static GameRun AtBox(System.Action<NMyInfo> p_Own = null)
 	{
 		var run = new GameRun();
 		run.NewPlayer("tama", 0);
+		run.TutorialDone();
 		run.ReadUntil(() => Host.Find("DialogNews(Clone)/closeButton") != null, "room news");
 		s_nLoginCoins = CommonUI.instance.header.Coin_Get();	// what the room's login batch told the server
 		run.TapIn("DialogNews(Clone)/closeButton");
@@ -61,7 +62,7 @@ public class CatBoxTests
 		NCat cat = GameInfo.instance.myInfo.Cat_Find("cat02");
 		Assert.False(cat.isKakera);
 		Assert.Equal(1, cat.level);
-		Assert.Equal(2, BoxRows("1"));	// the starter and the new cat
+		Assert.Equal(3, BoxRows("1"));	// the starter, クルル (area 20's) and the new cat
 		run.Tap("DialogKakeraList(Clone)/retButtonRoot/returnButton");
 		run.Until(() => Host.Find("kakeraListButton") != null && Host.Find("Footer(Clone)/boxButton") != null, "back in the box");
 		Assert.Empty(EngineLoop.Exceptions);
@@ -110,7 +111,7 @@ public class CatBoxTests
 		// both balances are the server's answer: the coins it last heard of (the room's login, before the login bonus) and the price
 		Assert.Equal(s_nLoginCoins + price, CommonUI.instance.header.Coin_Get());
 		Assert.False(run.Shows("DialogCatDetail(Clone)"));
-		Assert.Equal(1, BoxRows("1"));	// the sold cat's card is an empty slot
+		Assert.Equal(2, BoxRows("1"));	// the starter and クルル: the sold cat's card is an empty slot
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
@@ -173,13 +174,13 @@ public class CatBoxTests
 		using var run = AtBox(my => my.Cat_Add(HotdogUtils.CreateNCat("cat02", 0, false)));
 		NMyInfo my = GameInfo.instance.myInfo;
 		NCat cat1 = my.Cat_Find("cat01"), cat2 = my.Cat_Find("cat02");
-		Assert.Equal((0, 1), (cat1.palaceIndex, cat2.palaceIndex));
+		Assert.Equal((0, 2), (cat1.palaceIndex, cat2.palaceIndex));	// クルル in 1
 		CatInfoDraw Card(NCat c) => Object.FindObjectsOfType<CatInfoDraw>().First(d => d.m_NCat == c && d.GetComponentInParent<SBoxCatListDraw>() != null);
 		UICamera.Drag(Card(cat1).dragDrop.gameObject, Card(cat2).dropReceiver.gameObject);
 		run.Frames(60);
-		Assert.Equal((1, 0), (cat1.palaceIndex, cat2.palaceIndex));
+		Assert.Equal((2, 0), (cat1.palaceIndex, cat2.palaceIndex));
 		Assert.Equal(cat2.uid, my.palace[0].catUid);
-		Assert.Equal(cat1.uid, my.palace[1].catUid);
+		Assert.Equal(cat1.uid, my.palace[2].catUid);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 

@@ -61,13 +61,17 @@ public sealed class GameRun : IDisposable
 		Tap(p_Path);
 	}
 
-	/// <summary>After NewPlayer: the room's tutorial read on, its news and login bonus closed.</summary>
+	/// <summary>After NewPlayer: the tutorial finished (TutorialDone) unless a skip or jump has passed its first area, the room's tutorial read on, its news and login bonus closed.</summary>
 	public void InRoom()
 	{
+		if (!TutoHelper.instance.isCompleted(TutoHelper.eTuto.t002)) TutorialDone();
 		ReadUntil(() => Host.Find("DialogNews(Clone)/closeButton") != null, "room's news");
 		TapIn("DialogNews(Clone)/closeButton");
 		TapIn("DialogLoginBonus(Clone)/okButton");
 	}
+
+	/// <summary>The tutorial finished as t001's skip all leaves it (ScenarioTo(6): t099 done, areas 18-22 cleared), the level kept.</summary>
+	public void TutorialDone() => GameInfo.instance.ScenarioTo(6, 1, true, stat => { });
 
 	/// <summary>At the title, the player registered by the game's own request and stored as the registration dialogs store it (the dialogs themselves are job 3's).</summary>
 	public void Registered()

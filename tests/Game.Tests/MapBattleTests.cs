@@ -27,21 +27,26 @@ public class MapBattleTests
 
 	static int Coin() => CommonUI.instance.header.Coin_Get();
 
-	// 登録はゲームの登録ダイアログと同じ呼び出しで、タイトル → ルーム → バー → フッターでマップへ
-	static void ToMap(GameRun run)
+	// 登録はゲームの登録ダイアログと同じ呼び出しで、タイトル → ルーム (t001)。シナリオ p_nScenario まではデバッグの章送りと同じ呼び出し (レベルはそのまま) で t012 も読む
+	static void ToRoom(GameRun run, int p_nScenario)
 	{
 		run.Registered();
+		if (p_nScenario > 1) GameInfo.instance.ScenarioTo(p_nScenario, 1, true, stat => { });
 		run.Tap("startButton");
-		Read(run, "tuto_t001");
-		Read(run, "tuto_t012");
+		Read(run, p_nScenario > 1 ? "tuto_t012" : "tuto_t001");
 		Press(run, "DialogNews(Clone)/closeButton");
 		Press(run, "DialogLoginBonus(Clone)/okButton");
 		// ヘッダーはボーナス (ダイヤのこともある) をダイアログが閉じ終えてから読み直す
 		run.Until(() => Host.Find("DialogLoginBonus(Clone)") == null, "login bonus closed");
 		run.Tap("BarButton(Clone)");
+	}
+
+	// そしてバーからフッターでマップへ
+	static void ToMap(GameRun run, int p_nScenario)
+	{
+		ToRoom(run, p_nScenario);
 		run.Tap("mapButton");
-		Read(run, "tuto_t015");
-		run.Until(() => Talk() == "", "map");
+		run.Until(() => Object.FindObjectOfType<WorldMap>() != null, "map");
 	}
 
 	// リールを止め続け、会話は読み進めて結果まで
@@ -70,46 +75,51 @@ public class MapBattleTests
 		}, "the area map after the win", 400);
 	}
 
-	// 最初のエリア (18) の最初のポイントに勝つと、そのエリアマップがまた開く
+	// 最初のエリア (18) の最初のポイント: 準備で t003、戦闘で t008 (ここで t002 が済み、敵が倒れる)。勝つとそのエリアマップがまた開く
 	static void WinFirstBattle(GameRun run)
 	{
-		run.Tap("Area18/button");
 		run.Tap("Point0");
 		Read(run, "tuto_t003");
 		Press(run, "battleButton");
+		Read(run, "scn_001_18_start");
+		Read(run, "tuto_t008");
 		FightOn(run);
 		Assert.Null(Object.FindObjectOfType<WorldMap>());
 	}
 
 	[Fact]
-	public void Map_FirstTrip_TutorialCompleteAnnounced_TouchBackAfterOk()
+	public void Map_Area22sClear_CompletesTheTutorial_AnnouncedOnTheMap_TouchBackAfterOk_EventBanners()
 	{
 		using var run = new GameRun();
-		ToMap(run);
+		ToMap(run, 5);	// エリア 22 が開く
+		Assert.False(TutoHelper.instance.isCompleted(TutoHelper.eTuto.t099));
+		Assert.Null(Host.Find("ToEventBanner(Clone)"));
+		run.Tap("Area22/button");
+		run.Tap("Point0");
+		Press(run, "battleButton");
+		Fight(run);
+		Press(run, "clearButtonRoot/okButton");
+		run.Until(() => run.Shows("実績「チュートリアル完了」"), "the tutorial's achievement");
 		Press(run, "DialogAchievementArrival(Clone)/okButton");
 		run.Until(() => Host.Find("DialogAchievementArrival(Clone)") == null, "closed");
 		Assert.False(TouchDisable.isDisable);
+		Assert.NotNull(Host.Find("ToEventBanner(Clone)"));
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
-	public void Map_LockedAreaSaysWhy_FirstAreaPointByPoint_ClearLevelsUpAndOpensPricedArea_FeeRefundedWhenLeft()
+	public void Map_NewPlayer_FirstAreaPointByPoint_ClearLevelsUp_LockedByTheTutorial_OpensPricedArea_FeeRefundedWhenLeft()
 	{
 		using var run = new GameRun();
-		ToMap(run);
+		ToRoom(run, 1);	// t002 の間、ルームのボタンは最初のエリアへ
+		run.Until(() => run.Shows("AreaMap(Clone)/nameLabel: area18"), "area 18's map");
 		NMyInfo me = GameInfo.instance.myInfo;
-		run.Tap("Area20/button");
-		run.Until(() => run.Shows(Localization.Get("scn_map_cant_play_yet")), "locked area's reason");
-		Press(run, "DialogMapLocked(Clone)/fade");
-
 		WinFirstBattle(run);
 		run.Tap("Point1");
-		Press(run, "DialogBattleHelper(Clone)/closeButton");
 		Press(run, "battleButton");
 		FightOn(run);
 		// 最後のポイント 2 の戦闘で t018、クリアでレベルアップ
 		run.Tap("Point2");
-		Press(run, "DialogBattleHelper(Clone)/closeButton");
 		Press(run, "battleButton");
 		run.Until(() => Talk() == "tuto_t018", "t018 in the battle");
 		Fight(run);
@@ -117,10 +127,17 @@ public class MapBattleTests
 		run.Until(() => run.Shows("DialogLevelUp(Clone)/levelLabel: `L1 `> `L2"), "level-up dialog");
 		Press(run, "DialogLevelUp(Clone)/okButton");
 		Press(run, "DialogAchievementArrival(Clone)/okButton");	// the level's bonus
+		Read(run, "tuto_t015");
 		run.Until(() => Object.FindObjectOfType<WorldMap>() != null && Talk() == "", "map after the clear");
 		Assert.Equal(MapTable.eAREASTAT.CLEARED, me.AreaOpenInfo_Get(1, 18));
 		Assert.Equal(2, me.level);
 		Assert.True(run.Shows("levelNumLabel: `L2"));
+		run.Tap("Area18/button");	// エリア 22 のクリアまで
+		run.Until(() => run.Shows(Localization.Get("scn_map_cant_play_by_tutorial")), "cleared area's reason");
+		Press(run, "DialogMapLocked(Clone)/fade");
+		run.Tap("Area20/button");
+		run.Until(() => run.Shows(Localization.Get("scn_map_cant_play_yet")), "locked area's reason");
+		Press(run, "DialogMapLocked(Clone)/fade");
 
 		int coin = Coin();
 		run.Tap("Area19/button");
@@ -152,10 +169,9 @@ public class MapBattleTests
 	{
 		using var run = new GameRun();
 		OtherPlayersHelper(run.server);
-		ToMap(run);
-		WinFirstBattle(run);
-
-		run.Tap("Point1");
+		ToMap(run, 13);	// 助っ人はシナリオ 12 の後
+		run.Tap("Area18/button");
+		run.Tap("Point0");
 		Press(run, "DialogBattleHelper(Clone)/contentGrid/prefDialogItemListItemL(Clone)/okButton");
 		run.Until(() => run.Shows("nicknameLabel: mike"), "helper in the confirm");
 		Assert.Equal(2, GameInfo.instance.helper.charID);
@@ -173,8 +189,7 @@ public class MapBattleTests
 	public void Battle_CatHitDealsMoreThanOne()
 	{
 		using var run = new GameRun();
-		ToMap(run);
-		run.Tap("Area18/button");
+		ToRoom(run, 1);	// t002 の間、ルームのボタンは最初のエリアへ
 		run.Tap("Point0");
 		Read(run, "tuto_t003");
 		Press(run, "battleButton");
@@ -189,15 +204,11 @@ public class MapBattleTests
 	public void Battle_PauseAndBack_ContinueWithDia_GiveUpBackToMap()
 	{
 		using var run = new GameRun();
-		ToMap(run);
-		WinFirstBattle(run);
-		run.Tap("AreaMap(Clone)/backButton");
-		run.Until(() => Object.FindObjectOfType<WorldMap>() != null, "the world map");
+		ToMap(run, 7);	// チュートリアル完了の実績まで済み
 		// 負けるのはヘルイベントのいちばん難しい難易度 (Lv50 の mon02)。そのバナーはコイン、ソウル、ボンボンの後
 		run.Tap("ToEventBanner(Clone)#4");
 		Press(run, "veryhardButton");
 		run.Tap("Point0");
-		Press(run, "DialogBattleHelper(Clone)/closeButton");
 		Press(run, "battleButton");
 		run.Until(() => { Host.Tap("screen"); run.Frames(20); return Host.Find("Reel_00") != null; }, "reels", 300);
 		Assert.Equal("ebset03", GameInfo.instance.currentBattleSetName);

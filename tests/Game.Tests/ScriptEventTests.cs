@@ -13,8 +13,6 @@ public class ScriptEventTests
 	{
 		run.Until(() => run.Shows("AreaMap(Clone)/nameLabel: イベント"), "the event area");
 		run.Tap("Point0");
-		run.Until(() => Talk() == "tuto_t003", "t003 text");
-		run.Tap("screen");
 		run.TapIn("battleButton");
 		run.Until(() => Talk() == p_Scenario, "the event scenario");
 	}
@@ -38,7 +36,7 @@ public class ScriptEventTests
 	}
 
 	[Fact]
-	public void RoomTutorialsWaitForTouchUnlockFeaturesAndRunOnce()
+	public void FirstTutorialWaitsForTouch_UnlocksTheRoom_T012WaitsForTheFirstArea()
 	{
 		using var run = new GameRun();
 		run.NewPlayer("tama", 0);
@@ -47,22 +45,13 @@ public class ScriptEventTests
 		Assert.Equal("tuto_t001", Talk());
 		Assert.False(GameInfo.instance.myInfo.Feauture_isEnable(NMyInfo.eFeauture.Bar));
 		run.Tap("screen");
-		run.Until(() => Talk() == "tuto_t012", "t012 text");
-		Assert.True(TutoHelper.instance.isCompleted(TutoHelper.eTuto.t001));
-		Assert.True(GameInfo.instance.myInfo.Feauture_isEnable(NMyInfo.eFeauture.Bar));
-		Assert.False(TutoHelper.instance.isCompleted(TutoHelper.eTuto.t099));
-		run.Tap("screen");
+		// t012 は最初のエリアの戦闘 (t008 で t002 が済む) の後
 		run.Until(() => Host.Find("NewsButton(Clone)") != null && Talk() == "", "room buttons");
-		Assert.True(TutoHelper.instance.isCompleted(TutoHelper.eTuto.t099));
-		Assert.True(GameInfo.instance.myInfo.Feauture_isEnable(NMyInfo.eFeauture.Gacha));
-		// 2度目のルームではもう流れない
-		run.Tap("DialogNews(Clone)/closeButton");
-		run.Tap("BarButton(Clone)");
-		run.Tap("RoomButton(Clone)");
-		run.Until(() => Object.FindObjectOfType<scn_Room>()?.isInitialized == true, "room again");
 		run.Frames(300);
 		Assert.Equal("", Talk());
-		Assert.NotNull(Host.Find("NewsButton(Clone)"));
+		Assert.True(TutoHelper.instance.isCompleted(TutoHelper.eTuto.t001));
+		Assert.False(TutoHelper.instance.isCompleted(TutoHelper.eTuto.t002));
+		Assert.True(GameInfo.instance.myInfo.Feauture_isEnable(NMyInfo.eFeauture.Bar));
 	}
 
 	[Fact]
@@ -96,7 +85,6 @@ public class ScriptEventTests
 		Assert.Equal(MapTable.eAREASTAT.NEW_OPEN, GameInfo.instance.myInfo.AreaOpenInfo_Get(1, 19));
 		// エリア 19 の最初のポイント: 準備で t007、その戦闘で t019
 		ToMap(run);
-		run.TapIn("DialogAchievementArrival(Clone)/okButton");
 		run.Tap("Area19/button");
 		run.Until(() => Host.Find("DialogMapArea(Clone)/okButton") != null, "the area's fee");
 		run.Frames(60);
@@ -134,16 +122,14 @@ public class ScriptEventTests
 		using var run = new GameRun();
 		run.server.Now = () => System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 4 * 86400;	// レイドの終了後 (開催中ならスタミナはレイドのもの)
 		run.NewPlayer("tama", 0);
-		run.Until(() => Talk() == "tuto_t001", "t001 text");
-		run.Tap("screen");
+		run.TutorialDone();
 		run.Until(() => Talk() == "tuto_t012", "t012 text");
 		run.Tap("screen");
 		run.Tap("DialogNews(Clone)/closeButton");
 		run.Tap("BarButton(Clone)");
 		run.Until(() => run.Shows("ToEventBanner(Clone): あと7日"), "the bar's event banner");
 		run.Tap("mapButton");
-		run.Until(() => Talk() == "tuto_t015", "t015 text");
-		run.Tap("screen");
+		run.TapIn("DialogAchievementArrival(Clone)/okButton");	// チュートリアル完了
 		// スタミナは最大 (reward_item_num_3) まで回復済み。ダイヤ1つで最大分を足す
 		GameInfo.EventInfo info = GameInfo.instance.EventInfoGet(6);
 		Assert.Equal(5, info.nStamina);
@@ -210,7 +196,6 @@ public class ScriptEventTests
 		run.Until(() => GameSystem.currentSceneNo == defSystem.Scene.MAP && Host.Find("AreaMap(Clone)/pointRoot/Point1") != null, "the event area after p00");
 		// p01 のスロット1はドロップ列 (36 + n) の n
 		run.Tap("Point1");
-		run.TapIn("DialogBattleHelper(Clone)/closeButton");
 		run.TapIn("battleButton");
 		WinByDebug(run);
 		run.Until(() => Object.FindObjectOfType<DialogBattleResult>() != null, "p01's result");
