@@ -72,10 +72,10 @@ public class ScriptEventTests
 	}
 
 	[Fact]
-	public void SkipFromTheFirstTutorial_OpensTheSecondArea_ItsLessonsAtTheFirstPoint()
+	public void SkipFromTheFirstTutorial_OpensTheSecondArea_ItsLessons_TheThirdsClearGivesKururu_TheFourthsPartyLessons()
 	{
 		using var run = new GameRun();
-		run.NewPlayer("tama", 0);
+		run.NewPlayer("tama", 2);	// ミケ
 		run.Until(() => Talk() == "tuto_t001", "t001 text");
 		run.Tap("skipButton");
 		run.TapIn("yesButton");
@@ -83,30 +83,33 @@ public class ScriptEventTests
 		run.Until(() => Talk() == "tuto_t012", "t012 text");
 		Assert.True(TutoHelper.instance.isCompleted(TutoHelper.eTuto.t002));
 		Assert.Equal(MapTable.eAREASTAT.NEW_OPEN, GameInfo.instance.myInfo.AreaOpenInfo_Get(1, 19));
-		// エリア 19 の最初のポイント: 準備で t007、その戦闘で t019
 		ToMap(run);
-		run.Tap("Area19/button");
-		run.Until(() => Host.Find("DialogMapArea(Clone)/okButton") != null, "the area's fee");
-		run.Frames(60);
-		run.Tap("DialogMapArea(Clone)/okButton");
-		run.Tap("Point0");
-		run.Until(() => Talk() == "tuto_t007", "t007 at the setup");
-		run.Tap("screen");
-		run.TapIn("battleButton");
-		run.Until(() => Talk() == "scn_001_19_start", "the area's scenario");
-		run.Tap("screen");
-		run.Until(() => Talk() == "tuto_t019", "t019 in the battle");
-		Assert.Empty(EngineLoop.Exceptions);
-	}
-
-	[Fact]
-	public void FourthArea_PartyLessons_AtItsSetupThenInThePartyScreen()
-	{
-		using var run = new GameRun();
-		run.NewPlayer("tama", 2);	// ミケ
-		// デバッグの章送り (第４章～) と同じ: シナリオ3まで済み、エリア 21 が開く。2匹目のクルルも来る
-		GameInfo.instance.ScenarioTo(4, 0, true, stat => { });
-		ToMap(run);
+		// エリア 19 と 20 の各ポイントに勝ち進む: 19 の最初のポイントの準備で t007、その戦闘で t019。20 のクリアで2匹目のクルル
+		bool kururu = false;
+		foreach (int area in new[] { 19, 20 })
+		{
+			run.Tap($"Area{area}/button");
+			run.Until(() => Host.Find("DialogMapArea(Clone)/okButton") != null, "the area's fee");
+			run.Frames(60);
+			run.Tap("DialogMapArea(Clone)/okButton");
+			for (int p = 0; p < 2; p++)
+			{
+				run.Tap("Point" + p);
+				if (area + p == 19) { run.Until(() => Talk() == "tuto_t007", "t007 at the setup"); run.Tap("screen"); }
+				run.TapIn("battleButton");
+				if (area + p == 19) { run.ReadUntil(() => Talk() == "tuto_t019", "t019 in the battle"); run.Tap("screen"); }
+				WinByDebug(run);
+			}
+			run.Until(() => {
+				kururu |= run.Shows("DialogIconMessage(Clone)/label0: クルルを手に入れた！");
+				foreach (string d in new[] { "DialogIconMessage(Clone)", "clearButtonRoot", "DialogLevelUp(Clone)", "DialogAchievementArrival(Clone)" }) Host.Tap(d + "/okButton");
+				Host.Tap("screen");
+				run.Frames(30);
+				return Object.FindObjectOfType<WorldMap>() != null && Talk() == "";
+			}, "the map after the clear", 100);
+		}
+		Assert.True(kururu);
+		// エリア 21: 準備で t004 (ミケ)、パーティ画面で t006 (2匹目)
 		run.Tap("Area21/button");
 		run.Tap("Point0");
 		run.Until(() => Talk() == "tuto_t004", "t004 at the setup");
