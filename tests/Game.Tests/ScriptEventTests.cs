@@ -170,7 +170,6 @@ public class ScriptEventTests
 		// 一度クリアすると到着数が進み、マップは次の変種 (_02) のエリアを開き直す
 		WinByDebug(run);
 		run.Tap("Point1");
-		run.TapIn("DialogBattleHelper(Clone)/closeButton");
 		run.TapIn("battleButton");
 		WinByDebug(run);
 		run.TapIn("DialogIconMessage(Clone)/okButton");
@@ -217,7 +216,6 @@ public class ScriptEventTests
 		WinByDebug(run);
 		run.TapIn("Dialog(Clone)/button0");	// 呪毒ポイントの獲得
 		run.Tap("Point1");
-		run.TapIn("DialogBattleHelper(Clone)/closeButton");
 		run.TapIn("battleButton");
 		WinByDebug(run);
 		run.Until(() => GameInfo.instance.currentEventPoints.Count == 2 && run.Shows("DialogBattleResult(Clone)/itemContainer/prefItemIcon(Clone)/numLabel: x" + GameInfo.instance.currentEventPoints[1]), "p01's points on the result's icon");
