@@ -64,6 +64,24 @@ public class DebugSceneTests
 	}
 
 	[Fact]
+	public void SixCatComboPlaysItsEffect()
+	{
+		using var run = Test();
+		run.Tap("編成");
+		foreach (int n in new[] { 2, 5, 8, 11, 14, 17 }) run.Tap("scn_Test/subPanel/container/DefaultButton(Clone)#" + n);	// each slot's + : six cats
+		run.Tap("DEBUG ON");
+		run.Tap("プレイヤーコスト補正MAX");
+		run.Tap("バトルセット");
+		run.Tap("bset01");
+		run.ReadUntil(() => Host.Find("battleButton") != null, "battle confirm");
+		run.TapIn("battleButton");
+		run.ReadUntil(() => Host.Find("Reel_00") != null, "the battle");
+		run.Tap("クリティカル");		// the battle window's forced stop: each reel on its one critical cell
+		run.Until(() => { Host.Tap("Reel_00"); run.Frames(40); return run.Shows("6コンボ"); }, "a combo of six");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
 	public void ApiTesterRequestsReachTheServer()
 	{
 		using var run = new GameRun(defSystem.Scene.TEST_NET);
