@@ -69,7 +69,7 @@ public class def : MonoBehaviour
 	public const int c_PlayerLevelCap = 100;
 	public const int c_CostRevMax = 10;
 	public const int c_SPRevMax = 100;
-	public const int c_MaxPlayerPartyNum = 4;
+	public const int c_MaxPlayerPartyNum = 5;
 	public const int c_ItemSlotNum = 4;
 	public const int c_PalaceMaxNum = 10;
 	public const int c_GachaTicketMaxNum = 99;

@@ -82,6 +82,15 @@ public class DebugSceneTests
 	}
 
 	[Fact]
+	public void PartyResetEmptiesTheFiveSlots()
+	{
+		using var run = Test();
+		run.Tap("DEBUG ON");
+		run.Tap("パーティー初期化");		// Party_Remove(0) … (4)
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
 	public void ApiTesterRequestsReachTheServer()
 	{
 		using var run = new GameRun(defSystem.Scene.TEST_NET);
