@@ -130,7 +130,7 @@ public class def : MonoBehaviour
 	public const string c_TutoEquipItemName0 = "練習用の剣";
 	public const string c_TutoEquipItemName1 = "練習用の素材";
 	public const string c_TutoEquipItemName2 = "練習用のスキル";
-	public const string c_TutoItemBoxItemName = "消費回復アイテム１";
+	public const string c_TutoItemBoxItemName = "リール回転速度スロー";
 	public const string c_TutoItemMixItemName = "練習用の剣";
 	public const string c_TutoItemMixSozaiName = "強化素材１";
 	public const long c_ElectionTrainingUID = 0;
