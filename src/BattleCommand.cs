@@ -2919,6 +2919,15 @@ public class BattleCommand : MonoBehaviour
 					}
 					break;
 
+				case eCmd.PLAYER_SKILL_DIRECTATTACK:
+					// 効果値は攻撃力の％
+					yield return StartCoroutine( Player_SkillAttackExec( Command, p_Scene, TargetWorkList, Command.skill.Effect_value * 0.01f, null ) );
+					break;
+
+				case eCmd.PLAYER_SKILL_REEL_SLOW:
+					Reel_Slow( Command.skill, p_Scene.catCharList, true );
+					break;
+
 				default:
 					break;
 			}

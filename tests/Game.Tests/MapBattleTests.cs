@@ -200,6 +200,30 @@ public class MapBattleTests
 		Assert.True(command.CatBaseDamage_Culc(attack, battle.enemyWorkList[0]) > 1);
 	}
 
+	// 使われたスキルのコマンドは、リールのコマンドと同じく攻撃のときに実行される: 武器の直接攻撃は敵の HP を減らし、リール減速はリールを遅くする
+	[Fact]
+	public void Battle_WeaponSkillHits_ReelSlowItemSlowsTheReels()
+	{
+		using var run = new GameRun();
+		ToRoom(run, 1);
+		run.Tap("Point0");
+		Read(run, "tuto_t003");
+		Press(run, "battleButton");
+		run.Until(() => { Host.Tap("screen"); run.Frames(20); return Host.Find("Reel_00") != null; }, "reels", 300);
+		var battle = Object.FindObjectOfType<scn_Battle>();
+		BattleCharWork enemy = battle.enemyCharList[0].work;
+		float hp = enemy.hp;
+		float speed = battle.catCharList[0].reel.fRXVS;
+		var command = BattleCommand.Create();
+		command.PlayerSkillCommand_Create(new SkillItemData(def.instance.skillTable.tableByName["skill01"]), battle.nCatWorkStart, 1 << enemy.joinWorkIndex);
+		command.PlayerSkillCommand_Create(new SkillItemData(def.instance.skillTable.tableByName["skill04"]), battle.nCatWorkStart, 0);
+		bool done = false;
+		command.StartCoroutine(command.BattlePlayerCommand_Exec(battle, () => done = true));
+		run.Until(() => done, "the commands run");
+		Assert.True(enemy.hp < hp);
+		Assert.Equal(speed * 0.7f, battle.catCharList[0].reel.fRXVS, 3);
+	}
+
 	[Fact]
 	public void Battle_PauseAndBack_ContinueWithDia_GiveUpBackToMap()
 	{
