@@ -3211,7 +3211,7 @@ public class NMyInfo : NBase
                     Party_Set(0, cjenaeta);
                 }
                 else {
-                    cjenaeta = CreateNCat(catID, 0);
+                    cjenaeta = Cat_Add(CreateNCat(catID, 0));
                     Party_Set(0, cjenaeta);
                 }
             }

@@ -47,6 +47,20 @@ public class DebugSceneTests
 	}
 
 	[Fact]
+	public void ChapterThreeAndTheLpItemCheatGiveTheirCatAndItems()
+	{
+		using var run = Test();
+		run.Tap("DEBUG ON");
+		run.Tap("第３章～");
+		run.Tap("LP回復/上限UPアイテム追加");
+		NMyInfo my = GameInfo.instance.myInfo;
+		Assert.Equal("ジェネッタ", def.instance.catTable.tableList[my.cats[my.party[0]].charID].Name);
+		foreach (string name in new[] { "プリティ族専用ビューティ族特化攻撃（小）", "ソウルポイント回復プリティー", "ソウルポイント回復３０", "ＳＰＭＡＸ増加" })
+			Assert.True(my.Item_HasCount(my.ItemNameToID(name)) > 0, name);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
 	public void BattleSetAfterTheAreaMenuRunsToItsEnd()
 	{
 		using var run = Test();
