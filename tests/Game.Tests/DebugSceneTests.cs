@@ -61,6 +61,24 @@ public class DebugSceneTests
 	}
 
 	[Fact]
+	public void DesignCatAndItemButtonsOpenTheirDialogs()
+	{
+		using var run = new GameRun(defSystem.Scene.DESIGN);
+		run.Until(() => InScene(defSystem.Scene.DESIGN), "DESIGN");
+		run.Tap("DEBUG ON");
+		run.Tap("Tuto4/6:バトル編成");
+		Assert.NotNull(GameInfo.instance.myInfo.Cat_Find("デボン・レックス"));
+		run.Tap("Tutoキャット選択");
+		run.Until(() => run.Shows("DialogCatChoise(Clone)/catButton1/Label: ヴァイス・ブラン"), "the cat choice");
+		run.Tap("装備アイテム・強化素材と交換");
+		run.Until(() => run.Shows("DialogItemExchange(Clone)/atomNameLabel: 強化素材１"), "the exchange");
+		run.Tap("アイテム進化確認");
+		run.Until(() => Host.Find("DialogItemMixConfirm(Clone)/itemDrawRoot/DialogItemListItem(Clone)") != null, "the evolve confirm");
+		run.Tap("バトルセット・報酬確認");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
 	public void BattleSetAfterTheAreaMenuRunsToItsEnd()
 	{
 		using var run = Test();
