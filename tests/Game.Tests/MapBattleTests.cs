@@ -148,6 +148,31 @@ public class MapBattleTests
 		run.Until(() => Coin() == coin, "fee refunded when the area is left");
 	}
 
+	// クリア20回のレイドは次のボス (cap_level 3 + 20 / 20 = mon04)。勝てば cat103 の魂
+	[Fact]
+	public void Raid_AtTwentyClearsOffersTheNextBoss_ItsWinGivesCat103sSoul()
+	{
+		using var run = new GameRun();
+		ToMap(run, 7);	// イベントはチュートリアルの後
+		GameInfo.EventInfo raid = GameInfo.instance.EventInfoGet(3);
+		raid.nEventNowArrival = 3;
+		raid.nClearNum = 20;
+		run.Tap("Area18/button");
+		run.Tap("Point0");
+		Press(run, "battleButton");
+		run.Until(() => { if (Host.Find("Reel_00") != null) Host.Tap("Reel_00"); Host.Tap("screen"); run.Frames(20); return Host.Find("DialogEventRaid(Clone)/yesButton") != null; }, "the raid offer", 400);
+		Assert.True(run.Shows("DialogEventRaid(Clone)/nameLabel: mon04 Lv 20"));
+		var story = Object.FindObjectOfType<scn_Battle>();
+		Press(run, "DialogEventRaid(Clone)/yesButton");
+		run.Until(() => Object.FindObjectOfType<scn_Battle>() is var b && b != null && b != story && Host.Find("Reel_00") != null, "the raid battle");
+		run.Frames(300);
+		var battle = Object.FindObjectOfType<scn_Battle>();
+		battle.StartCoroutine(battle.AllDead_Enemy());	// 戦闘のデバッグウィンドウの Win
+		run.Until(() => Object.FindObjectOfType<DialogBattleResult>() != null, "the raid's result");
+		Assert.True(GameInfo.instance.myInfo.Cat_Find(def.instance.catTable.tableByLabel["cat103"].ID)?.isKakera);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
 	static JsonNode Post(GameServer p_Server, JsonObject p_Header, string p_Action, JsonObject p_Data)
 	{
 		using var http = new HttpClient();
