@@ -209,17 +209,23 @@ public class MapBattleTests
 		Assert.Equal(1, GameInfo.instance.betLevel);
 	}
 
+	// 新しいプレイヤーの最初の戦闘 (t002 の間、ルームのボタンは最初のエリアへ) のリールまで
+	static scn_Battle FirstBattle(GameRun run)
+	{
+		ToRoom(run, 1);
+		run.Tap("Point0");
+		Read(run, "tuto_t003");
+		Press(run, "battleButton");
+		run.Until(() => { Host.Tap("screen"); run.Frames(20); return Host.Find("Reel_00") != null; }, "reels", 300);
+		return Object.FindObjectOfType<scn_Battle>();
+	}
+
 	// 猫の一撃はプレイヤーの攻撃力 (grow_player_csv) に猫の補正をかけたもの: 最初の敵にも 1 より多く効く
 	[Fact]
 	public void Battle_CatHitDealsMoreThanOne()
 	{
 		using var run = new GameRun();
-		ToRoom(run, 1);	// t002 の間、ルームのボタンは最初のエリアへ
-		run.Tap("Point0");
-		Read(run, "tuto_t003");
-		Press(run, "battleButton");
-		run.Until(() => { Host.Tap("screen"); run.Frames(20); return Host.Find("Reel_00") != null; }, "reels", 300);
-		var battle = Object.FindObjectOfType<scn_Battle>();
+		var battle = FirstBattle(run);
 		var command = BattleCommand.Create();
 		int attack = command.CatBaseAttack_Culc(battle.playerWork, battle.catWorkList[0], battle.enemyWorkList[0], battle.reelManagerPlayer);
 		Assert.True(command.CatBaseDamage_Culc(attack, battle.enemyWorkList[0]) > 1);
@@ -230,12 +236,7 @@ public class MapBattleTests
 	public void Battle_WeaponSkillHits_ReelSlowItemSlowsTheReels()
 	{
 		using var run = new GameRun();
-		ToRoom(run, 1);
-		run.Tap("Point0");
-		Read(run, "tuto_t003");
-		Press(run, "battleButton");
-		run.Until(() => { Host.Tap("screen"); run.Frames(20); return Host.Find("Reel_00") != null; }, "reels", 300);
-		var battle = Object.FindObjectOfType<scn_Battle>();
+		var battle = FirstBattle(run);
 		BattleCharWork enemy = battle.enemyCharList[0].work;
 		float hp = enemy.hp;
 		float speed = battle.catCharList[0].reel.fRXVS;
