@@ -79,6 +79,27 @@ public class DebugSceneTests
 	}
 
 	[Fact]
+	public void DesignBattleCatStatusShowsTheFirstCatInFourGroupsAndSixRows()
+	{
+		using var run = new GameRun(defSystem.Scene.DESIGN);
+		run.Until(() => InScene(defSystem.Scene.DESIGN), "DESIGN");
+		run.Tap("DEBUG ON");
+		run.Tap("Tuto4/6:バトル編成");		// InitAfterRegist: the first registration cat in party slot 0
+		run.Tap("バトル中キャットステータス");
+		run.Until(() => run.Shows("DialogCatStatus(Clone)/catDetailDrawRoot/prefCatDetailDraw(Clone)/nameLabel: cat01"), "the status");
+		var dialog = Object.FindObjectOfType<DialogCatStatus>();
+		// 7 attributes (c_AttrList), each once, and none of the four bands empty
+		Assert.Equal(7, dialog.attrIconRoot.Sum(grid => grid.GetComponentsInChildren<AttrIconDraw>().Length));
+		Assert.All(dialog.attrIconRoot, grid => Assert.NotEmpty(grid.GetComponentsInChildren<AttrIconDraw>()));
+		var rows = dialog.catStatusItemRoot.GetComponentsInChildren<DialogCatStatusItem>();
+		Assert.Equal(6, rows.Length);
+		Assert.All(rows, row => Assert.NotEqual("", row.value3.text));
+		run.TapIn("DialogCatStatus(Clone)/closeButton");
+		run.Until(() => Host.Find("DialogCatStatus(Clone)") == null, "dialog closed");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
 	public void BattleSetAfterTheAreaMenuRunsToItsEnd()
 	{
 		using var run = Test();
