@@ -209,6 +209,19 @@ public class MapBattleTests
 		Assert.Equal(1, GameInfo.instance.betLevel);
 	}
 
+	// 賭けの列は expBoostRoot の下: エリア 19 のクリア (BattleExpBoost) までの準備には出ない
+	[Fact]
+	public void Setup_NewPlayer_NoBetBeforeItsUnlock()
+	{
+		using var run = new GameRun();
+		ToRoom(run, 1);
+		run.Tap("Point0");
+		Read(run, "tuto_t003");
+		Assert.NotNull(Host.Find("HelperConfirmDraw(Clone)/check"));
+		Assert.Null(Host.Find("betButton"));
+		Assert.False(run.Shows("betLabel"));
+	}
+
 	// 新しいプレイヤーの最初の戦闘 (t002 の間、ルームのボタンは最初のエリアへ) のリールまで
 	static scn_Battle FirstBattle(GameRun run)
 	{
