@@ -263,6 +263,20 @@ public class MapBattleTests
 		Assert.Equal(speed * 0.7f, battle.catCharList[0].reel.fRXVS, 3);
 	}
 
+	// ラベルの DefaultParent は割り当てなし: ダメージラベルの作成も猫と敵のラベルの Clear も、ラベルを自分の子の下へ移そうとしない
+	[Fact]
+	public void Battle_LabelsClearWithoutMovingUnderTheirOwnChild()
+	{
+		using var run = new GameRun();
+		var battle = FirstBattle(run);
+		var log = new System.IO.StringWriter();
+		System.IO.TextWriter console = System.Console.Out;
+		System.Console.SetOut(log);
+		try { actionLabel.Create(battle.catField.transform, Vector3.zero, 32, actionLabel.c_DamageLabel_Name); battle.ActionLabel_AllClear(); }
+		finally { System.Console.SetOut(console); }
+		Assert.DoesNotContain("of its own child", log.ToString());
+	}
+
 	[Fact]
 	public void Battle_PauseAndBack_ContinueWithDia_GiveUpBackToMap()
 	{
