@@ -148,11 +148,9 @@ public class MapBattleTests
 		run.Until(() => Coin() == coin, "fee refunded when the area is left");
 	}
 
-	// クリア20回のレイドは次のボス (cap_level 3 + 20 / 20 = mon04)。勝てば cat103 の魂
-	[Fact]
-	public void Raid_AtTwentyClearsOffersTheNextBoss_ItsWinGivesCat103sSoul()
+	// クリア20回の後、最初のエリアの最初のポイントに勝ってレイドの誘いまで
+	static void ToRaidOffer(GameRun run)
 	{
-		using var run = new GameRun();
 		ToMap(run, 7);	// イベントはチュートリアルの後
 		GameInfo.EventInfo raid = GameInfo.instance.EventInfoGet(3);
 		raid.nEventNowArrival = 3;
@@ -161,7 +159,11 @@ public class MapBattleTests
 		run.Tap("Point0");
 		Press(run, "battleButton");
 		run.Until(() => { if (Host.Find("Reel_00") != null) Host.Tap("Reel_00"); Host.Tap("screen"); run.Frames(20); return Host.Find("DialogEventRaid(Clone)/yesButton") != null; }, "the raid offer", 400);
-		Assert.True(run.Shows("DialogEventRaid(Clone)/nameLabel: mon04 Lv 20"));
+	}
+
+	// 誘いを受け、レイドの戦闘に勝って結果まで
+	static void WinRaid(GameRun run)
+	{
 		var story = Object.FindObjectOfType<scn_Battle>();
 		Press(run, "DialogEventRaid(Clone)/yesButton");
 		run.Until(() => Object.FindObjectOfType<scn_Battle>() is var b && b != null && b != story && Host.Find("Reel_00") != null, "the raid battle");
@@ -169,7 +171,37 @@ public class MapBattleTests
 		var battle = Object.FindObjectOfType<scn_Battle>();
 		battle.StartCoroutine(battle.AllDead_Enemy());	// 戦闘のデバッグウィンドウの Win
 		run.Until(() => Object.FindObjectOfType<DialogBattleResult>() != null, "the raid's result");
+	}
+
+	// クリア20回のレイドは次のボス (cap_level 3 + 20 / 20 = mon04)。勝てば cat103 の魂
+	[Fact]
+	public void Raid_AtTwentyClearsOffersTheNextBoss_ItsWinGivesCat103sSoul()
+	{
+		using var run = new GameRun();
+		ToRaidOffer(run);
+		Assert.True(run.Shows("DialogEventRaid(Clone)/nameLabel: mon04 Lv 20"));
+		WinRaid(run);
 		Assert.True(GameInfo.instance.myInfo.Cat_Find(def.instance.catTable.tableByLabel["cat103"].ID)?.isKakera);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	// 結果の魂のアイコンは魂の詳細 (売却・合成なし) を開き、戻ると結果の OK で先へ
+	[Fact]
+	public void Raid_ResultsSoulIcon_OpensTheSoulsDetail_BackToTheResult()
+	{
+		using var run = new GameRun();
+		ToRaidOffer(run);
+		WinRaid(run);
+		// 結果を出し終え (タッチが戻り)、宝箱が魂に変わってから押せる
+		run.Until(() => !TouchDisable.isDisable && Host.Find("DialogBattleResult(Clone)/itemContainer/prefCatIconDraw(Clone)")?.GetComponent<CatIconDraw>().attrBackground.spriteName.StartsWith("ui_caticon_bg_") == true, "the soul revealed");
+		Press(run, "DialogBattleResult(Clone)/itemContainer/prefCatIconDraw(Clone)/button");
+		run.Until(() => run.Shows("DialogKakeraDetail(Clone)/catDetailRoot/prefCatDetailDraw(Clone)/nameLabel: ecat03"), "the soul's detail");
+		Assert.Null(Host.Find("DialogKakeraDetail(Clone)/sellButton"));
+		Assert.Null(Host.Find("DialogKakeraDetail(Clone)/mixButton"));
+		Press(run, "DialogKakeraDetail(Clone)/returnButton");
+		run.Until(() => Host.Find("DialogKakeraDetail(Clone)") == null, "the detail closed");
+		Press(run, "clearButtonRoot/okButton");
+		run.Until(() => Object.FindObjectOfType<DialogBattleResult>() == null, "the result closed by its OK");
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
