@@ -66,6 +66,23 @@ public class GachaTests
 	}
 
 	[Fact]
+	public void HellPoints_PayThePointRow_ADrawTakes100()
+	{
+		using var run = new GameRun();
+		run.NewPlayer("tama", 1);
+		run.InRoom();
+		run.TapIn("BarButton(Clone)");
+		GameInfo.EventInfo hell = GameInfo.instance.EventInfoGet(6);
+		hell.PointAdd(200);	// as a hell win adds them (scn_Battle.7.cs)
+		run.TapIn("gachaButton");
+		run.ReadUntil(AtRows, "gacha rows");
+		Assert.True(run.Shows("Gacha6/pointNum: 200"));
+		Assert.True(Owns(GameInfo.instance.myInfo, Draw(run, "Gacha6/buttonDiaCoin")));
+		Assert.Equal(100, hell.nPoint);
+		Assert.True(run.Shows("Gacha6/pointNum: 100"));
+	}
+
+	[Fact]
 	public void ShortOfCoins_OffersTheCoinShop_AndDrawsNothing()
 	{
 		using var run = AtGacha();
