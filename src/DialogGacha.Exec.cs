@@ -31,8 +31,9 @@ public partial class DialogGacha
 		}
 		GameInfo.instance.gachaExecCount++;
 
-		// 抽選（連コンボ数だけ）
-		List<GachaRateTable.Data> a_Results = a_Data.rateTable.Lotto(Mathf.Max(1, a_Data.Times), GameInfo.instance.Gacha_RateGet());
+		// 抽選（連コンボ数だけ。ポイントのまとめ引きは支払った単位の数だけ）
+		int a_nTimes = Mathf.Max(1, a_Data.Times) * (p_PayType == "POINT" ? a_nNeedNum / def.c_EventGachaPoint : 1);
+		List<GachaRateTable.Data> a_Results = a_Data.rateTable.Lotto(a_nTimes, GameInfo.instance.Gacha_RateGet());
 		Container_Clear();
 		foreach (GachaRateTable.Data a_Rate in a_Results)
 		{

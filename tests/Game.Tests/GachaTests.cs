@@ -73,13 +73,20 @@ public class GachaTests
 		run.InRoom();
 		run.TapIn("BarButton(Clone)");
 		GameInfo.EventInfo hell = GameInfo.instance.EventInfoGet(6);
-		hell.PointAdd(200);	// as a hell win adds them (scn_Battle.7.cs)
+		hell.PointAdd(300);	// as a hell win adds them (scn_Battle.7.cs)
 		run.TapIn("gachaButton");
 		run.ReadUntil(AtRows, "gacha rows");
-		Assert.True(run.Shows("Gacha6/pointNum: 200"));
+		Assert.True(run.Shows("Gacha6/pointNum: 300"));
 		Assert.True(Owns(GameInfo.instance.myInfo, Draw(run, "Gacha6/buttonDiaCoin")));
-		Assert.Equal(100, hell.nPoint);
-		Assert.True(run.Shows("Gacha6/pointNum: 100"));
+		Assert.Equal(200, hell.nPoint);
+		Assert.True(run.Shows("Gacha6/pointNum: 200"));
+		// まとめ引き: 2 units paid, 2 drawn
+		run.Tap("Gacha6/buttonEventPoint");
+		run.TapIn("yesButton");
+		run.Until(() => { if (Host.Find("okButton") != null) run.Tap("okButton"); return Host.Find("confirmButton") != null; }, "batch result");
+		Transform grid = Object.FindObjectOfType<DialogGacha>().contentGrid.transform;
+		Assert.Equal(2, grid.childCount);
+		Assert.Equal(0, hell.nPoint);
 	}
 
 	[Fact]
