@@ -2922,6 +2922,11 @@ public class BattleCommand : MonoBehaviour
 				case eCmd.PLAYER_SKILL_DIRECTATTACK:
 					// 効果値は攻撃力の％
 					yield return StartCoroutine( Player_SkillAttackExec( Command, p_Scene, TargetWorkList, Command.skill.Effect_value * 0.01f, null ) );
+					// 最後の敵を倒したら、リストの残り（リールの攻撃）は実行しない
+					if( p_Scene.Enemy_GetIndexList().Count == 0 )
+					{
+						nCmdIndex = m_CmdList.Count - 1;
+					}
 					break;
 
 				case eCmd.PLAYER_SKILL_REEL_SLOW:

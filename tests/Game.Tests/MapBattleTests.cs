@@ -309,6 +309,26 @@ public class MapBattleTests
 		Assert.DoesNotContain("of its own child", log.ToString());
 	}
 
+	// 武器のスキルが最後の敵を倒したら、攻撃リールのないターンの攻撃 (PlayerCommandCreate_NoAttackReel の値 "0"、対象は選んだ敵) は続かない
+	[Fact]
+	public void Battle_WeaponSkillKillsTheLastEnemy_TheTurnsAttackDoesNotFollow()
+	{
+		using var run = new GameRun();
+		var battle = FirstBattle(run);
+		BattleCharWork enemy = battle.enemyCharList[0].work;
+		enemy.hp = 1;
+		var command = BattleCommand.Create();
+		command.PlayerSkillCommand_Create(new SkillItemData(def.instance.skillTable.tableByName["skill01"]), battle.nCatWorkStart, 1 << enemy.joinWorkIndex);
+		command.PlayerReelCommand_Create(obvitro.consts.eAIAct.ATTACK, new() { "0" }, new() { battle.nCatWorkStart }, 1 << battle.nCatWorkStart);
+		// ゲームでは場面が攻撃の間この実行を待つが、ここではリール待ちの場面が全滅を見て先に勝ちへ進むので、コマンドは場面の後まで残す
+		Object.DontDestroyOnLoad(command.gameObject);
+		bool done = false;
+		command.StartCoroutine(command.BattlePlayerCommand_Exec(battle, () => done = true));
+		run.Until(() => done, "the commands run");
+		Assert.Equal(0f, enemy.hp);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
 	[Fact]
 	public void Battle_PauseAndBack_ContinueWithDia_GiveUpBackToMap()
 	{
