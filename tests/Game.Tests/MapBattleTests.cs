@@ -329,6 +329,29 @@ public class MapBattleTests
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
+	// タッチを待つメッセージ (使えないアイテムの知らせなど) はウィンドウのボタンで閉じ、次のメッセージが出る
+	[Fact]
+	public void Battle_TouchClosesAMessage_TheNextShows()
+	{
+		using var run = new GameRun();
+		var battle = FirstBattle(run);
+		BattleMessage message = BattleMessage.instance;
+		bool closed = false;
+		battle.StartCoroutine(Show(message, "one", () => closed = true));
+		run.Until(() => message.label.text == "one" && !message.isTouchDisable, "the first message");
+		run.Tap("A_Message(Clone)/btn/btnTween");
+		run.Until(() => closed, "the first message closed");
+		battle.StartCoroutine(Show(message, "two", () => { }));
+		run.Until(() => message.label.text == "two", "the next message");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	static System.Collections.IEnumerator Show(BattleMessage p_Message, string p_Text, System.Action p_Done)
+	{
+		yield return p_Message.StartCoroutine(p_Message.LabelUpdate(BattleMessage.MessageData.Create(BattleMessage.eViewLevel.HIGH, p_Text, BattleMessage.eWinSize.L, Color.white)));
+		p_Done();
+	}
+
 	[Fact]
 	public void Battle_PauseAndBack_ContinueWithDia_GiveUpBackToMap()
 	{
