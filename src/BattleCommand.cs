@@ -2929,6 +2929,11 @@ public class BattleCommand : MonoBehaviour
 					}
 					break;
 
+				case eCmd.PLAYER_LP_HEAL:
+					// 効果値だけSP回復
+					yield return StartCoroutine( p_Scene.SP_Update( (int)Command.skill.Effect_value, false, true, FromWorkToBattle_Cat( p_Scene.catCharList, TargetWorkList ) ) );
+					break;
+
 				case eCmd.PLAYER_SKILL_REEL_SLOW:
 					Reel_Slow( Command.skill, p_Scene.catCharList, true );
 					break;

@@ -276,9 +276,9 @@ public class MapBattleTests
 		Assert.True(command.CatBaseDamage_Culc(attack, battle.enemyWorkList[0]) > 1);
 	}
 
-	// 使われたスキルのコマンドは、リールのコマンドと同じく攻撃のときに実行される: 武器の直接攻撃は敵の HP を減らし、リール減速はリールを遅くする
+	// 使われたスキルのコマンドは、リールのコマンドと同じく攻撃のときに実行される: 武器の直接攻撃は敵の HP を減らし、リール減速はリールを遅くし、SP回復 (drink01) は SP を回復する
 	[Fact]
-	public void Battle_WeaponSkillHits_ReelSlowItemSlowsTheReels()
+	public void Battle_WeaponSkillHits_ReelSlowItemSlowsTheReels_SpItemHeals()
 	{
 		using var run = new GameRun();
 		var battle = FirstBattle(run);
@@ -288,11 +288,16 @@ public class MapBattleTests
 		var command = BattleCommand.Create();
 		command.PlayerSkillCommand_Create(new SkillItemData(def.instance.skillTable.tableByName["skill01"]), battle.nCatWorkStart, 1 << enemy.joinWorkIndex);
 		command.PlayerSkillCommand_Create(new SkillItemData(def.instance.skillTable.tableByName["skill04"]), battle.nCatWorkStart, 0);
+		NCat cat = battle.catCharList[0].NCat;
+		cat.SP_Add(-60);
+		int sp = cat.sp;
+		command.PlayerSkillCommand_Create(new SkillItemData(def.instance.skillTable.tableByName["skill03"]), battle.nCatWorkStart, 0);
 		bool done = false;
 		command.StartCoroutine(command.BattlePlayerCommand_Exec(battle, () => done = true));
 		run.Until(() => done, "the commands run");
 		Assert.True(enemy.hp < hp);
 		Assert.Equal(speed * 0.7f, battle.catCharList[0].reel.fRXVS, 3);
+		Assert.Equal(sp + 50, cat.sp);
 	}
 
 	// ラベルの DefaultParent は割り当てなし: ダメージラベルの作成も猫と敵のラベルの Clear も、ラベルを自分の子の下へ移そうとしない
