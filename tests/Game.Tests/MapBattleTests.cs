@@ -276,6 +276,19 @@ public class MapBattleTests
 		Assert.True(command.CatBaseDamage_Culc(attack, battle.enemyWorkList[0]) > 1);
 	}
 
+	// 敵の一撃は攻撃力から猫の防御を引いたもの、1回だけ (mon_data の列 13 は攻撃回数: 100 なら 100 倍だった)
+	[Fact]
+	public void Battle_MonsterHitIsItsAttackLessTheCatsGuard()
+	{
+		using var run = new GameRun();
+		var battle = FirstBattle(run);
+		var command = BattleCommand.Create();
+		BattleCharWork enemy = battle.enemyWorkList[0];
+		int guard = command.CatBaseGuard_Culc(battle.playerWork, battle.catWorkList[0]);
+		Assert.True(enemy.attack > guard);	// 最初の敵 (mon01 Lv1) も防御を超える
+		Assert.Equal((int)enemy.attack - guard, command.EnemyDamage_Culc(battle.playerWork, enemy, battle.catWorkList)[0]);
+	}
+
 	// 使われたスキルのコマンドは、リールのコマンドと同じく攻撃のときに実行される: 武器の直接攻撃は敵の HP を減らし、リール減速はリールを遅くし、SP回復 (drink01) は SP を回復する
 	[Fact]
 	public void Battle_WeaponSkillHits_ReelSlowItemSlowsTheReels_SpItemHeals()
