@@ -81,6 +81,27 @@ public class ItemTests
 		Assert.True(run.Shows(string.Format(Localization.Get("hotdogutils_sp_healed"), 50)));
 	}
 
+	// ソウルポイント回復３０ / １００ はそれぞれのスキルの量を回復する (どれも skill03 の 50 だった)。最大は超えない
+	[Fact]
+	public void Use_SpItems_HealTheirOwnAmounts_UpToTheMax()
+	{
+		using var run = AtItems(1, ("ソウルポイント回復３０", 2, 0), ("ソウルポイント回復１００", 2, 0));
+		NCat cat = GameInfo.instance.myInfo.cats.Values.Single();
+		cat.SP_Add(-cat.spMax);
+		run.Tap("Item0/button");
+		TapOpened(run, "useOkButton");
+		TapOpened(run, "prefCatInfoDraw(Clone)/button");
+		run.Frames(60);
+		Assert.Equal(30, cat.sp);
+		TapOpened(run, "button0");
+		TapOpened(run, "Item1/button");
+		TapOpened(run, "useOkButton");
+		TapOpened(run, "prefCatInfoDraw(Clone)/button");
+		run.Frames(60);
+		Assert.Equal(cat.spMax, cat.sp);
+		Assert.True(run.Shows(string.Format(Localization.Get("hotdogutils_sp_healed"), cat.spMax - 30)));
+	}
+
 	[Fact]
 	public void Use_SpMaxUpOnTheChosenCat_AndCostUp()
 	{
