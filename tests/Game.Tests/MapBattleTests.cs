@@ -289,6 +289,20 @@ public class MapBattleTests
 		Assert.Equal((int)enemy.attack - guard, command.EnemyDamage_Culc(battle.playerWork, enemy, battle.catWorkList)[0]);
 	}
 
+	// イベントの猫はランク 4 で作られる (PlayerInfo.cs:2204)。戦闘はそのランクのリールセットを引く (2ランク分しかなく、ReelSetName Error でセット1に落ちていた)
+	[Fact]
+	public void EventCats_MadeAtRankFour_NameThatRanksReelSet()
+	{
+		using var run = new GameRun();
+		run.Registered();
+		foreach (int id in def.c_EventAchivementCats)
+		{
+			NCat cat = GameInfo.instance.myInfo.CreateNCat(id, 0);
+			Assert.Equal(4, cat.charRank);
+			Assert.True(def.instance.reelSetTable.tableByName.ContainsKey(def.instance.catTable.tableList[id].ReelSetName_Get(cat.charRank)));
+		}
+	}
+
 	// 使われたスキルのコマンドは、リールのコマンドと同じく攻撃のときに実行される: 武器の直接攻撃は敵の HP を減らし、リール減速はリールを遅くし、SP回復 (drink01) は SP を回復する
 	[Fact]
 	public void Battle_WeaponSkillHits_ReelSlowItemSlowsTheReels_SpItemHeals()
