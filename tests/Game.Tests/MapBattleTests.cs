@@ -289,6 +289,23 @@ public class MapBattleTests
 		Assert.Equal((int)enemy.attack - guard, command.EnemyDamage_Culc(battle.playerWork, enemy, battle.catWorkList)[0]);
 	}
 
+	// 猫の一撃は属性の相性 (attrmat_data) で変わる: 同じレベルの無の敵 (mon01) とアニマルの敵 (mon02) で、猫の属性の行の値だけ違う
+	[Fact]
+	public void Battle_CatHitFollowsItsAttributeRow()
+	{
+		using var run = new GameRun();
+		var battle = FirstBattle(run);
+		var command = BattleCommand.Create();
+		BattleCharWork cat = battle.catWorkList[0];
+		BattleCharWork plain = BattleCharWork.Create(def.instance.monsterTable.tableByLabel["mon01"].ID, 1, 2);
+		BattleCharWork animal = BattleCharWork.Create(def.instance.monsterTable.tableByLabel["mon02"].ID, 1, 2);
+		int rate = def.instance.attrTable.Attr_Get(cat.charInfo.Attr, animal.charInfo.Attr);
+		Assert.NotEqual(100, rate);
+		int hitPlain = command.CatBaseAttack_Culc(battle.playerWork, cat, plain, battle.reelManagerPlayer);
+		int hitAnimal = command.CatBaseAttack_Culc(battle.playerWork, cat, animal, battle.reelManagerPlayer);
+		Assert.Equal(System.Math.Sign(rate - 100), System.Math.Sign(hitAnimal - hitPlain));
+	}
+
 	// イベントの猫はランク 4 で作られる (PlayerInfo.cs:2204)。戦闘はそのランクのリールセットを引く (2ランク分しかなく、ReelSetName Error でセット1に落ちていた)
 	[Fact]
 	public void EventCats_MadeAtRankFour_NameThatRanksReelSet()
