@@ -113,6 +113,9 @@ public sealed class GameRun : IDisposable
 		Until(p_Cond, p_What, 1);
 	}
 
+	/// <summary>Touches the screen through a battle's opening until its reels show.</summary>
+	public void ToReels() => Until(() => { Host.Tap("screen"); Frames(20); return Host.Find("Reel_00") != null; }, "reels", 300);
+
 	/// <summary>A new player at the title: nickname, starter cat Cat{p_nCat}; the game goes on to the download and the room.</summary>
 	public void NewPlayer(string p_Name, int p_nCat)
 	{

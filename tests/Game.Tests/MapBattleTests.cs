@@ -261,7 +261,7 @@ public class MapBattleTests
 		run.Tap("Point0");
 		Read(run, "tuto_t003");
 		Press(run, "battleButton");
-		run.Until(() => { Host.Tap("screen"); run.Frames(20); return Host.Find("Reel_00") != null; }, "reels", 300);
+		run.ToReels();
 		return Object.FindObjectOfType<scn_Battle>();
 	}
 
@@ -320,6 +320,14 @@ public class MapBattleTests
 		}
 	}
 
+	// 積んだコマンドを攻撃のときと同じく実行し、終わるまで待つ
+	static void RunCommands(GameRun run, scn_Battle battle, BattleCommand command)
+	{
+		bool done = false;
+		command.StartCoroutine(command.BattlePlayerCommand_Exec(battle, () => done = true));
+		run.Until(() => done, "the commands run");
+	}
+
 	// 使われたスキルのコマンドは、リールのコマンドと同じく攻撃のときに実行される: 武器の直接攻撃は敵の HP を減らし、リール減速はリールを遅くし、SP回復 (drink01) は SP を回復する
 	[Fact]
 	public void Battle_WeaponSkillHits_ReelSlowItemSlowsTheReels_SpItemHeals()
@@ -336,9 +344,7 @@ public class MapBattleTests
 		cat.SP_Add(-60);
 		int sp = cat.sp;
 		command.PlayerSkillCommand_Create(new SkillItemData(def.instance.skillTable.tableByName["skill03"]), battle.nCatWorkStart, 0);
-		bool done = false;
-		command.StartCoroutine(command.BattlePlayerCommand_Exec(battle, () => done = true));
-		run.Until(() => done, "the commands run");
+		RunCommands(run, battle, command);
 		Assert.True(enemy.hp < hp);
 		Assert.Equal(speed * 0.7f, battle.catCharList[0].reel.fRXVS, 3);
 		Assert.Equal(sp + 50, cat.sp);
@@ -371,9 +377,7 @@ public class MapBattleTests
 		command.PlayerReelCommand_Create(obvitro.consts.eAIAct.ATTACK, new() { "0" }, new() { battle.nCatWorkStart }, 1 << battle.nCatWorkStart);
 		// ゲームでは場面が攻撃の間この実行を待つが、ここではリール待ちの場面が全滅を見て先に勝ちへ進むので、コマンドは場面の後まで残す
 		Object.DontDestroyOnLoad(command.gameObject);
-		bool done = false;
-		command.StartCoroutine(command.BattlePlayerCommand_Exec(battle, () => done = true));
-		run.Until(() => done, "the commands run");
+		RunCommands(run, battle, command);
 		Assert.Equal(0f, enemy.hp);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
@@ -411,7 +415,7 @@ public class MapBattleTests
 		Press(run, "veryhardButton");
 		run.Tap("Point0");
 		Press(run, "battleButton");
-		run.Until(() => { Host.Tap("screen"); run.Frames(20); return Host.Find("Reel_00") != null; }, "reels", 300);
+		run.ToReels();
 		Assert.Equal("ebset03", GameInfo.instance.currentBattleSetName);
 		Press(run, "pauseButton");
 		Assert.Equal(0f, Time.timeScale);

@@ -30,7 +30,7 @@ public class ScriptEventTests
 	// 戦闘のデバッグウィンドウの Win と同じ呼び出しで勝つ
 	static void WinByDebug(GameRun run)
 	{
-		run.Until(() => { Host.Tap("screen"); run.Frames(20); return Host.Find("Reel_00") != null; }, "reels", 300);
+		run.ToReels();
 		var battle = Object.FindObjectOfType<scn_Battle>();
 		battle.StartCoroutine(battle.AllDead_Enemy());
 	}
