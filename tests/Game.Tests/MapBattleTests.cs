@@ -328,6 +328,22 @@ public class MapBattleTests
 		run.Until(() => done, "the commands run");
 	}
 
+	// ターンの終わり (State_TurnEnd) に、パーティーの猫の SP は etcparam の LP_DECREASE_TURN だけ減る (リールを止めた分の SP はその前に入る)
+	[Fact]
+	public void Battle_TurnEnd_LowersEachPartyCatsSpByTheTable()
+	{
+		using var run = new GameRun();
+		var battle = FirstBattle(run);
+		NCat cat = battle.catCharList[0].NCat;
+		cat.SP_Add(-40);
+		int sp = cat.sp;
+		run.Until(() => { Host.Tap("Reel_00"); Host.Tap("screen"); run.Frames(10); return cat.sp != sp; }, "the reel's SP", 600);
+		sp = cat.sp;
+		run.Until(() => { Host.Tap("screen"); run.Frames(10); return cat.sp != sp; }, "the turn's end", 600);
+		Assert.True(cat.sp < sp);
+		Assert.Equal(sp + def.instance.etcTable.table["LP_DECREASE_TURN"].toInt(2), cat.sp);
+	}
+
 	// 使われたスキルのコマンドは、リールのコマンドと同じく攻撃のときに実行される: 武器の直接攻撃は敵の HP を減らし、リール減速はリールを遅くし、SP回復 (drink01) は SP を回復する
 	[Fact]
 	public void Battle_WeaponSkillHits_ReelSlowItemSlowsTheReels_SpItemHeals()
