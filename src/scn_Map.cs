@@ -487,7 +487,7 @@ public class scn_Map : SceneBase
 					if (!cat.isKakera)
 					{
 						// 規定値を計算
-						int nDefaultSp = Mathf.FloorToInt(fHealRate * 0.01f * cat.spMax);
+						int nDefaultSp = Mathf.FloorToInt(fHealRate * cat.spMax / 100.0f);
 
 						// 規定値より少ないなら処理
 						if (cat.sp < nDefaultSp)

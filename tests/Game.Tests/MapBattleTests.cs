@@ -87,6 +87,19 @@ public class MapBattleTests
 		Assert.Null(Object.FindObjectOfType<WorldMap>());
 	}
 
+	// ワールドマップに出ると、lp_heal の割合 (なければ 67) に満たない猫の SP はその割合まで戻る (0.01f を掛けて切り捨てると 80% が 79 だった)
+	[Fact]
+	public void Map_CatBelowTheLpHealRate_ComesBackToIt()
+	{
+		using var run = new GameRun();
+		ToRoom(run, 5);
+		NCat cat = GameInfo.instance.myInfo.cats.Values.First();
+		cat.sp = 10;
+		run.Tap("mapButton");
+		run.Until(() => cat.sp != 10, "the refill");
+		Assert.Equal(HotdogUtils.instance.EventParam_Get(NEvent.eType.lp_heal) * cat.spMax / 100, cat.sp);
+	}
+
 	[Fact]
 	public void Map_Area22sClear_CompletesTheTutorial_AnnouncedOnTheMap_TouchBackAfterOk_EventBanners()
 	{
