@@ -761,7 +761,7 @@ SoundHelper.instance.BgmStop( 0.0f );	// Stay
 
 		float fHP = CommonUI.instance.header.HPMax_Get() - CommonUI.instance.header.HP_Get();
 		// Missing HP only: max 500 and HP 320 heal floor(0.30*180) = 54.
-		int nHeal = Mathf.FloorToInt( fHealRate * 0.01f * fHP );
+		int nHeal = Mathf.FloorToInt( fHealRate * fHP / 100.0f );
 
 		// At full HP, or when the heal floors to 0, the callback fires at once. Every path calls
 		// p_CallBack exactly once.

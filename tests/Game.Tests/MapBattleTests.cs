@@ -333,6 +333,20 @@ public class MapBattleTests
 		}
 	}
 
+	// 最後ではないポイントの勝利 (StageClearHeal) は減った HP の 30% を回復する (0.01f を掛けて切り捨てると、減った分が 10 の倍数のとき 1 少なかった)
+	[Fact]
+	public void Battle_NonFinalPointWin_HealsThirtyPercentOfTheLostHp()
+	{
+		using var run = new GameRun();
+		var battle = FirstBattle(run);
+		Header header = CommonUI.instance.header;
+		int hp = header.HPMax_Get() - 20;
+		header.HP_Set(hp, false);
+		battle.enemyCharList[0].work.hp = 1;
+		run.Until(() => { Host.Tap("Reel_00"); Host.Tap("screen"); run.Frames(10); return header.HP_Get() != hp; }, "the stage's heal", 600);
+		Assert.Equal(hp + 20 * 30 / 100, header.HP_Get());
+	}
+
 	// 積んだコマンドを攻撃のときと同じく実行し、終わるまで待つ
 	static void RunCommands(GameRun run, scn_Battle battle, BattleCommand command)
 	{
