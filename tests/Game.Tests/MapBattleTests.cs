@@ -75,6 +75,10 @@ public class MapBattleTests
 		}, "the area map after the win", 400);
 	}
 
+	// リールを止め、会話は読み進めて、条件が成り立つまで
+	static void Spin(GameRun run, System.Func<bool> p_Cond, string p_What) =>
+		run.Until(() => { Host.Tap("Reel_00"); Host.Tap("screen"); run.Frames(10); return p_Cond(); }, p_What, 600);
+
 	// 最初のエリア (18) の最初のポイント: 準備で t003、戦闘で t008 (ここで t002 が済み、敵が倒れる)。勝つとそのエリアマップがまた開く
 	static void WinFirstBattle(GameRun run)
 	{
@@ -343,7 +347,7 @@ public class MapBattleTests
 		int hp = header.HPMax_Get() - 20;
 		header.HP_Set(hp, false);
 		battle.enemyCharList[0].work.hp = 1;
-		run.Until(() => { Host.Tap("Reel_00"); Host.Tap("screen"); run.Frames(10); return header.HP_Get() != hp; }, "the stage's heal", 600);
+		Spin(run, () => header.HP_Get() != hp, "the stage's heal");
 		Assert.Equal(hp + 20 * 30 / 100, header.HP_Get());
 	}
 
@@ -364,7 +368,7 @@ public class MapBattleTests
 		NCat cat = battle.catCharList[0].NCat;
 		cat.SP_Add(-40);
 		int sp = cat.sp;
-		run.Until(() => { Host.Tap("Reel_00"); Host.Tap("screen"); run.Frames(10); return cat.sp != sp; }, "the reel's SP", 600);
+		Spin(run, () => cat.sp != sp, "the reel's SP");
 		sp = cat.sp;
 		run.Until(() => { Host.Tap("screen"); run.Frames(10); return cat.sp != sp; }, "the turn's end", 600);
 		Assert.True(cat.sp < sp);
