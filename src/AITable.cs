@@ -58,9 +58,11 @@ public class AITable : BasicTable {
       }
     } else {
       TADebug.LogError(eTAG, "ai_data Error");
-      // If the sheet fails to load, an empty routine under "BAI_000" is added so lookups of that
-      // label still find an entry.
-      p_AITable.Add("BAI_000", new System.Collections.Generic.List<AITable.AIData>());
+      // If the sheet fails to load, an empty routine under "BAI_000" is added when that label is
+      // not present yet, so lookups of that label still find an entry.
+      if (!p_AITable.ContainsKey("BAI_000")) {
+        p_AITable.Add("BAI_000", new System.Collections.Generic.List<AITable.AIData>());
+      }
     }
   }
   private void Start() {}
