@@ -271,6 +271,10 @@ static public class AssetBundleManager
 			cache.refCount --;
 			if(cache.refCount <= 0 || forceUnload)
 			{
+				if(forceUnload)
+				{
+					cache.refCount = 0 ;
+				}
 				// 解放出来て
 				if(cache.Unload( allObjects ) == true)
 				{
