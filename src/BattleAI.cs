@@ -619,9 +619,9 @@ public class BattleAI : AITable
             case "最小ＨＰ":
                 {
                     int nValue = 0;
-                    // Starts at 100 percent, so a fighter only replaces the choice when strictly
-                    // below; if none is below, index 0 is used.
-                    int nHp = 100;
+                    // Starts above any percentage, so the first candidate is always taken and a
+                    // later fighter only replaces the choice when strictly below.
+                    int nHp = int.MaxValue;
 
                     foreach (BattleCharWork workIt in p_WorkList)
                     {
