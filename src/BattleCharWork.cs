@@ -155,7 +155,7 @@ public class BattleCharWork : MonoBehaviour
     }
     public int condActiveTurn_Get(int p_nIndex)
     {
-        return condItemTurn[p_nIndex];
+        return condActiveTurn[p_nIndex];
     }
 
     // 相性状態参照
@@ -179,7 +179,7 @@ public class BattleCharWork : MonoBehaviour
     // アイテムターン参照
     public int condItemTurn_Get(eCOND p_Cond)
     {
-        return condActiveTurn[(int)p_Cond];
+        return condItemTurn[(int)p_Cond];
     }
 
     // リール状態参照
@@ -687,8 +687,11 @@ public class BattleCharWork : MonoBehaviour
 	/// <returns>複製結果</returns>
 	public BattleCharWork Clone()
 	{
-		// Create() does not call Init, so the clone gets all of its state from CopyTurn.
+		// Create() does not call Init, so the clone gets its calc type and character info here
+		// and the rest of its state from CopyTurn.
 		BattleCharWork clone = Create();
+		clone.culcType = this.culcType;
+		clone.m_CharInfo = this.m_CharInfo;
 
 		CopyTurn( ref clone );
 		return clone;
@@ -1277,7 +1280,7 @@ public class BattleCharWork : MonoBehaviour
             if( isStone == true && condActiveTurn_Get( eCOND.Stone ) == 1
                 && condActiveTurn_Get( eCOND.ReelSealed ) <= 1
                 && p_Reel.m_bSeal == false
-                && condActiveTurn_Get( eCOND.Stone ) <= 1
+                && condActiveTurn_Get( eCOND.Sleep ) <= 1
             )
             {
                 p_Reel.bDisableState = false;
