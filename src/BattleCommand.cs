@@ -256,8 +256,8 @@ public class BattleCommand : MonoBehaviour
 		public void Clear()
 		{
 			nValidTurn = 0;
-			fParamList_Main = null;
-			fParamList_Sub = null;
+			fParamList_Main = new List<float>();
+			fParamList_Sub = new List<float>();
 			Cond_Main = BattleCharWork.eCOND.None;
 			Cond_Sub = BattleCharWork.eCOND.None;
 		}
@@ -2135,6 +2135,10 @@ public class BattleCommand : MonoBehaviour
 
 				case eCmd.MONSTER_SKILL_ATTRATTACK:
 					var NewTargetIndexList = new List<int>();
+					for( int i = 0; i < p_Scene.catCharList.Count; i++ )
+					{
+						NewTargetIndexList.Add( 0 );
+					}
 					var nBufTargetIndex = 0;
 					var NewTargetWorkList = new List<BattleCharWork>();
 					NewTargetWorkList.AddRange( BufTargetWorkList );
@@ -2150,7 +2154,7 @@ public class BattleCommand : MonoBehaviour
 							Damage = Mathf.FloorToInt( BaseDamage - Work.guard );
 							// Only matching-attribute targets take damage, and their damages are
 							// summed into nBufTargetIndex.
-							NewTargetIndexList.Add( Damage );
+							NewTargetIndexList[Work.workIndex] = Damage;
 							nBufTargetIndex += Damage;
 						}
 						else
