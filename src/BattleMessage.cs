@@ -106,6 +106,7 @@ public class BattleMessage : MonoBehaviour
 		else
 		{
 			m_nPageNo++;
+			m_bViewing = false;
 			ArrowSet(false);
 		}
 	}
@@ -233,8 +234,8 @@ public class BattleMessage : MonoBehaviour
 			}
 		}
 
-		// Messages queue here. This resumes only after Clear, which Close calls, resets
-		// m_bViewing.
+		// Messages queue here. This resumes only after m_bViewing is reset, by Clear (which Close
+		// calls) or by a tap that advances the page.
 		while (m_bViewing)
 		{
 			yield return 0;
