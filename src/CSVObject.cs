@@ -19,9 +19,9 @@ public class CSVObject
 		//1行の行データごとに区切る
 		value = new List<List<string>>();
 		
-		// This splits on '\r' only, and Trim removes the '\n' of CRLF. Blank lines are dropped, so
+		// This splits on '\r' and '\n', so CRLF leaves empty entries between them. Blank lines are dropped, so
 		// indices skip them, and a comma inside a field always splits it.
-		string[] text_row = p_Text.Split('\r' );
+		string[] text_row = p_Text.Split( new char[] { '\r', '\n' } );
 		
 		foreach( string row in text_row )
 		{
