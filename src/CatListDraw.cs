@@ -443,8 +443,7 @@ public class CatListDraw : MonoBehaviour {
 			CatInfoDraw nCatInfoDraw = m_DrawHash[ nNCat ];
 			nCatInfoDraw.button.objValue = nNCat;
 			nCatInfoDraw.button.onClickEventSet( this, "onCatButtonDidPush", "cat", nFillCount );
-			// Index within the page; Cat_Selled uses it to remove the matching entry from
-			// m_DrawList.
+			// Index within the page.
 			nNCat.tmpDrawIndex = nFillCount;
 			
 			m_DrawList.Add( nCatInfoDraw );
@@ -678,8 +677,8 @@ public class CatListDraw : MonoBehaviour {
 		}
 	}
 	/// <summary>
-	/// Removes a sold cat from the page and the full list; relies on tmpDrawIndex set by the last
-	/// DrawUpdate, and does nothing for cats not on the current page.
+	/// Removes a sold cat from the page and the full list; does nothing for cats not on the
+	/// current page.
 	/// </summary>
 	public void Cat_Selled( NCat p_NCat )
 	{
@@ -688,7 +687,7 @@ public class CatListDraw : MonoBehaviour {
 			return;
 		}
 		CatInfoDraw nCatInfoDraw = m_DrawHash[ p_NCat ];
-		m_DrawList.RemoveAt( p_NCat.tmpDrawIndex );
+		m_DrawList.Remove( nCatInfoDraw );
 		m_DrawHash.Remove( p_NCat );
 		m_NCatList.Remove( p_NCat );
 		container.Remove( nCatInfoDraw.gameObject );
