@@ -185,11 +185,13 @@ public class DialogAchievement : Dialog {
 			// Within the same rank, the tutorial achievement comes first, then event ones, then
 			// ascending uid.
 			if(aa == ba){
-				if(a.achievement.uid == def.c_TutoCompAchievementNo)	return -1;
-				if(b.achievement.uid == def.c_TutoCompAchievementNo)	return 1;
+				bool a_bTutoA = a.achievement.uid == def.c_TutoCompAchievementNo;
+				bool a_bTutoB = b.achievement.uid == def.c_TutoCompAchievementNo;
+				if(a_bTutoA != a_bTutoB)	return a_bTutoA ? -1 : 1;
 				// イベント居た場合
-				if(System.Array.IndexOf(a_EventAchivementNoTable, (int)a.achievement.uid) != -1)	return -1;
-				if(System.Array.IndexOf(a_EventAchivementNoTable, (int)b.achievement.uid) != -1)	return 1;
+				bool a_bEventA = System.Array.IndexOf(a_EventAchivementNoTable, (int)a.achievement.uid) != -1;
+				bool a_bEventB = System.Array.IndexOf(a_EventAchivementNoTable, (int)b.achievement.uid) != -1;
+				if(a_bEventA != a_bEventB)	return a_bEventA ? -1 : 1;
 				// The uid difference is cast to int, so it only orders correctly while uids stay
 				// within int range.
 				return (int)(a.achievement.uid - b.achievement.uid);
