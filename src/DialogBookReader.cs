@@ -27,6 +27,7 @@ public class DialogBookReader : Dialog
 	private bool 							m_bDrawUI;
 
 	private bool							m_bAutoCache;
+	private bool							m_bAutoCacheRunning;
 	private Dictionary<int, Texture2D>		m_TexCache;
 
 	private bool							m_bTouching;
@@ -387,7 +388,7 @@ public class DialogBookReader : Dialog
 		int pageNo = SliderToPage( pageSlider.value );
 		PageChange( pageNo, false );
 		
-		// Caching is turned off while the slider moves, and onDragFinished sets the flag again.
+		// Caching is turned off while the slider moves, and onDragFinished starts it again.
 		AutoCache_Disable();
 	}
 	
@@ -396,6 +397,9 @@ public class DialogBookReader : Dialog
 		TADebug.Log( eTAG, "OnDragFinished " );
 
 		AutoCache_Enable();
+		if( m_bAutoCacheRunning == false ) {
+			StartCoroutine( this.AutoCache_Exec() );
+		}
 	}
 	
 	private void AutoCache_Disable()
@@ -428,6 +432,7 @@ public class DialogBookReader : Dialog
 	/// </summary>
 	private IEnumerator AutoCache_Exec()
 	{
+		m_bAutoCacheRunning = true;
 		while(true) {
 			// 現在表示中のページのキャッシュがまだ無ければキャッシュする
 			if( m_TexCache.ContainsKey( m_nPageNo ) == false ) {
@@ -447,8 +452,8 @@ public class DialogBookReader : Dialog
 					downloading = false;
 				};
 
-				// A book with a single readable page downloads nothing.
-				if( m_Pages.Count == 1 ) {
+				// A book with no readable pages downloads nothing.
+				if( m_Pages.Count == 0 ) {
 					downloading = false;
 				}
 				else {
@@ -484,6 +489,7 @@ public class DialogBookReader : Dialog
 			
 			// Once the flag is off, the loop ends after this pass.
 			if( m_bAutoCache == false ) {
+				m_bAutoCacheRunning = false;
 				break;
 			}
 			else {
