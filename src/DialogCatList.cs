@@ -46,6 +46,10 @@ public class DialogCatList : Dialog
 			messageLabel.text = def.Keyword_Conv(p_Message);
 		}
 
+		if (!p_bEnableReturn) {
+			retButtonRoot.SetActive(false);
+		}
+
 	}
 
 	void onButtonDidPush(string p_Tag)
