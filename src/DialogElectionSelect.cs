@@ -337,9 +337,11 @@ public class DialogElectionSelect : Dialog
 													
 													NCat tmpCat = a_Draw.catInfoDraw.m_NCat;
 													// This UID may already be in the list from the first
-													// vote, so the slot count can grow past the real
-													// number of slots.
-													m_VotedUID.Add(tmpCat.uid);
+													// vote, so it is added only when missing.
+													if (m_VotedUID.Contains(tmpCat.uid) == false)
+													{
+														m_VotedUID.Add(tmpCat.uid);
+													}
 													// Shows the server total for the slot, not the local
 													// sum.
 													a_Draw.data.vote_num = tmpVote.vote_num;
@@ -443,6 +445,10 @@ public class DialogElectionSelect : Dialog
 																GameInfo.Save();
 
 																NElectionVote tmpResVote = tmpRes.vote;
+																if (tmpVote != null)
+																{
+																	m_Votes.Remove(tmpVote);
+																}
 																Vote_Add(tmpResVote, p_Draw);
 																
 																DialogElectionVoteConfirm tmpDialog = DialogElectionVoteConfirm.Create(p_Draw.m_NCat.charID,
