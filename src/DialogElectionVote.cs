@@ -91,6 +91,7 @@ public class DialogElectionVote : Dialog
 		m_nOrgTicketNum			= m_nTicketNum;
 		m_nNewVoteNum			= m_nTicketNum;
 		m_nTotalVoteNum			+= m_nTicketNum;
+		m_nTicketNum			= 0;
 
 		// 値を更新
 		UpdateDraw();
@@ -213,7 +214,7 @@ public class DialogElectionVote : Dialog
 		}
 
 		// With no tickets, offer the shop. Ticket counts are re-read when the shop closes.
-		if (m_nTicketNum == 0)
+		if (m_nOrgTicketNum == 0)
 		{
 			string a_Msg = Localization.Get("dialog_election_select_no_ticket");
 
@@ -239,6 +240,7 @@ public class DialogElectionVote : Dialog
 																// zero, so the earlier total had no pending tickets
 																// in it.
 																m_nTotalVoteNum += m_nTicketNum;
+																m_nTicketNum = 0;
 																UpdateDraw();
 															}
 														});
