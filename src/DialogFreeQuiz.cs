@@ -255,7 +255,7 @@ public class DialogFreeQuiz : Dialog
 			}
 			
 			// 冊数分レベルデータ作成.
-			book.is_backnumber = nNumber > 0;
+			book.is_backnumber = nNumber > 1;
 			
 			// 本のデータを作成.
 			DialogBookSelectItem item = GameObject.Instantiate( prefBookItem ) as DialogBookSelectItem;
