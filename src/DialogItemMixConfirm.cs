@@ -228,6 +228,8 @@ public class DialogItemMixConfirm : Dialog
 			a_DItem.Init(0,0);
 			a_DItem.objValue = null;
 		}
+		SuccessRate_Update();
+		ButtonVisible_Set();
 	}
 	private void onItemSelected( DialogItemListItem p_Item, long p_UID )
 	{
