@@ -428,8 +428,8 @@ public class DialogShopConfirm : Dialog
         if (isByItemDia == false)
         {
             int a_nCoin = CommonUI.instance.header.Coin_Get();
-            // Compares the current total, not the total after one more step, against the coins.
-            if (a_nCoin < m_nTotalBuyPrice)
+            // Compares the total after one more step against the coins.
+            if (a_nCoin < m_nTotalBuyPrice + m_nItemPrice)
                 plusButton.forceDisable();
             else
                 plusButton.forceEnable();
