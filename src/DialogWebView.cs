@@ -264,9 +264,9 @@ public class DialogWebView : Dialog
         else if (prevButton != null)
         {
             UIButton prevBtn = prevButton.GetComponent<UIButton>();
-            // When the back button is allowed, the component is kept active but disabled. Only the
+            // When the back button is allowed, the component is kept active and enabled. Only the
             // flag hides it entirely.
-            prevBtn.enabled = false;
+            prevBtn.enabled = true;
         }
 
         CloseButton_Enable(m_bEnableCloseButton);
