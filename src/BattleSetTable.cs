@@ -261,8 +261,8 @@ public class BattleSetTable : BasicTable
 
                 float rate = 0;
 
-				// Num counts one more than the value columns, so the loop can run one step past
-				// the row; the stop on an empty SOUL_DROP name ends it earlier.
+				// Num counts the value columns, and the loop also stops at an empty SOUL_DROP
+				// name.
 				for (int i = 0, num = _dropRateTable.Num; i < num; i++) {
 
 					string _dropValueKey = def.instance.etcTable.table["SOUL_DROP"].Str(i);

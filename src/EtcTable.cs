@@ -27,9 +27,8 @@ public class EtcTable : BasicTable {
 		}
 		public int Num {
 			get {
-				// One more than the number of value columns, so a loop up to Num reads one column
-				// past the end.
-				return data.Count - 2 + 1;
+				// The number of value columns, so a loop up to Num stays within the row.
+				return data.Count - 2;
 			}
 		}
 	}
