@@ -106,9 +106,10 @@ public class HeartIconNumDraw : MonoBehaviour
 
 		for (int l_nCntNum = 0; l_nCntNum < l_nLoopMax; l_nCntNum++)
 		{
-			// The new icons are not parented and l_Offset is stepped but not applied to them
-			// within this method.
+			// Each new icon is parented to this row and placed at the current l_Offset.
 			m_Icons[l_nCntNum] = Instantiate(p_HeartIconPref).GetComponent<Animator>();
+			m_Icons[l_nCntNum].transform.SetParent(transform, false);
+			m_Icons[l_nCntNum].transform.localPosition = l_Offset;
 
 			//出現順を左から右から決める位置Offsetの方向を決める
 			if (l_bRevers)
