@@ -164,7 +164,7 @@ public class HotdogAssetBundleLoader : MonoBehaviour
 
 		bool	a_bSomeNeedDownload = false;
 
-		if( (null != s_CrcInfo) )
+		if( (null != s_CrcInfo) && (null != a_JSON) )
 		{
 			// A forced download removes the stored global and per-package stamps, so every catalog
 			// entry compares as newer than "0".
