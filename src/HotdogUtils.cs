@@ -1376,6 +1376,7 @@ public partial class HotdogUtils : MonoBehaviour{
 				}
 				else{
 					p_Callback( a_nCatID );
+					a_bWait = true;
 				}
 				break;
 			}
@@ -1415,6 +1416,7 @@ public partial class HotdogUtils : MonoBehaviour{
 					}
 					else{
 						p_Callback( a_nItemID );
+						a_bWait = true;
 					}
 				}
 				break;
@@ -1510,10 +1512,8 @@ public partial class HotdogUtils : MonoBehaviour{
 			//----------------------------//
 			case "cat_lp_add":
 			{
-				// a_bWait is set up front, so the callback fires only when a cat is found and a
-				// message is shown. With no cat, no cat name or an empty message, p_Callback is
-				// never invoked.
-				a_bWait = true;
+				// a_bWait is set only when a cat is found and a message is shown. With no cat, no
+				// cat name or an empty message, the generic callback below runs.
 				int			a_nLpAdd = m_ScriptMan.IntParam_Get( p_ScriptCommand, "param", 0 );
 				string		a_CatName = m_ScriptMan.StringParam_Get( p_ScriptCommand, "cat_name", string.Empty );
 				string		a_Message = m_ScriptMan.StringParam_Get( p_ScriptCommand, "message", string.Empty );
@@ -1526,6 +1526,7 @@ public partial class HotdogUtils : MonoBehaviour{
 						GameInfo.Save( false );
 
 						if ( !string.IsNullOrEmpty( a_Message ) ){
+							a_bWait = true;
 							DialogHelper.InstantMessage( a_Message, ( Dialog dialog, string btag ) => {
 								dialog.Close( true, ( Dialog dialog_ ) => {
 									p_Callback( 0 );
@@ -1544,7 +1545,6 @@ public partial class HotdogUtils : MonoBehaviour{
 			{
 				// Same deferred-callback rule as cat_lp_add, except that skip mode invokes the
 				// callback without a message.
-				a_bWait = true;
 				int			a_nLpSet = m_ScriptMan.IntParam_Get( p_ScriptCommand, "param", 0 );
 				string		a_CatName = m_ScriptMan.StringParam_Get( p_ScriptCommand, "cat_name", string.Empty );
 				string		a_Message = m_ScriptMan.StringParam_Get( p_ScriptCommand, "message", string.Empty );
@@ -1558,6 +1558,7 @@ public partial class HotdogUtils : MonoBehaviour{
 						GameInfo.Save( false );
 						if ( !m_ScriptMan.TutoSkipMode_Get() ){
 							if ( !string.IsNullOrEmpty( a_Message ) ){
+								a_bWait = true;
 								DialogHelper.InstantMessage( a_Message, ( Dialog dialog, string btag ) => {
 									dialog.Close( true, ( Dialog dialog_ ) => {
 										p_Callback( 0 );
@@ -1567,6 +1568,7 @@ public partial class HotdogUtils : MonoBehaviour{
 						}
 						else{
 							p_Callback( 0 );
+							a_bWait = true;
 						}
 					}
 				}
