@@ -365,6 +365,7 @@ public class ItemListDraw : MonoBehaviour
 		// A new dictionary replaces the old one, so rows from a previous build are no longer
 		// reachable through drawHash.
 		m_DrawHash					= new Dictionary<NItem, DialogItemListItem>();
+		m_TutoListItem				= null;
 		List<NItem>		q_List		= m_MyInfo.ItemList_Filtered( p_FilterType, p_bOnlyCanEquipToItemBox, p_nEventType, m_InfoType );
 		//	ソート処理
 		if ( p_FilterType == eITEMTYPE.WEAPON || p_FilterType == eITEMTYPE.ARMER || p_FilterType == eITEMTYPE.ACCS )
@@ -454,8 +455,8 @@ public class ItemListDraw : MonoBehaviour
 				|| 		q_ItemData.Type == eITEMTYPE.ATOM_EVO
 				) )
 			{
-				// Only the first weapon or atom row is kept for the tutorial, and since it is
-				// never reset, a later rebuild keeps the row from the earlier build.
+				// Only the first weapon or atom row of the current build is kept for the
+				// tutorial.
 				if ( m_TutoListItem == null )
 				{
 					m_TutoListItem			= q_ItemListItem;
