@@ -115,6 +115,10 @@ public class KakeraListDraw : MonoBehaviour
 	IEnumerator		Start()
 	{
 		yield return		0;
+		while( m_NMyInfo == null )
+		{
+			yield return	0;
+		}
 		window.height							= m_Parent.height;
 		NGUITools.DestroyChildren(container.transform); 
 		yield return		0;
