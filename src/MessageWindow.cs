@@ -626,7 +626,7 @@ public class MessageWindow : MonoBehaviour
 										// float.Parse throws on text that is not a number, which
 										// ends this run. A value of zero or less waits for
 										// onStepByProgram instead of a timer.
-										float fWaitTime = float.Parse(attr.data);
+										float fWaitTime = float.Parse(attr.data, System.Globalization.CultureInfo.InvariantCulture);
 										if( fWaitTime > 0 ){
 											yield return new WaitForSeconds(fWaitTime);
 										} else {
@@ -649,6 +649,7 @@ public class MessageWindow : MonoBehaviour
 									while( m_bTouched == false ){
 										yield return 0;
 									}
+									m_bTouched = false;
 									a_bPageSkipping = false;
 									m_PageIcon.enabled = false;
 									break;
