@@ -179,6 +179,7 @@ public class NumberDraw : MonoBehaviour
 			if (m_uiLabel == null)
 			{
 				m_uiLabel = NGUITools.AddWidget<UILabel>(base.gameObject, int.MaxValue);
+				if (p_Font != null) m_uiFont = p_Font;
 				m_uiLabel.bitmapFont = m_uiFont;
 			}
 		}
@@ -209,6 +210,7 @@ public class NumberDraw : MonoBehaviour
 	public	void NumberSet(int p_nNumber, bool p_bCountupAnim = true)
 	{		
 		//桁数を超えないように調整
+		m_nMaxNumber = (int)(Mathf.Pow(10, m_nColumn) - 1);
 		if (m_bClipMaxNumber && p_nNumber > m_nMaxNumber)
 		{
 			p_nNumber = m_nMaxNumber;
