@@ -23,7 +23,7 @@ public class ParticleIgnoreTimeScale : MonoBehaviour {
 			m_Time += Time.unscaledDeltaTime;
 			// The system is replayed up to the total elapsed time from a restart on every frame
 			// while paused.
-			m_ParticleSystem.Simulate (m_Time, true, false);
+			m_ParticleSystem.Simulate (m_Time, true, true);
 			if (Time.timeScale > 0) {
 				m_bIgnoreMode = false;
 			}
