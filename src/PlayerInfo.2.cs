@@ -344,6 +344,7 @@ public class PlayerInfo
 			string sSerialData = EasySerializer.SerializeObjectToString( s_Instance );
 			
 			PlayerPrefs.SetString("PlayerInfo", sSerialData );
+			PlayerPrefs.Save();
 			s_bNeedSave = false;
 		}
 	}
