@@ -326,7 +326,7 @@ public class NMyInfo : NBase
         GrowData.Data growData = def.instance.growDataManager.Get(GrowDataManager.eType.Player, 0);
         exp += p_nAddExp;
         // Carries extra exp across several levels in one call. At the level cap exp is pinned to
-        // needExp, which ends the loop.
+        // needExp and the loop ends.
         while (exp >= needExp)
         {
             if (level < def.c_PlayerLevelCap)
@@ -338,6 +338,7 @@ public class NMyInfo : NBase
             else
             {
                 exp = needExp;
+                break;
             }
         }
     }
@@ -1290,6 +1291,7 @@ public class NMyInfo : NBase
         }
         foreach (long remove_uid in removeCat)
         {
+            palace.RemoveAll(ps => ps.catUid == remove_uid);
             cats.Remove(remove_uid);
         }
 
@@ -2166,9 +2168,10 @@ public class NMyInfo : NBase
         get
         {
             List<int> rvalue = new List<int>();
-            // Every party uid must be a key in cats; an empty slot's 0 is also looked up.
+            // Every non-empty party uid must be a key in cats; empty slots (0) are skipped.
             foreach (long p in party)
             {
+                if (p == 0) continue;
                 NCat cat = cats[p];
                 rvalue.Add(cat.charID);
             }
