@@ -930,11 +930,11 @@ public class ReelManager : StateMachine
 
 		//攻撃補正図柄は無視する
 		if (Cell.reelData.Reel == obvitro.consts.eREELCMD.ATTACK_UP) {
-			// This branch resets comboBonusData but stores the symbol on comboAnimData.
+			// This branch resets comboBonusData and stores the symbol on it.
 			if (!this.comboBonusData.isFixed) {
 				this.comboBonusData.nCount		= 0;
 				this.comboBonusData.nStartIndex	= 0;
-				this.comboAnimData.reel			= ReelData;
+				this.comboBonusData.reel			= ReelData;
 			}
 			return;
 		}
@@ -945,7 +945,7 @@ public class ReelManager : StateMachine
 				this.comboBonusData.nStartIndex	= (p_nReelNo + 1);
 			}
 			else {
-				this.comboAnimData.bComboStop	= true;
+				this.comboBonusData.bComboStop	= true;
 			}
 			return;
 		}
