@@ -68,9 +68,10 @@ public class ReelSetTable : BasicTable
 			{
 				Data t = new Data(jsonRoot[i]);
 				
-				// A duplicate name is logged, but Add then throws and ends the load.
+				// A duplicate name is logged and skipped; the first entry is kept.
 				if(tableByName.ContainsKey(t.Name)){
 					TADebug.LogError (eTAG, "NameError:" + t.Name);
+					continue;
 				}
 				tableByName.Add (t.Name, t);
 				tableList.Add (t);
