@@ -218,7 +218,10 @@ public class ResourceManager : MonoBehaviour
             {
                 System.Threading.Thread.Sleep(1);
             }
-            byteData = www.bytes;
+            if (string.IsNullOrEmpty(www.error))
+            {
+                byteData = www.bytes;
+            }
         }
         // それでもヒットしなかったら、Resourcesフォルダから検索してロード。
         if( byteData == null)
