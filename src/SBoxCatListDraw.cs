@@ -402,8 +402,8 @@ public class SBoxCatListDraw : MonoBehaviour {
 
 		SBoxItemDraw l_Draw = Instantiate(prefSBoxItemDraw) as SBoxItemDraw;
 		l_Draw.onBuildFinished = onBuildFinished;
-		// The button's intValue is the m_NCatList count at creation, and the handlers use it as an
-		// index into m_PalaceList, so the two lists must keep the same order.
+		// The button's intValue is the m_NCatList count at creation until DrawItem_ListAdd sets the
+		// item's index into m_PalaceList, which the handlers use.
 		l_Draw.gradeupButton.onClickEventSet(this,"onBuildButtonDidPush","gradeup",l_nListNum);
 		l_Draw.constButton.onClickEventSet(this,"onBuildFinishButtonDidPush","buildfinish",l_nListNum);
 
@@ -446,6 +446,9 @@ public class SBoxCatListDraw : MonoBehaviour {
 		SBoxItemDraw					l_SBoxItemDraw		= m_DrawHash[l_Palace];
 		CatInfoDraw						l_Draw				= l_SBoxItemDraw.catInfoDraw;
 		m_DrawList.Add(l_SBoxItemDraw);
+		int								l_nPalaceListIndex	= m_PalaceList.IndexOf(l_Palace);
+		l_SBoxItemDraw.gradeupButton.onClickEventSet(this,"onBuildButtonDidPush","gradeup",l_nPalaceListIndex);
+		l_SBoxItemDraw.constButton.onClickEventSet(this,"onBuildFinishButtonDidPush","buildfinish",l_nPalaceListIndex);
 
 		// Stores the list and draw positions on the cat so drag and drop can map back to this
 		// item.
@@ -499,9 +502,9 @@ public class SBoxCatListDraw : MonoBehaviour {
 		if(m_DrawHash.ContainsKey(a_palace) == true)
 		{
 			SBoxItemDraw l_Draw	= m_DrawHash[a_palace];	
-			// The palace and cat are removed from the lists before the redraw, but the hash entry
-			// stays.
+			// The palace, cat and hash entry are removed before the redraw.
 			m_PalaceList.Remove(a_palace);
+			m_DrawHash.Remove(a_palace);
 			m_NCatList.Remove(p_NCat);
 			Destroy(l_Draw.gameObject);
 			DrawUpdate();
@@ -831,6 +834,7 @@ public class SBoxCatListDraw : MonoBehaviour {
 		
 		if(l_bEvo)
 		{
+			l_nOldRank = l_NCat.charRank - 1;
 			//タッチロック
 			TouchDisable.isDisable = true;
 			m_BaseDialog.ScrollOut();
