@@ -116,6 +116,11 @@ public class SBoxItemDraw : MonoBehaviour {
 
 	// cat
 	public void CatSet(long p_CatUID){
+		// The card shown so far is this slot's own; CatRemove only detaches it, so it is
+		// destroyed here.
+		if( m_CatInfoDraw != null ){
+			GameObject.Destroy(m_CatInfoDraw.gameObject);
+		}
 		CatRemove();
 		// A cat UID of 0 marks an empty slot, and a placeholder cat is created for it instead of a
 		// lookup in the cats table.
@@ -132,8 +137,7 @@ public class SBoxItemDraw : MonoBehaviour {
 			option |= CatInfoDraw.eOption.ForElectionVote;
 		}
 
-		// A new draw is instantiated on every call. The previous one is only unparented by
-		// CatRemove and is not destroyed here.
+		// A new draw is instantiated on every call; the previous one was destroyed above.
 		m_CatInfoDraw = GameObject.Instantiate(prefCatInfoDraw) as CatInfoDraw;
 		m_CatInfoDraw.Init(m_NCat, option);
 		m_CatInfoDraw.autoUpdate = true;
