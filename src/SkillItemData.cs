@@ -103,7 +103,7 @@ public class SkillItemData : SkillTable.Data
 
 	//-----------------------------------------------------------------------
 	// 残りターン
-	public int Need_turn
+	public override int Need_turn
 	{
 		// Reads the turn column directly. A TURN-type item adds Str_value at combine level 5 and
 		// again at level 9, so lower levels get no bonus.
