@@ -56,10 +56,11 @@ public class TADragDropItem : UIDragDropItem {
 	private Transform m_TmpParent;
 
 	/// <summary>
-	/// If any guard returns early, m_bDragStarted stays as it was. Move, release and end then
+	/// If any guard returns early, m_bDragStarted stays false. Move, release and end then
 	/// ignore the gesture.
 	/// </summary>
 	protected override void OnDragDropStart(){
+		m_bDragStarted = false;
 		if( !enabled ){ return; }
 		if( m_bInputDisable ){ return; }
 		if( UIButtonTween.isBusy ){ return; }
