@@ -431,6 +431,9 @@ public partial class TAScriptManager : MonoBehaviour {
             // "(w0.5)" gives 'w' and "0.5".
             string a_Attr = a_Text.Substring(i + 1, a_nCh - i - 1);
             i = a_nCh;
+            if (a_Attr.Length == 0) {
+              continue;
+            }
 
             char a_AC = a_Attr[0];
             string a_Param = a_Attr.Substring(1);
@@ -518,7 +521,7 @@ public partial class TAScriptManager : MonoBehaviour {
                 }
                 else {
                   float a_fT = 0;
-                  if (float.TryParse(a_Param, out a_fT)) {
+                  if (float.TryParse(a_Param, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out a_fT)) {
                     a_fAddWait = a_fT;
                   }
                 }
@@ -585,7 +588,7 @@ public partial class TAScriptManager : MonoBehaviour {
             else {
               // Width of this glyph, scaled from its font advance. It is used below as the label
               // size.
-              float a_nCharSize = FontSize(ch, m_nFontSizeIndex);
+              float a_nCharSize = FontSize(ch, a_nFontSizeIndex);
               // 文字列を配置
               if (a_Pos.x >= m_Pos0.x + m_Size.x - c_FontSize[m_nFontSizeIndex]) {
                 bool a_bKinsoku = isKinsokuChar(ch);                
@@ -605,7 +608,7 @@ public partial class TAScriptManager : MonoBehaviour {
 
               UILabel a_Label = NGUITools.AddChild<UILabel>(m_Root);
               a_Label.trueTypeFont = m_Font;
-              a_Label.fontSize = c_FontSize[m_nFontSizeIndex];
+              a_Label.fontSize = c_FontSize[a_nFontSizeIndex];
               a_Label.maxLineCount = 1;
               a_Label.overflowMethod = UILabel.Overflow.ResizeFreely;
               a_Label.text = ch.ToString();
