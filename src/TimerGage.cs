@@ -106,6 +106,7 @@ public class TimerGage : MonoBehaviour
 
 	void Start()
 	{
+		if( m_bRunning )	{return;}
 		m_bRunning	= false;
 		m_bPause	= false;
 	}
