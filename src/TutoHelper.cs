@@ -419,6 +419,7 @@ public class TutoHelper : MonoBehaviour {
 		for( int i = 0; i < (int)eTuto.tMAX; i++ ) {
 			eTuto aTuto = (eTuto)i;
 			if( aTuto == eTuto.Dummy ) { continue; }
+			if( Enum.IsDefined( typeof(eTuto), aTuto ) == false ) { continue; }
 			if( (aFlag & (1L << (int)aTuto)) == 0x0 ) {
 				// 未達成のチュートリアルがあった
 				aAllComp = false;
