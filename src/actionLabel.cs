@@ -16,6 +16,7 @@ public class actionLabel : MonoBehaviour {
 
 	bool	autoDestroy;
 	float	m_fClearRemainTime;
+	int	m_nStackedHeal;
 
 
 	public static string c_RedTag = "[FF0000FF]";
@@ -117,6 +118,7 @@ public class actionLabel : MonoBehaviour {
 		
 		// The sign is flipped, so a damage of 120.7 is shown counting toward -120.
 		int nDamage = -(int)p_fDamage;
+		m_nStackedHeal = 0;
 
 		label.color = Color.red;
 		
@@ -237,12 +239,14 @@ public class actionLabel : MonoBehaviour {
 			label.color = Color.green;
 
 			m_fClearRemainTime = 0.7f;
+			m_nStackedHeal = 0;
 
 			StartCoroutine(EnemyDamageAnim(nHeal));
 		}
 		else {
 			if(m_fClearRemainTime > 0f) {
 				m_fClearRemainTime += 0.7f;
+				m_nStackedHeal += (int)p_fHeal;
 
 				// A stacked heal adds to the shown number; int.Parse throws if the label holds
 				// anything but a plain integer, such as icon or color tags.
@@ -261,8 +265,8 @@ public class actionLabel : MonoBehaviour {
 
 		
 
-		//どちらかが1以上に移動したらループを出る
-		while(transform.localPosition.x < 1f && transform.localPosition.y < 1f) {
+		//どちらかが1以上になったらループを出る
+		while(transform.localScale.x < 1f && transform.localScale.y < 1f) {
 			//一時的に処理を中断させて次のループまで待機
 			yield return 0;
 		}
@@ -271,6 +275,9 @@ public class actionLabel : MonoBehaviour {
 		// 数字が増えていくアニメーション
 		// ----------------------------------------
 		yield return StartCoroutine (IncreaseNum_Anim (p_nNum, null));
+		if(m_nStackedHeal != 0) {
+			label.text = (p_nNum + m_nStackedHeal).ToString();
+		}
 
 
 		
@@ -287,6 +294,7 @@ public class actionLabel : MonoBehaviour {
 		// starts a fresh animation.
 		yield return new WaitForSeconds(m_fClearRemainTime);
 		m_fClearRemainTime = 0f;
+		m_nStackedHeal = 0;
 		Clear();
 		if(autoDestroy){
 			MonoBehaviour.Destroy(this.gameObject);
@@ -337,6 +345,9 @@ public class actionLabel : MonoBehaviour {
 		// 速度が高速だったら
 		// 以下のアニメーションをスキップ
 		if (PlayerInfo.instance.BattleMessageTypeCheck (PlayerInfo.eMessageSpeed.VERYFAST) == true) {
+			if(autoDestroy){
+				Destroy(this.gameObject);
+			}
 			yield break;
 		}
 
