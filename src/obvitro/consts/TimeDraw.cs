@@ -187,7 +187,7 @@ public class TimeDraw : MonoBehaviour
 			}
 
 			// 減算式は不満了
-			m_bExpired	= false;
+			if( !tUnderZero )	{m_bExpired	= false;}
 		}
 
 		switch( m_Format )
