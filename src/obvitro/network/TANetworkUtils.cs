@@ -56,13 +56,14 @@ namespace obvitro.network
             DateTime dt = new DateTime(1970,1,1);
             dt = dt.AddSeconds(sec);
             // The epoch date has Kind Unspecified and is not shifted, so it is compared against
-            // the local clock as is.
-            DateTime now = DateTime.Now;
+            // the UTC clock.
+            DateTime now = DateTime.UtcNow;
 
             TimeSpan ts = now - dt;
+            if( ts < TimeSpan.Zero ) ts = TimeSpan.Zero;
             // DateTime(0L) is 0001-01-01, so "dd" prints day-of-month and reads one day high:
-            // 90061 seconds elapsed (1d 1h 1m 1s) gives "02日 01時01分01秒". A negative span makes Add
-            // throw.
+            // 90061 seconds elapsed (1d 1h 1m 1s) gives "02日 01時01分01秒". A negative span is
+            // treated as zero.
             return new DateTime(0L).Add(ts).ToString(form);
         }
 
@@ -87,6 +88,7 @@ namespace obvitro.network
             dt = dt + ts;
 
             TimeSpan ts2 = now - dt;
+            if( ts2 < TimeSpan.Zero ) ts2 = TimeSpan.Zero;
             // Total whole hours. Over 48 gives days, under 1 gives minutes, otherwise hours.
             long hour = ts2.Days * 24 + ts2.Hours;
             if( hour > 48 )
@@ -100,8 +102,8 @@ namespace obvitro.network
             }
             else
             {
-                // "H" is the hour of day, so 24 to 48 hours wrap: 30 hours gives "6時間前".
-                return new DateTime(0L).Add(ts2).ToString("H時間前");
+                // Total whole hours are printed: 30 hours gives "30時間前".
+                return hour.ToString() + "時間前";
             }
 
         }
