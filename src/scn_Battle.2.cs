@@ -544,14 +544,14 @@ public partial class scn_Battle : SceneBase
 				break;
 			}
 		}
-		// When every entry is the same, nSame becomes the whole list length, so a list of exactly
+		// When every entry is the same, nSame becomes the list length minus one, so a list of exactly
 		// p_nRepeatNum equal names counts as one run.
 		if( FirstValue != string.Empty )
 		{
-			nSame = p_ReelPictNames.Count;
+			nSame = p_ReelPictNames.Count - 1;
 		}
 		
-		if ( nSame == p_nRepeatNum ) {
+		if ( nSame == p_nRepeatNum - 1 ) {
 			nSame = 0;
 			nNum++;
 		}
