@@ -190,10 +190,11 @@ public partial class scn_Battle : SceneBase
 			SkillEnd();
 			
 			//使用数の消化
-			if (!p_bDebug)
+			if (!p_bDebug && !p_bUseCancel)
 			{
-				// The cooldown is set only for a non-debug use with an item. It is recalculated
-				// from that item's mix level and written to the box the skill was fired from.
+				// The cooldown is set only for a non-debug, uncancelled use with an item. It is
+				// recalculated from that item's mix level and written to the box the skill was
+				// fired from.
 				if( p_Item != null )
 				{
 					//必要ターン計算
