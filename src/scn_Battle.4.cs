@@ -66,6 +66,7 @@ public partial class scn_Battle : SceneBase
 			{
 				Active_Set(false);
 				State_Next(eLoopState);
+				yield break;
 			}
 			
 			yield return 0;
