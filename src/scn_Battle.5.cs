@@ -288,18 +288,20 @@ public partial class scn_Battle : SceneBase
                         // Truncated toward zero: 9.7 shows "9", and the last second shows "0".
                         a_TimeLabel.label.text = ((int)a_fTimeLimit).ToString();
 
-                        for (int i = 0; i < a_TargetReelList.Count; ++i)
+                        int a_nListIndex = -1;
+                        for (int i = 0; i < a_nReelNo; ++i)
                         {
                             if (!a_TargetReelList.ContainsKey(i))
                                 continue;
 
-                            int a_nStopRX = a_nStopRXList[i];
+                            ++a_nListIndex;
+                            int a_nStopRX = a_nStopRXList[a_nListIndex];
                             Reel a_ReelNow = a_TargetReelList[i];
 
                             int a_nCellRX = (int)a_ReelNow.cellR;
                             int a_nReelfRX = (int)a_ReelNow.fRX;
 
-                            GameObject a_Effect = a_EffectList[i];
+                            GameObject a_Effect = a_EffectList[a_nListIndex];
 
                             // Clamps the manual slide to one cell either side of where the reel
                             // stopped. With stopRX 300 and cellR 60, fRX is held within 240..360.
@@ -342,7 +344,7 @@ public partial class scn_Battle : SceneBase
 
                     // When time is up, manual control is switched off and each reel settles
                     // through Rotate_ApplyStop before the results are evaluated.
-                    for ( int i = 0; i < a_TargetReelList.Count; ++i )
+                    for ( int i = 0; i < a_nReelNo; ++i )
                     {
                         if( !a_TargetReelList.ContainsKey(i) )
                             continue;
@@ -361,7 +363,7 @@ public partial class scn_Battle : SceneBase
 
                     // Missing keys only advance m_nReelNo, so the reel counter stays in step with
                     // reel positions while present reels are stopped one by one, 0.3 s apart.
-                    for (int i = 0; i < a_TargetReelList.Count; ++i)
+                    for (int i = 0; i <= a_nReelNo; ++i)
                     {
                         if( !a_TargetReelList.ContainsKey(i) )
                         {
@@ -804,7 +806,7 @@ public partial class scn_Battle : SceneBase
                         {
                             if (p_nIndexList.Count > 0)
                             {
-                                if (!IsTargetEnemy)
+                                if (!IsTargetEnemy || !m_EnemyCharList[m_nTargetEnemy].isLive)
                                     a_nDataList.Add(targetEnemy.work.workIndex);
                                 else if (IsTargetEnemy)
                                     a_nDataList.Add(m_nTargetEnemy);
