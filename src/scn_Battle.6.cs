@@ -497,10 +497,25 @@ public partial class scn_Battle : SceneBase
 
 	public void PlayerAutoReel_Stop(List<string> p_ReelNameList)
 	{
+		m_PlayerForceStopIndex.Clear();
+
+		// Each name forces the reel at the same position, in order.
 		for (int i = 0; i < p_ReelNameList.Count; i++)
 		{
 			string a_ReelName = p_ReelNameList[i];
-			PlayerAutoReel_Stop(a_ReelName, 1);
+			if (a_ReelName == "解除") { m_PlayerForceStopIndex.Clear(); return; } // 途中で解除にしたのでストップ指示しない
+
+			List<eREELCMD> a_Reels = new List<eREELCMD>();
+			Reel a_Reel = m_ReelManagerPlayer.Reel_Get(i);
+			List<int> a_CellIndexList = a_Reel.CellIndex_GetList(a_ReelName);
+
+			if (a_CellIndexList.Count == 0)
+			{
+				a_Reels.Add(eREELCMD.ENEMY_SKILL);
+				a_CellIndexList = a_Reel.CellIndex_GetList(a_Reels, false);
+			}
+			int a_IndexCount = UnityEngine.Random.Range(0, a_CellIndexList.Count);
+			m_PlayerForceStopIndex.Add(a_CellIndexList[a_IndexCount]);
 		}
 	}
 
