@@ -545,10 +545,10 @@ public class scn_Map : SceneBase
 					else
 					{
 						bool isStarminaLeft = true;
-						GameInfo.EventInfo eventInfo = GameInfo.instance.EventInfoGet(m_EventDict[m_CurrentEventType].mapEvent.event_no);
+						GameInfo.EventInfo eventInfo = m_EventDict.ContainsKey(m_CurrentEventType) ? GameInfo.instance.EventInfoGet(m_EventDict[m_CurrentEventType].mapEvent.event_no) : null;
 
 						// スタミナチェック
-						if (m_EventStamina != null && eventInfo.nStamina <= 0 && m_EventStamina.CurrentEventInfro == eventInfo)
+						if (m_EventStamina != null && eventInfo != null && eventInfo.nStamina <= 0 && m_EventStamina.CurrentEventInfro == eventInfo)
 						{
 							// バトル不可能状態
 							isStarminaLeft = false;
