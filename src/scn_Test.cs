@@ -949,6 +949,8 @@ public class scn_Test : SceneBase {
             GameSystem.SceneMove( defSystem.Scene.DESIGN, delegate() {}, null, 0.0f );
         }
 
+		GUILayout.EndVertical();
+
         GUILayout.EndScrollView();
 
         // The whole window area is the drag handle; the result is kept in m_TestWinRect by
