@@ -42,7 +42,7 @@ public class uGUIScrollPanel : MonoBehaviour {
 		set {
 			m_nColumnNum = value;
 			container.constraintCount	= m_nColumnNum;
-			// cellSize is split across the columns from the width taken at Start; with 300 and 3
+			// cellSize is split across the columns from the width taken at Awake; with 300 and 3
 			// columns each cell is 100. Setting 0 divides by zero before CalcContentsHeight guards
 			// it.
 			container.cellSize			= new Vector2( m_CellSize.x / m_nColumnNum, m_CellSize.y );
@@ -52,6 +52,7 @@ public class uGUIScrollPanel : MonoBehaviour {
 
 	void Awake() {
 		m_nColumnNum	= 1;	// デフォルトで1
+		m_CellSize		= container.cellSize;
 	}
 
 	// Use this for initialization
@@ -78,8 +79,6 @@ public class uGUIScrollPanel : MonoBehaviour {
 		m_Tr			= container.GetComponent<RectTransform>();
 		m_fContainerHeight	= m_Tr.sizeDelta.y;
 
-		m_CellSize		= container.cellSize;
-
 		// The bar must exist before CalcContentsHeight, which sets its size.
 		ScrollBarCreate();
 		CalcContentsHeight();
@@ -96,7 +95,7 @@ public class uGUIScrollPanel : MonoBehaviour {
 		RectTransform aTr		= m_Bar.GetComponent<RectTransform>();
 		aTr.offsetMin			= new Vector2( 0.0f, 0.0f );
 		aTr.offsetMax			= new Vector2( 20.0f, m_fContainerHeight );
-		aTr.localPosition		= new Vector3( (container.cellSize.x / 2.0f) - 10.0f, 0.0f, 0.0f );
+		aTr.localPosition		= new Vector3( (m_CellSize.x / 2.0f) - 10.0f, 0.0f, 0.0f );
 		aTr.localScale			= Vector3.one;
 		ScrollBarVisible( false );
 	}
@@ -185,6 +184,8 @@ public class uGUIScrollPanel : MonoBehaviour {
 		if( m_nColumnNum == 0 ) {
 			m_nColumnNum = 1;	// 0プロテクト
 		}
+		// Before Start the bar does not exist yet; Start recalculates once it is created.
+		if( m_Bar == null ) { return; }
 		// Rounds the row count up: 7 children in 3 columns make 3 rows.
 		int aContentsNum = ((container.transform.childCount + (m_nColumnNum - 1)) / m_nColumnNum);
 		m_fContentsHeight			= container.cellSize.y * aContentsNum;
@@ -205,6 +206,7 @@ public class uGUIScrollPanel : MonoBehaviour {
 		// Children are detached before Destroy, which only takes effect at frame end, so
 		// childCount and row counts are already correct.
 		container.transform.DetachChildren();
+		CalcContentsHeight();
 
 		foreach( GameObject aObj in aDelList ) {
 			GameObject.Destroy( aObj );
