@@ -411,6 +411,19 @@ public class MapBattleTests
 		Assert.DoesNotContain("of its own child", log.ToString());
 	}
 
+	// 敵のダメージはラベルの写しに数え上がって出て、写しは消える (写しは敵の原点にあり、位置を待つループから出なかった)
+	[Fact]
+	public void Battle_EnemyDamageLabel_ShowsTheNumberThenGoes()
+	{
+		using var run = new GameRun();
+		var battle = FirstBattle(run);
+		EnemyBattle enemy = battle.enemyCharList[0];
+		enemy.work.hp = 1000;
+		battle.StartCoroutine(enemy.DamageExec(12));
+		run.Until(() => Object.FindObjectsOfType<actionLabel>().Any(l => l.label.text == "-12"), "the damage shown");
+		run.Until(() => !Object.FindObjectsOfType<actionLabel>().Any(l => l.name.EndsWith("(copy)")), "the damage label gone", 300);
+	}
+
 	// 武器のスキルが最後の敵を倒したら、攻撃リールのないターンの攻撃 (PlayerCommandCreate_NoAttackReel の値 "0"、対象は選んだ敵) は続かない
 	[Fact]
 	public void Battle_WeaponSkillKillsTheLastEnemy_TheTurnsAttackDoesNotFollow()
