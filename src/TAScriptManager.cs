@@ -304,7 +304,7 @@ public partial class TAScriptManager : MonoBehaviour {
     if (p_bEnableDefaultParam && !string.IsNullOrEmpty(p_Command.m_DefaultParam)) {
       var a_Work = p_Command.m_DefaultParam;
       try {
-        a_nValue = float.Parse(a_Work);
+        a_nValue = float.Parse(a_Work, System.Globalization.CultureInfo.InvariantCulture);
         a_Done = true;
       }
       catch {
