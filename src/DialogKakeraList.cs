@@ -44,6 +44,10 @@ public class DialogKakeraList : Dialog {
         del = p_Del;
         m_onCatInfoChanged = p_onCatInfoChanged;
 
+        if( !p_bEnableReturn ){
+            retButtonRoot.SetActive( false );
+        }
+
         m_KakeraListDraw = Instantiate<KakeraListDraw>( prefKakeraListDraw );
         m_KakeraListDraw.Init(
 			KakeraListDraw.eKind.SoulBox, p_MyInfo,
