@@ -124,4 +124,38 @@ public class ElectionTests
 		run.Until(() => run.Shows("prefDialogElectionResultWinnerItem(Clone)/voteNumLabel: 3"), "final result");
 		Assert.Empty(EngineLoop.Exceptions);
 	}
+
+	[Fact]
+	public void Vote_CastsNoMoreThanTheTicketsOwned()
+	{
+		using var run = AtElection(2);
+		run.TapIn("Election1/buttonVote");
+		Pick(run);
+		run.TapIn("DialogElectionVote(Clone)/plusButton");	// both tickets are already in the vote
+		Cast(run, 0);
+		run.TapIn("DialogElectionVoteConfirm(Clone)/okButton");
+		Assert.Equal((0, 2), (GameInfo.instance.myInfo.VoteN_Get(), Object.FindObjectsOfType<CatVoteDraw>().Single(d => d.data != null).data.vote_num));
+	}
+
+	[Fact]
+	public void VotesAddedToAVotedCat_KeepTheOtherSlotsOpen()
+	{
+		using var run = AtElection(4);
+		run.TapIn("Election1/buttonVote");
+		Vote(run, 3);
+		run.TapIn("DialogElectionVoteConfirm(Clone)/okButton");
+		for (int i = 2; i >= 1; i--)	// one more vote to its slot, twice: the three slots stay one cat's
+		{
+			run.Frames(30);
+			UICamera.Click(Object.FindObjectsOfType<CatVoteDraw>().Single(d => d.data != null).button.gameObject);
+			for (int j = 0; j < i; j++) run.TapIn("DialogElectionVote(Clone)/minusButton");
+			run.TapIn("DialogElectionVote(Clone)/voteButton");
+			run.TapIn("DialogElectionVoteConfirm(Clone)/okButton");
+		}
+		Vote(run, 0);	// a second cat in a free slot
+		run.TapIn("DialogElectionVoteConfirm(Clone)/okButton");
+		Assert.Equal(0, GameInfo.instance.myInfo.VoteN_Get());
+		Assert.Equal(2, Object.FindObjectsOfType<CatVoteDraw>().Count(d => d.data != null));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
 }
