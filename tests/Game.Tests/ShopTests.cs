@@ -111,4 +111,21 @@ public class ShopTests
 		run.Until(() => GameInfo.instance.myInfo.Item_HasCount(30) == 2, "two bought");
 		Assert.Equal(coin - 200, CommonUI.instance.header.Coin_Get());
 	}
+
+	// 1 つ分のコインしかなければ + は効かず、「はい」でその 1 つが買える
+	[Fact]
+	public void ItemConfirm_PlusStopsAtWhatTheCoinsBuy()
+	{
+		using var run = ShopRun();
+		run.Tap("itemTab");
+		run.Frames(60);
+		GameInfo.instance.myInfo.Coin_Set(150, 0);
+		CommonUI.instance.header.Coin_Load();
+		run.Tap("ShopItem3/button");	// 練習用の剣: 100 coins
+		run.Frames(60);
+		run.Tap("plusButton");
+		run.Tap("yesButton");
+		run.Until(() => GameInfo.instance.myInfo.Item_HasCount(30) == 1, "one bought");
+		Assert.Equal(50, CommonUI.instance.header.Coin_Get());
+	}
 }
