@@ -178,6 +178,7 @@ public class GameInfo
  
 			string SerializedStr = s_Instance.Serialize();
 			PlayerPrefs.SetString("GameInfo", SerializedStr);
+			PlayerPrefs.Save();
 			s_bNeedSave = false;
 			TADebug.Log( eTAG, "Save Done" );
 
