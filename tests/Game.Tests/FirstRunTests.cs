@@ -46,6 +46,24 @@ public class FirstRunTests
 	}
 
 	[Fact]
+	public void Registration_OutlivesAKillRightAfterIt()
+	{
+		using var run = new GameRun();
+		Title(run);
+		run.Tap("startButton");
+		run.TapIn("newGameButton");
+		run.TypeIn("nicknameInput", "tama");
+		run.TapIn("registButton");
+		run.TapIn("DialogUserRegistConfirm(Clone)/okButton");
+		run.Until(() => PlayerInfo.instance.isRegistered(), "registered");
+		// the app killed: no quit, no pause
+		Host.Boot();
+		Title(run);
+		Assert.True(PlayerInfo.instance.isRegistered());
+		Assert.Equal(run.server.Users()[0].id, PlayerInfo.instance.getLong(PlayerInfo.eKey.UserID));
+	}
+
+	[Fact]
 	public void RoomShowsNewsAndGivesTheLoginBonusOnceADay()
 	{
 		using var run = new GameRun();
