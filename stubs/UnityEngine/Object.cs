@@ -27,7 +27,7 @@ namespace UnityEngine
 			return ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
-		public static implicit operator bool(Object o) { return o != null; }	// BattleCommand/scn_Battle.7 pass a Transform where HP_Add takes a bool
+		public static implicit operator bool(Object o) { return o != null; }	// BattleCommand/scn_Battle.PoisonAndWin pass a Transform where HP_Add takes a bool
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { if (obj != null) EngineLoop.QueueDestroy(obj, Time.time + t); }

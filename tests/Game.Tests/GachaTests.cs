@@ -73,7 +73,7 @@ public class GachaTests
 		run.InRoom();
 		run.TapIn("BarButton(Clone)");
 		GameInfo.EventInfo hell = GameInfo.instance.EventInfoGet(6);
-		hell.PointAdd(300);	// as a hell win adds them (scn_Battle.7.cs)
+		hell.PointAdd(300);	// as a hell win adds them (scn_Battle.PoisonAndWin.cs)
 		run.TapIn("gachaButton");
 		run.ReadUntil(AtRows, "gacha rows");
 		Assert.True(run.Shows("Gacha6/pointNum: 300"));
