@@ -323,7 +323,7 @@ public class MapBattleTests
 		Assert.Equal(System.Math.Sign(rate - 100), System.Math.Sign(hitAnimal - hitPlain));
 	}
 
-	// イベントの猫はランク 4 で作られる (PlayerInfo.cs:2204)。戦闘はそのランクのリールセットを引く (2ランク分しかなく、ReelSetName Error でセット1に落ちていた)
+	// イベントの猫はランク 4 で作られる (NMyInfo.cs:2206)。戦闘はそのランクのリールセットを引く (2ランク分しかなく、ReelSetName Error でセット1に落ちていた)
 	[Fact]
 	public void EventCats_MadeAtRankFour_NameThatRanksReelSet()
 	{
