@@ -418,7 +418,7 @@ public class GameServer : IDisposable
 		case "helper_get":
 			return new JsonObject
 			{
-				["cats"] = Arr(m_Users.Values.Where(u => u != user && u.helper != null).Select(u => (JsonNode)new JsonObject
+				["cats"] = Arr(m_Users.Values.Where(u => u != user && u.helper != null).Select(u => new JsonObject
 				{
 					["uid"] = u.id, ["charID"] = Long(u.helper["helper_cat"]), ["charRank"] = Long(u.helper["helper_cat_rank"]), ["level"] = Long(u.helper["helper_cat_level"]),
 					["helperNickname"] = u.nickname, ["attachItemId"] = new JsonArray(Long(u.helper["helper_item0"]), Long(u.helper["helper_item1"]), Long(u.helper["helper_item2"])),
@@ -454,7 +454,7 @@ public class GameServer : IDisposable
 				return new JsonObject { ["uid"] = uid, ["num"] = left, ["coin_pay"] = Long(user.snapshot["coin_pay"]), ["coin_free"] = Long(user.snapshot["coin_free"]) };
 			}
 		case "election_get":
-			return new JsonObject { ["elections"] = Arr(MasterRows("elections").Select(Dated).Select(e => { e["current_time"] = now; return (JsonNode)e; })) };
+			return new JsonObject { ["elections"] = Arr(MasterRows("elections").Select(Dated).Select(e => { e["current_time"] = now; return e; })) };
 		case "election_vote_get":
 			{
 				var votes = m_Votes.Where(v => Long(v["election_uid"]) == Long(d["election_uid"])).ToList();

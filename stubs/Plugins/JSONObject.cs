@@ -47,7 +47,7 @@ public class JSONObject
 	}
 	public static JSONObject Create(int v) { return Create((long)v); }
 	public static JSONObject Create(long v) { return new JSONObject { type = Type.NUMBER, m_L = v, m_d = v, m_bInt = true }; }
-	public static JSONObject Create(float v) { return new JSONObject((double)v); }
+	public static JSONObject Create(float v) { return new JSONObject(v); }
 	public static JSONObject CreateStringObject(string v) { return v == null ? new JSONObject() : new JSONObject { type = Type.STRING, m_Str = v }; }
 
 	public bool IsString { get { return type == Type.STRING; } }

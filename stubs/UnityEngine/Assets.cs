@@ -264,7 +264,7 @@ namespace UnityEngine
 				{
 					if ((level >= c_Depth && !pref) || ft.IsAbstract) return null;
 					GameObject child = Child(go, name, typeof(Transform).IsAssignableFrom(ft) ? null : ft);
-					return typeof(Transform).IsAssignableFrom(ft) ? (object)child.transform : child.GetComponent(ft);
+					return typeof(Transform).IsAssignableFrom(ft) ? child.transform : child.GetComponent(ft);
 				}
 				finally { if (pref) s_PrefTypes.Remove(ft); }
 			}
