@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using obvitro.network;
 
-/// <summary>Jobs 6, 20, 22–25: the bar hub, achievements, welcome bonus, present box, news, bingo.</summary>
+/// <summary>The bar hub, achievements, welcome bonus, present box, news, bingo.</summary>
 public class BarTests
 {
 	static Results Call(GameRun run, JSONObject p_Request)

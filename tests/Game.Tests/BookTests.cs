@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 18: the book list and reader (BOOK) and the in-game help.</summary>
+/// <summary>The book list and reader (BOOK) and the in-game help.</summary>
 public class BookTests
 {
 	static DialogBookReader Reader => UnityEngine.Object.FindObjectOfType<DialogBookReader>();

@@ -3,7 +3,7 @@ using obvitro.network;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 1, 2, 28, 29: boot (resuming a battle), notice and terms, cache clear, reboot.</summary>
+/// <summary>Boot (resuming a battle), notice and terms, cache clear, reboot.</summary>
 public class BootTests
 {
 	static scn_Title Title() => Object.FindObjectOfType<scn_Title>();

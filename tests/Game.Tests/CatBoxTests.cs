@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using obvitro.network;
 
-/// <summary>Jobs 16 and 17: the cat box (souls, level up, sell, palace grade-up) and the player's status.</summary>
+/// <summary>The cat box (souls, level up, sell, palace grade-up) and the player's status.</summary>
 public class CatBoxTests
 {
 	// a new player registers at the title, the tutorial finished, reads the room's tutorial, takes the news and login bonus, goes to the bar; owns what p_Own gives, then to SBOX by the footer's box button

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 26, 27: the room's config (settings, support mail, terms link, dia balance, transfer-out); server errors, maintenance, version-up, data update.</summary>
+/// <summary>The room's config (settings, support mail, terms link, dia balance, transfer-out); server errors, maintenance, version-up, data update.</summary>
 public class ConfigErrorTests
 {
 	static bool AtTitle() => UnityEngine.Object.FindObjectOfType<scn_Title>()?.isInitialized == true;

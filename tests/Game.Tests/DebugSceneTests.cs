@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 30: the debug scenes from a debug build's boot (init scene TEST / TEST_NET) and the TADebug overlay.</summary>
+/// <summary>The debug scenes from a debug build's boot (init scene TEST / TEST_NET) and the TADebug overlay.</summary>
 public class DebugSceneTests
 {
 	static bool InScene(defSystem.Scene p_Scene) => GameSystem.currentSceneNo == p_Scene && Object.FindObjectOfType<SceneBase>()?.isInitialized == true;

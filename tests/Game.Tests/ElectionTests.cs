@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 19: the election — votes stored at the server and ranked in the results, a vote without tickets, the result check after the end.</summary>
+/// <summary>The election — votes stored at the server and ranked in the results, a vote without tickets, the result check after the end.</summary>
 public class ElectionTests
 {
 	const string c_Cat = "prefSBoxItemDraw(Clone)/catInfoDrawRoot/prefCatInfoDraw(Clone)/button";

@@ -4,7 +4,7 @@ using obvitro.network;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 3, 4, 5, 21, 24: title and registration (new player, transfer-in), download, the room with news and the daily login bonus.</summary>
+/// <summary>Title and registration (new player, transfer-in), download, the room with news and the daily login bonus.</summary>
 public class FirstRunTests
 {
 	static void Title(GameRun run) => run.Until(() => UnityEngine.Object.FindObjectOfType<scn_Title>()?.isInitialized == true, "title");

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using obvitro.network;
 
-/// <summary>Jobs 12 and 13: gacha draws and the gacha quiz.</summary>
+/// <summary>Gacha draws and the gacha quiz.</summary>
 public class GachaTests
 {
 	static bool AtRows() => Host.Find("Gacha1") != null && Host.Find("A_fuki(Clone)") == null;

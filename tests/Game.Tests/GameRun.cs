@@ -73,7 +73,7 @@ public sealed class GameRun : IDisposable
 	/// <summary>The tutorial finished as t001's skip all leaves it (ScenarioTo(6): t099 done, areas 18-22 cleared), the level kept.</summary>
 	public void TutorialDone() => GameInfo.instance.ScenarioTo(6, 1, true, stat => { });
 
-	/// <summary>At the title, the player registered by the game's own request and stored as the registration dialogs store it (the dialogs themselves are job 3's).</summary>
+	/// <summary>At the title, the player registered by the game's own request and stored as the registration dialogs store it, without the dialogs themselves.</summary>
 	public void Registered()
 	{
 		Until(() => UnityEngine.Object.FindObjectOfType<scn_Title>()?.isInitialized == true, "title");

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using obvitro.network;
 
-/// <summary>Job 15: items — use, sell, strengthen, evolve, exchange, equip (cat, battle setup slot); a strengthen the code refuses.</summary>
+/// <summary>Items — use, sell, strengthen, evolve, exchange, equip (cat, battle setup slot); a strengthen the code refuses.</summary>
 public class ItemTests
 {
 	const string c_MixList = "itemListDrawRoot/ItemListDraw(Clone)/scrollContainer/";

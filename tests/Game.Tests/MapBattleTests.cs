@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using obvitro.network;
 
-/// <summary>Jobs 7, 8, 9: world map and area fee, pre-battle setup, the slot battle and its result.</summary>
+/// <summary>World map and area fee, pre-battle setup, the slot battle and its result.</summary>
 public class MapBattleTests
 {
 	static string Talk() => string.Concat(Object.FindObjectsOfType<UILabel>()
