@@ -13,7 +13,7 @@ public class BootTests
 	static void QuitInBattle(GameRun run)
 	{
 		run.Registered();
-		GameInfo.instance.MapChange(1, MapTable.Create(1));
+		GameInfo.instance.MapChange(def.c_DefaultMapNo, MapTable.Create(def.c_DefaultMapNo));
 		GameInfo.instance.AreaInit(1);
 		GameInfo.instance.AreaStart_Main();
 		Host.Quit();

@@ -146,7 +146,7 @@ public class MapBattleTests
 		Press(run, "DialogAchievementArrival(Clone)/okButton");	// the level's bonus
 		Read(run, "tuto_t015");
 		run.Until(() => Object.FindObjectOfType<WorldMap>() != null && Talk() == "", "map after the clear");
-		Assert.Equal(MapTable.eAREASTAT.CLEARED, me.AreaOpenInfo_Get(1, 18));
+		Assert.Equal(MapTable.eAREASTAT.CLEARED, me.AreaOpenInfo_Get(def.c_DefaultMapNo, def.c_DefaultAreaNo));
 		Assert.Equal(2, me.level);
 		Assert.True(run.Shows("levelNumLabel: `L2"));
 		run.Tap("Area18/button");	// エリア 22 のクリアまで

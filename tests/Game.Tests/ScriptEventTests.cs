@@ -82,7 +82,7 @@ public class ScriptEventTests
 		// シナリオ2まで: 最初のエリア (t002) は済み、次のエリア 19 が開く
 		run.Until(() => Talk() == "tuto_t012", "t012 text");
 		Assert.True(TutoHelper.instance.isCompleted(TutoHelper.eTuto.t002));
-		Assert.Equal(MapTable.eAREASTAT.NEW_OPEN, GameInfo.instance.myInfo.AreaOpenInfo_Get(1, 19));
+		Assert.Equal(MapTable.eAREASTAT.NEW_OPEN, GameInfo.instance.myInfo.AreaOpenInfo_Get(def.c_DefaultMapNo, 19));
 		ToMap(run);
 		// エリア 19 と 20 の各ポイントに勝ち進む: 19 の最初のポイントの準備で t007、その戦闘で t019。20 のクリアで2匹目のクルル
 		bool kururu = false;
