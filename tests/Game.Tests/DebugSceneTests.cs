@@ -135,7 +135,7 @@ public class DebugSceneTests
 	}
 
 	[Fact]
-	public void PartyResetEmptiesTheFiveSlots()
+	public void PartyResetRemovesTheFiveSlotsWithoutThrowing()
 	{
 		using var run = Test();
 		run.Tap("DEBUG ON");
