@@ -27,7 +27,7 @@ public class DialogPlayerStatus : Dialog
 		del = p_Del;
 		isEnable = true;
 
-		PlayerStatusDraw a_Draw = Object.Instantiate(prefPlayerStatusDraw) as PlayerStatusDraw;
+		PlayerStatusDraw a_Draw = Object.Instantiate(prefPlayerStatusDraw);
 		a_Draw.Init(PlayerStatusDraw.eKind.InSBox);
 		GameUtils.AttachChild(playerStatusDrawRoot, a_Draw.gameObject);
 		TANGUIUtil.DepthOffset(a_Draw.gameObject, 4);

@@ -25,7 +25,7 @@ public static class GameUtils
 
 	public static GameObject InstantiateAndAttach(GameObject p_Prefab, GameObject p_Parent, Vector3 p_LocalPos)
 	{
-		GameObject a_Go = UnityEngine.Object.Instantiate(p_Prefab) as GameObject;
+		GameObject a_Go = UnityEngine.Object.Instantiate(p_Prefab);
 		AttachChild(p_Parent, a_Go, p_LocalPos);
 		return a_Go;
 	}
