@@ -65,7 +65,7 @@ public class SkillItemData : SkillTable.Data
 		// item, each combine level adds Str_value once: base 10, Str_value 2, level 3 gives 16.
 		get 
 		{
-			float fResult = toFloat( (int)eSKILL.EFFECT_VALUE );
+			float fResult = toFloat( eSKILL.EFFECT_VALUE );
 			
 			if( m_ItemData != null )
 			{
@@ -87,7 +87,7 @@ public class SkillItemData : SkillTable.Data
 		// same item bonus.
 		get 
 		{
-			float fResult = toFloat( (int)eSKILL.EFFECT_VALUE2 );
+			float fResult = toFloat( eSKILL.EFFECT_VALUE2 );
 			
 			if( m_ItemData != null )
 			{

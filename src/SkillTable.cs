@@ -29,40 +29,40 @@ public class SkillTable
 		{
 			get
 			{
-				return toInt( (int)eSKILL.ID );
+				return toInt( eSKILL.ID );
 			}
 		}
 		
 		public string Label {
-			get { return toString((int)eSKILL.LABEL); }
+			get { return toString(eSKILL.LABEL); }
 		}
 
 		public string Name {
-			get { return toString((int)eSKILL.NAME); }
+			get { return toString(eSKILL.NAME); }
 		}
 		public string Dispname {
-			get { return toString((int)eSKILL.DISPNAME); }
+			get { return toString(eSKILL.DISPNAME); }
 		}
 		public string Caption {
-			get { return toString((int)eSKILL.CAPTION); }
+			get { return toString(eSKILL.CAPTION); }
 		}
 		public string Etc {
-			get { return toString((int)eSKILL.ETC); }
+			get { return toString(eSKILL.ETC); }
 		}
 		public string Dummy_0 {
 			get { return toString(6); }
 		}
 
 		public eEFFECT Effect_type {
-			get { return (eEFFECT)enumIndexGet(eEFFECT_table.table, (int)eSKILL.EFFECT_TYPE); }
+			get { return (eEFFECT)enumIndexGet(eEFFECT_table.table, eSKILL.EFFECT_TYPE); }
 		}
 		
 		public string Effect_value {
-			get { return toString((int)eSKILL.EFFECT_VALUE); }
+			get { return toString(eSKILL.EFFECT_VALUE); }
 		}
 
 		public eUNIT Effect_unit {
-			get { return (eUNIT)enumIndexGet(eUNIT_table.table, (int)eSKILL.EFFECT_UNIT); }
+			get { return (eUNIT)enumIndexGet(eUNIT_table.table, eSKILL.EFFECT_UNIT); }
 		}
 
 		public string Dummy_1 {
@@ -70,15 +70,15 @@ public class SkillTable
 		}
 		
 		public eEFFECT Effect_type2 {
-			get { return (eEFFECT)enumIndexGet(eEFFECT_table.table, (int)eSKILL.EFFECT_TYPE2); }
+			get { return (eEFFECT)enumIndexGet(eEFFECT_table.table, eSKILL.EFFECT_TYPE2); }
 		}
 		
 		public string Effect_value2 {
-			get { return toString((int)eSKILL.EFFECT_VALUE2); }
+			get { return toString(eSKILL.EFFECT_VALUE2); }
 		}
 		
 		public eUNIT Effect_unit2 {
-			get { return (eUNIT)enumIndexGet(eUNIT_table.table, (int)eSKILL.EFFECT_UNIT2); }
+			get { return (eUNIT)enumIndexGet(eUNIT_table.table, eSKILL.EFFECT_UNIT2); }
 		}
 
 		public string Dummy_2 {
@@ -116,7 +116,7 @@ public class SkillTable
 		}
 
 		public eUSERANGE Target_range {
-			get { return (eUSERANGE)enumIndexGet(eUSERANGE_table.table, (int)eSKILL.TARGET_RANGE); }
+			get { return (eUSERANGE)enumIndexGet(eUSERANGE_table.table, eSKILL.TARGET_RANGE); }
 		}
 
 		/// <summary>
