@@ -30,7 +30,7 @@ public class DialogPresentBox : Dialog
 		ResultPresentGet a_Result = null;
 		bool a_bWait = true;
 		TANetworkManager.instance.Get(TANetworkManager.instance.present_get(), (Results results) => {
-			if (results.resCode == 200)
+			if (results.resCode == (int)TANetworkManager.eResCode.OK)
 			{
 				a_Result = results.Get<ResultPresentGet>();
 			}
@@ -66,7 +66,7 @@ public class DialogPresentBox : Dialog
 		p_Sender.forceDisable();
 
 		TANetworkManager.instance.Get(TANetworkManager.instance.present_user_got(a_Present.uid), (Results results) => {
-			if (results.resCode != 200)
+			if (results.resCode != (int)TANetworkManager.eResCode.OK)
 			{
 				p_Sender.forceEnable();
 				return;

@@ -21,7 +21,7 @@ public partial class HotdogUtils
 		ResultElectionGet	a_Elections = null;
 		TANetworkManager.instance.Get( TANetworkManager.instance.election_result_vote_get(), TANetworkManager.instance.election_get(),
 				( Results results ) => {
-					if ( results.resCode == 200 ){
+					if ( results.resCode == (int)TANetworkManager.eResCode.OK ){
 						a_Votes = results.Get<ResultElectionResultVoteGet>().my_vote_ranking;
 						a_Elections = results.Get<ResultElectionGet>();
 					}
@@ -48,7 +48,7 @@ public partial class HotdogUtils
 				a_bWait = true;
 				TANetworkManager.instance.Get( TANetworkManager.instance.election_result_get( a_Vote.election_uid ),
 						( Results results ) => {
-							if ( results.resCode == 200 ){
+							if ( results.resCode == (int)TANetworkManager.eResCode.OK ){
 								results.Get<ResultElectionResultGet>().electionResult_Async( ( NElectionResult result ) => {
 									a_Result = result;
 									a_bWait = false;
