@@ -473,26 +473,34 @@ public partial class scn_Battle : SceneBase
 		// Reels 0 to p_nAssignNum - 1 are forced, in order.
 		for (int i = 0; i < p_nAssignNum; i++)
 		{
-			List<int> a_CellIndexList = new List<int>();
-			List<eREELCMD> a_Reels = new List<eREELCMD>();
-			Reel a_Reel = m_ReelManagerPlayer.Reel_Get(i);
-
-			a_CellIndexList = a_Reel.CellIndex_GetList(p_ReelName);
-			int a_IndexCount = 0;
-
-			if (a_CellIndexList.Count > 0)
-			{
-				a_IndexCount = UnityEngine.Random.Range(0, a_CellIndexList.Count);
-				m_PlayerForceStopIndex.Add(a_CellIndexList[a_IndexCount]);
-			}
-			else
-			{
-				a_Reels.Add(eREELCMD.ENEMY_SKILL);
-				a_CellIndexList = a_Reel.CellIndex_GetList(a_Reels, false);
-				a_IndexCount = UnityEngine.Random.Range(0, a_CellIndexList.Count);
-				m_PlayerForceStopIndex.Add(a_CellIndexList[a_IndexCount]);
-			}
+			m_PlayerForceStopIndex.Add(PlayerForceStopIndex_Get(i, p_ReelName));
 		}
+	}
+
+	/// <summary>
+	/// A random cell of reel p_nReelNo showing p_ReelName; a reel without that picture stops on
+	/// an enemy skill cell instead.
+	/// </summary>
+	private int PlayerForceStopIndex_Get(int p_nReelNo, string p_ReelName)
+	{
+		List<int> a_CellIndexList = new List<int>();
+		List<eREELCMD> a_Reels = new List<eREELCMD>();
+		Reel a_Reel = m_ReelManagerPlayer.Reel_Get(p_nReelNo);
+
+		a_CellIndexList = a_Reel.CellIndex_GetList(p_ReelName);
+		int a_IndexCount = 0;
+
+		if (a_CellIndexList.Count > 0)
+		{
+			a_IndexCount = UnityEngine.Random.Range(0, a_CellIndexList.Count);
+		}
+		else
+		{
+			a_Reels.Add(eREELCMD.ENEMY_SKILL);
+			a_CellIndexList = a_Reel.CellIndex_GetList(a_Reels, false);
+			a_IndexCount = UnityEngine.Random.Range(0, a_CellIndexList.Count);
+		}
+		return a_CellIndexList[a_IndexCount];
 	}
 
 	public void PlayerAutoReel_Stop(List<string> p_ReelNameList)
@@ -505,17 +513,7 @@ public partial class scn_Battle : SceneBase
 			string a_ReelName = p_ReelNameList[i];
 			if (a_ReelName == "解除") { m_PlayerForceStopIndex.Clear(); return; } // 途中で解除にしたのでストップ指示しない
 
-			List<eREELCMD> a_Reels = new List<eREELCMD>();
-			Reel a_Reel = m_ReelManagerPlayer.Reel_Get(i);
-			List<int> a_CellIndexList = a_Reel.CellIndex_GetList(a_ReelName);
-
-			if (a_CellIndexList.Count == 0)
-			{
-				a_Reels.Add(eREELCMD.ENEMY_SKILL);
-				a_CellIndexList = a_Reel.CellIndex_GetList(a_Reels, false);
-			}
-			int a_IndexCount = UnityEngine.Random.Range(0, a_CellIndexList.Count);
-			m_PlayerForceStopIndex.Add(a_CellIndexList[a_IndexCount]);
+			m_PlayerForceStopIndex.Add(PlayerForceStopIndex_Get(i, a_ReelName));
 		}
 	}
 
