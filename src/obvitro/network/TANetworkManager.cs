@@ -112,9 +112,9 @@ namespace obvitro.network
             if (def.c_DefaultServer == def.eServer.RELEASE)
             {
                 BASE_URL = "https://api.game-server.example/php";
-                CONTENTS_URL = "http://assets.game-server.example/5.3.1-9";
-                BOOK_CONTENTS_URL = "http://assets.game-server.example/book";
-                HELP_CONTENTS_URL = "http://assets.game-server.example/help";
+                CONTENTS_URL = "https://assets.game-server.example/5.3.1-9";
+                BOOK_CONTENTS_URL = "https://assets.game-server.example/book";
+                HELP_CONTENTS_URL = "https://assets.game-server.example/help";
                 HTML_URL = "http://www.game-server.example/";
             }
             else
