@@ -194,5 +194,11 @@ public class BarTests
 		// the server's ichi_naru event has its own card, from the bar's event banner (the first of ichi_naru and hell has it)
 		Assert.Equal(new[] { Localization.Get("dialog_bingo_bonus_label_dairy") }, Tile(run, "ToEventBanner(Clone)", "DialogBingo(Clone)"));
 		SameDayAgain(run, "ToEventBanner(Clone)", string.Format(Localization.Get("dialog_free_gacha_next_item_message"), GameInfo.instance.EventInfoGet(5).GetNextBingo()));
+
+		// back in the room, its login batch sends the player's dogaga keys as such, not the S tickets
+		run.Tap("RoomButton(Clone)");
+		ResultUserInfo info = null;
+		run.Until(() => (info = Call(run, TANetworkManager.instance.user_info()).Get<ResultUserInfo>()).gacha_s_num == tickets + 1, "the room's user_modify");
+		Assert.Equal(GameInfo.instance.myInfo.DogagaN_Get(), info.dogaga_n_num);
 	}
 }

@@ -988,7 +988,7 @@ namespace obvitro.network
             data.AddField ("gacha_r_num",    p_MyInfo.nGachaR);           
             data.AddField ("gacha_s_num",    p_MyInfo.nGachaS);           
             data.AddField ("vote_n_num",     p_MyInfo.nVoteN);           
-            data.AddField ("dogaga_n_num",   p_MyInfo.nGachaS);           
+            data.AddField ("dogaga_n_num",   p_MyInfo.nDogagaN);           
             data.AddField ("hp_rev",         p_MyInfo.hpMaxRev);           
             data.AddField ("cost_rev",       p_MyInfo.costRev);           
             data.AddField ("level",          p_MyInfo.level);           
