@@ -70,7 +70,7 @@ public partial class TAScriptManager : MonoBehaviour {
   private Vector3 m_MovePos;
   private float m_MoveTime;
   private bool m_MoveSpeedChange;
-  private string m_SpeechCharaName;
+  private string m_SpeechCharaName = string.Empty;
   private int m_nFukiDepthOffset;
   private List<TalkWindow> m_TalkWindows;
   private int m_nWindowMax;
@@ -397,7 +397,7 @@ public partial class TAScriptManager : MonoBehaviour {
         int l = scaleStr.IndexOf('[');
         int r = scaleStr.IndexOf(']');
         if (l != -1 && r != -1 && l < r) {
-          scaleStr = scaleStr.Substring(l, r - l);
+          scaleStr = scaleStr.Substring(l + 1, r - l - 1);
           string[] params_ = scaleStr.Split(',');
           if (params_.Length >= 1) {
             float x = 1, y = 1, z = 1;
@@ -448,7 +448,7 @@ public partial class TAScriptManager : MonoBehaviour {
         int l = rotStr.IndexOf('[');
         int r = rotStr.IndexOf(']');
         if (l != -1 && r != -1 && l < r) {
-          rotStr = rotStr.Substring(l, r - l);
+          rotStr = rotStr.Substring(l + 1, r - l - 1);
           string[] params_ = rotStr.Split(',');
           if (params_.Length >= 1) {
             float x = 1, y = 1, z = 1;
