@@ -61,10 +61,9 @@ namespace obvitro.network
 
             TimeSpan ts = now - dt;
             if( ts < TimeSpan.Zero ) ts = TimeSpan.Zero;
-            // DateTime(0L) is 0001-01-01, so "dd" prints day-of-month and reads one day high:
-            // 90061 seconds elapsed (1d 1h 1m 1s) gives "02日 01時01分01秒". A negative span is
-            // treated as zero.
-            return new DateTime(0L).Add(ts).ToString(form);
+            // "dd" takes the span's whole days, not DateTime(0L)'s day-of-month: 90061 seconds elapsed
+            // (1d 1h 1m 1s) gives "01日 01時01分01秒". A negative span is treated as zero.
+            return new DateTime(0L).Add(ts).ToString(form.Replace("dd", ts.Days.ToString("00")));
         }
 
         /// <summary>
@@ -93,8 +92,8 @@ namespace obvitro.network
             long hour = ts2.Days * 24 + ts2.Hours;
             if( hour > 48 )
             {
-                // Same day-of-month offset applies here: 3 elapsed days gives "4日前".
-                return new DateTime(0L).Add(ts2).ToString("d日前");
+                // Whole elapsed days: 3 days gives "3日前".
+                return ts2.Days.ToString() + "日前";
             }
             else if( hour < 1 )
             {
